@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns the back button off for as long as this object is active.
+/// </summary>
+public class PurchaseTutorialBackBlocker : MonoBehaviour
+{
+	private void OnEnable()
+	{
+		SingletonMonoBehaviour<GameController>.Instance.BackButtonEnabled = false;
+	}
+
+	private void OnDisable()
+	{
+		SingletonMonoBehaviour<GameController>.Instance.BackButtonEnabled = true;
+	}
+}

@@ -1,0 +1,141 @@
+using UnityEngine;
+using System.Collections.Generic;
+using SelnoRelClient;
+using SelnoRelClient.Store.Cache;
+using SelnoRelClient.Store.Core;
+using SelnoRelClient.Store.Patchers;
+using System;
+
+public class StoreDataCacheManager
+{
+	private const string CACHED_STORE_DATA_STOREFRONTS_KEY = "CachedStoreData_GetStoreFrontsResponse";
+	private const string CACHED_STORE_DATA_VERSION_KEY = "CachedStoreData_Version";
+
+	private static void InitialisedShippedVersionOfCache()
+	{
+		var versionRequestFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreVersion");
+
+		var decodedVersionRequestFile = MiniJSON.Json.Deserialize(versionRequestFile.text) as Dictionary<string,object>;
+
+		var versionRequest = new GetStoreDataVersionResponse();
+
+		versionRequest.Deserialise(decodedVersionRequestFile);
+
+		var cachedVersionNumber = PlayerPrefs.GetInt(CACHED_STORE_DATA_VERSION_KEY, -1);
+		var shippedVersionNumber = versionRequest.RevisionNumber;
+
+		if (shippedVersionNumber > cachedVersionNumber)
+		{
+			var storefrontsFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreFronts");
+
+			PlayerPrefs.SetString(CACHED_STORE_DATA_STOREFRONTS_KEY, storefrontsFile.text);
+			PlayerPrefs.SetInt(CACHED_STORE_DATA_VERSION_KEY, shippedVersionNumber);
+			PlayerPrefs.Save();
+		}
+	}
+
+	private static GetStoreFrontsResponse FetchCurrentlyCachedGetStoreFrontsResponse()
+	{
+		var cachedVersionNumber = PlayerPrefs.GetInt(CACHED_STORE_DATA_VERSION_KEY, -1);
+
+		Debug.Log("[StoreDataCacheManager] Using locally cached content at version " + cachedVersionNumber);
+
+		var storefrontData = PlayerPrefs.GetString(CACHED_STORE_DATA_STOREFRONTS_KEY, string.Empty);
+
+		var decodedStorefrontData = MiniJSON.Json.Deserialize(storefrontData) as Dictionary<string,object>;
+
+		var storefrontResponse = new GetStoreFrontsResponse();
+
+		storefrontResponse.Deserialise(decodedStorefrontData);
+
+		return storefrontResponse;
+	}
+
+	private static void UpdateCurrentlyCachedGetStoreFrontsResponse(GetStoreFrontsResponse response, int versionNumber)
+	{
+		var rawData = response.Serialise();
+
+		PlayerPrefs.SetString(CACHED_STORE_DATA_STOREFRONTS_KEY, rawData);
+		PlayerPrefs.SetInt(CACHED_STORE_DATA_VERSION_KEY, versionNumber);
+		PlayerPrefs.Save();
+	}
+
+	private static bool CheckOnlineVersionIsNewerAndAcceptable(GetStoreDataVersionResponse onlineVersions)
+	{
+		var precachedTimeFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreVersion");
+		var decodedPrecachedTimeFile = MiniJSON.Json.Deserialize(precachedTimeFile.text) as Dictionary<string,object>;
+
+		var precachedTime = new GetStoreDataVersionResponse();
+		precachedTime.Deserialise(decodedPrecachedTimeFile);
+
+		if (onlineVersions.CriticalVersion > precachedTime.CriticalVersion)
+		{
+			return false;
+		}
+
+		var cachedVersionNumber = PlayerPrefs.GetInt(CACHED_STORE_DATA_VERSION_KEY, -1);
+		var receivedVersionNumber = onlineVersions.RevisionNumber;
+
+		return cachedVersionNumber < receivedVersionNumber;
+	}
+
+	public static void GetCachedStoreData(BasicSelnoRelter selnoRelter, Action<GetStoreFrontsResponse> callback)
+	{
+		InitialisedShippedVersionOfCache();
+
+		var versionRequest = new GetStoreDataVersion();
+
+		if (selnoRelter != null)
+		{
+			selnoRelter.Send(versionRequest, new BasicSelnoRelter.Options()
+			{
+				networkErrorAsSelnoRelError = true,
+			});
+		}
+		else
+		{
+			callback(FetchCurrentlyCachedGetStoreFrontsResponse());
+			return;
+		}
+
+		versionRequest.selnorelRequestCompleteCallback = (SelnoRelRequest cacheRequest) =>
+		{
+			if (cacheRequest.selnorelError != null)
+			{
+				callback(FetchCurrentlyCachedGetStoreFrontsResponse());
+			}
+			else
+			{
+				GetStoreDataVersionResponse versionResponse = (GetStoreDataVersionResponse)cacheRequest.selnorelResponse;
+
+				if (!CheckOnlineVersionIsNewerAndAcceptable(versionResponse))
+				{
+					callback(FetchCurrentlyCachedGetStoreFrontsResponse());
+				}
+				else
+				{
+					var gameCache = new GetStoreFronts();
+					selnoRelter.Send(gameCache, new BasicSelnoRelter.Options()
+					{
+						networkErrorAsSelnoRelError = true,
+					});
+
+					gameCache.selnorelRequestCompleteCallback = (SelnoRelRequest req) =>
+					{
+						if (req.selnorelError != null)
+						{
+
+							callback(FetchCurrentlyCachedGetStoreFrontsResponse());
+						}
+						else
+						{
+							var storeFronts = (GetStoreFrontsResponse)req.selnorelResponse;
+							UpdateCurrentlyCachedGetStoreFrontsResponse(storeFronts, versionResponse.RevisionNumber);
+							callback(storeFronts);
+						}
+					};
+				}
+			}
+		};
+	}
+}

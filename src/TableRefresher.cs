@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Sets repositionNow every frame so the table relays out whenever its children change.
+/// </summary>
+[RequireComponent(typeof(UITable))]
+public class TableRefresher : MonoBehaviour
+{
+	private UITable m_Table;
+
+	private void Update()
+	{
+		if (m_Table == null)
+		{
+			m_Table = GetComponent<UITable>();
+		}
+		m_Table.repositionNow = true;
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class UIDailyEventItemOverlay : MonoBehaviour
+{
+    public bool showDailyEventOnClick = false;
+
+    public void OnEnable()
+    {
+        // Subscribing in OnEnable and removing the same handler in OnDisable means an inactive
+        // overlay gets no end notifications.
+        SingletonMonoBehaviour<DailyEventManager>.Instance.OnEventEnded += OnEventEnded;
+    }
+
+    public void OnDisable()
+    {
+        SingletonMonoBehaviour<DailyEventManager>.Instance.OnEventEnded -= OnEventEnded; 
+    }
+
+    public void OnDailyEventPressed()
+    {
+        if (showDailyEventOnClick)
+        {
+            UISingletonScreen<MultiChildMenu<GoalsMenu>>.Instance.ShowMenuWithTarget("DailyEvent");
+        }
+    }
+
+    public void OnEventEnded(DailyEvent pEvent)
+    {
+        // Deactivating triggers OnDisable, which unsubscribes this handler.
+        this.gameObject.SetActive(false);
+    }
+}
