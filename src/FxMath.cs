@@ -186,11 +186,11 @@ public class FxMath
         if (i > FxMath.PI_2)
             i %= FxMath.PI_2;
 
-        var i2 = FxMath.Mul(FxMath.Mul(i, 10), 23468);
+        var i2 = FxMath.ToInt(FxMath.RadToDegrees(i));
 
         if (i != 0 && i != PI_Half && i != PI && i != PI_OneDotHalf && i != PI_2)
         {
-            mod = FxMath.Mul(FxMath.Mul(i, 100), 23468) - FxMath.Mul(i2, 10);
+            mod = FxMath.Mul(FxMath.RadToDegrees(i), 10) - i2 * 10;
         }
 
         if (i2 <= 90)
@@ -284,7 +284,7 @@ public class FxMath
     {
         if (F2 == 0 && F1 == 0)
             return 0;
-        int combF1F2 = Div(F1, F2);
+        int combF1F2 = F2 == 0 ? 0 : Div(F1, F2);
         int output = 0;
         if (F2 > 0)
         {

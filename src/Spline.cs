@@ -56,8 +56,8 @@ public class Spline : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Sums straight chords, subPointSamples per segment, e.g. 4 points and 4 samples give 16
-	/// chords.
+	/// Sums straight chords, subPointSamples per segment, e.g. 4 points and 4 samples give 12
+	/// chords, or 16 when Looping closes the curve.
 	/// </summary>
 	public float CalcLength(float subPointSamples = 4) {
 		int pointCount = GetPointCount();
@@ -65,8 +65,8 @@ public class Spline : MonoBehaviour {
 		
 		float length = 0f;
 		Vector3 lastPos = GetPositionWorld(0f);
-		for(int i = 0; i < pointCount; i++) {
-			for(int j = 0; j < subPointSamples; j++) {
+		for(int i = 0; i < (mode == Mode.Looping ? pointCount : pointCount-1); i++) {
+			for(int j = 1; j <= subPointSamples; j++) {
 				Vector3 currentPos = GetPositionWorld(i+(((float)j)/subPointSamples));
 				length+= Vector3.Distance(currentPos, lastPos);
 				lastPos = currentPos;

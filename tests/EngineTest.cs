@@ -1,0 +1,40 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in keeps global state (objects, time, preferences), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	// Each test starts on a new, empty player.
+	public abstract class EngineTest
+	{
+		protected EngineTest()
+		{
+			EngineHost.Reset();
+		}
+
+		// Adds a component to an inactive object, sets its inspector fields, then activates it, as a scene load does.
+		protected static T AddInactive<T>(GameObject go, Action<T> setup) where T : Component
+		{
+			bool active = go.activeSelf;
+			go.SetActive(false);
+			T component = go.AddComponent<T>();
+			setup(component);
+			go.SetActive(active);
+			return component;
+		}
+
+		protected static void SetField(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+		}
+
+		protected static AnimationCurve Linear(float endTime, float endValue)
+		{
+			float slope = endValue / endTime;
+			return new AnimationCurve(new Keyframe(0f, 0f, slope, slope), new Keyframe(endTime, endValue, slope, slope));
+		}
+	}
+}

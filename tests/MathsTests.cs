@@ -1,0 +1,98 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MathsTests : EngineTest
+	{
+		[Fact]
+		public void FxMathConvertsAndMultiplies()
+		{
+			Assert.Equal(1f, FxMath.ToFloat(FxMath.One));
+			Assert.Equal(2, FxMath.ToInt(FxMath.Two + FxMath.Half));
+			Assert.Equal(FxMath.Half, FxMath.ToFixed(0.5f));
+			Assert.Equal(FxMath.One, FxMath.Mul(FxMath.Two, FxMath.Half));
+			Assert.Equal(FxMath.Quarter, FxMath.Div(FxMath.Half, FxMath.Two));
+			Assert.InRange(FxMath.Sqrt(FxMath.ToFixed(4f)), FxMath.Two - 2, FxMath.Two + 2);
+			Assert.Throws<ArithmeticException>(() => FxMath.Sqrt(-FxMath.One));
+		}
+
+		[Fact]
+		public void FxMathSinAndCosFollowTheTable()
+		{
+			Assert.Equal(FxMath.One, FxMath.Sin(FxMath.PI_Half));
+			Assert.Equal(0, FxMath.Sin(FxMath.PI));
+			Assert.Equal(-FxMath.One, FxMath.Sin(-FxMath.PI_Half));
+			Assert.Equal(FxMath.One, FxMath.Cos(0));
+			// Between table entries the tenths of a degree are interpolated: sin(0.084) is 343.6 in fx.
+			Assert.InRange(FxMath.Sin(FxMath.ToFixed(0.084f)), 341, 345);
+			Assert.InRange(FxMath.Sin(FxMath.ToFixed(2.5f)), 2445 - 40, 2451 + 40);
+		}
+
+		[Fact]
+		public void FxMathInverseTrigonometry()
+		{
+			Assert.Equal(FxMath.PI_Half, FxMath.Asin(FxMath.One));
+			Assert.InRange(FxMath.Asin(-FxMath.Half), -2145 - 8, -2145 + 8);
+			Assert.Throws<ArithmeticException>(() => FxMath.Asin(FxMath.Two));
+			Assert.InRange(FxMath.Atan(FxMath.One), 3217 - 8, 3217 + 8);
+			Assert.Equal(FxMath.PI_Half, FxMath.Atan2(FxMath.One, 0));
+			Assert.Equal(-FxMath.PI_Half, FxMath.Atan2(-FxMath.One, 0));
+			Assert.Equal(0, FxMath.Atan2(0, 0));
+			Assert.InRange(FxMath.Atan2(FxMath.One, -FxMath.One), 9651 - 8, 9651 + 8);
+			Assert.InRange(FxMath.Atan2(-FxMath.One, -FxMath.One), -9651 - 8, -9651 + 8);
+		}
+
+		[Fact]
+		public void MotionCurvesEaseOverClampedTime()
+		{
+			Motion cubic = new MotionCubic(0.5f);
+			Assert.Equal(0.5f, cubic.Get(0.5f), 4);
+			Assert.Equal(1f, cubic.Get(2f), 4);
+			Assert.Equal(0f, cubic.Get(-1f), 4);
+			Assert.Equal(0.5f, cubic.GetVelocity(0f), 4);
+			Assert.Equal(0.5f, cubic.GetVelocity(3f), 4);
+
+			Motion quadratic = new MotionQuadratic(0.5f);
+			Assert.Equal(0.375f, quadratic.Get(0.5f), 4);
+			Assert.Equal(1f, quadratic.Get(7f), 4);
+			Assert.Equal(0.5f, quadratic.GetVelocity(-1f), 4);
+			Assert.Equal(1.5f, quadratic.GetVelocity(1f), 4);
+		}
+
+		[Fact]
+		public void YieldTimerCountsRealTimeSinceItsSliceBegan()
+		{
+			YieldTimer timer = new YieldTimer(0.5f);
+			EngineHost.RunFrame(0.25f);
+			Assert.False(timer.ShouldYield());
+			EngineHost.RunFrame(0.25f);
+			Assert.True(timer.ShouldYield());
+			YieldTimer copy = timer.Copy();
+			timer.ResumedFromYield();
+			Assert.False(timer.ShouldYield());
+			Assert.True(copy.ShouldYield());
+			Assert.False(YieldTimer.NeverYield.ShouldYield());
+			Assert.True(YieldTimer.AlwaysYield.ShouldYield());
+		}
+
+		[Fact]
+		public void DateTimePropertyIsMidnightUtc()
+		{
+			DateTimeProperty date = new DateTimeProperty(new DateTime(2024, 3, 15, 13, 45, 0));
+			Assert.Equal(new DateTime(2024, 3, 15, 0, 0, 0, DateTimeKind.Utc), date.Time);
+			Assert.Equal(1710460800, date.GetEpoch());
+		}
+
+		[Fact]
+		public void LocalisationKeysRunWithoutGaps()
+		{
+			int[] values = (int[])Enum.GetValues(typeof(LocalisationEnum));
+			Array.Sort(values);
+			for (int i = 0; i < values.Length; i++)
+				Assert.Equal(i, values[i]);
+			Assert.Equal((int)LocalisationEnum._MAX, values.Length - 1);
+		}
+	}
+}
