@@ -157,13 +157,13 @@ public partial class TrackRefBase : MonoBehaviour
                 return new List<TrackRefSpline>();
         }
 
-        // Destroying while enumerating the transform's children; with DestroyImmediate the child
-        // list shrinks during the loop, so some children may be passed over.
+        // DestroyImmediate shrinks the child list at once, so the children are destroyed from the
+        // last one back.
         if (destroyExisting)
         {
-            foreach (Transform t in toParent)
+            for (int i = toParent.childCount - 1; i >= 0; i--)
             {
-                DestroyImmediate(t.gameObject);
+                DestroyImmediate(toParent.GetChild(i).gameObject);
             }
         }
 
@@ -513,7 +513,7 @@ public partial class TrackRefBase : MonoBehaviour
         bool setup = true;
 
         setup &= AreAllConnectionsSetup(logErrors);
-        setup &= AreSplineNamesUnique(logErrors);
+        setup = setup && AreSplineNamesUnique(logErrors);
 
         return setup;
     }

@@ -96,13 +96,19 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material m_SharedMaterial;
+		Material[] m_SharedMaterials = new Material[1];
 		[NonSerialized] bool m_OwnMaterial;
+
+		public Material[] sharedMaterials
+		{
+			get { return m_SharedMaterials; }
+			set { m_SharedMaterials = value; m_OwnMaterial = false; }
+		}
 
 		public Material sharedMaterial
 		{
-			get { return m_SharedMaterial; }
-			set { m_SharedMaterial = value; m_OwnMaterial = false; }
+			get { return m_SharedMaterials.Length > 0 ? m_SharedMaterials[0] : null; }
+			set { sharedMaterials = new[] { value }; }
 		}
 
 		// As in Unity, the first read gives this renderer its own copy of the shared material.
@@ -112,10 +118,10 @@ namespace UnityEngine
 			{
 				if (!m_OwnMaterial)
 				{
-					m_SharedMaterial = m_SharedMaterial != null ? (Material)Instantiate(m_SharedMaterial) : new Material();
+					sharedMaterial = sharedMaterial != null ? (Material)Instantiate(sharedMaterial) : new Material();
 					m_OwnMaterial = true;
 				}
-				return m_SharedMaterial;
+				return sharedMaterial;
 			}
 			set { sharedMaterial = value; }
 		}
@@ -124,17 +130,47 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public int[] triangles { get; set; } = new int[0];
+		public Vector3[] normals { get; set; } = new Vector3[0];
 		public int vertexCount { get { return vertices.Length; } }
+
+		// Each vertex takes the normalised sum of the normals of the triangles that use it.
+		public void RecalculateNormals()
+		{
+			Vector3[] sums = new Vector3[vertices.Length];
+			for (int i = 0; i + 2 < triangles.Length; i += 3)
+			{
+				Vector3 a = vertices[triangles[i]], b = vertices[triangles[i + 1]], c = vertices[triangles[i + 2]];
+				Vector3 normal = Vector3.Cross(b - a, c - a);
+				for (int k = 0; k < 3; k++)
+					sums[triangles[i + k]] += normal;
+			}
+			for (int i = 0; i < sums.Length; i++)
+				sums[i] = sums[i].normalized;
+			normals = sums;
+		}
 	}
 
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
+		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	// Bones are not skinned here: a baked mesh is a copy of the shared mesh.
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Mesh sharedMesh { get; set; }
+
+		public void BakeMesh(Mesh mesh)
+		{
+			mesh.vertices = (Vector3[])sharedMesh.vertices.Clone();
+			mesh.triangles = (int[])sharedMesh.triangles.Clone();
+		}
 	}
 
 	public class ParticleSystem : Component

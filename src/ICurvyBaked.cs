@@ -1,0 +1,6 @@
+/// <summary>
+/// A Curvy spline baked into a fixed form for use at run time.
+/// </summary>
+public interface ICurvyBaked
+{
+}

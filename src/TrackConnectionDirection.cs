@@ -1,0 +1,5 @@
+public enum TrackConnectionDirection
+{
+    Input,
+    Output
+}
