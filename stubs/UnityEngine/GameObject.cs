@@ -20,6 +20,7 @@ namespace UnityEngine
 		[NonSerialized] Transform m_Transform;
 
 		public int layer;
+		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 
@@ -90,6 +91,15 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
+		// Finds a component by the name of its class.
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components)
+				if (c.GetType().Name == type && !(c is MissingScript))
+					return c;
+			return null;
+		}
+
 		public T[] GetComponents<T>()
 		{
 			List<T> found = new List<T>();
@@ -125,13 +135,20 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>()
 		{
+			T[] found = GetComponentsInParent<T>();
+			return found.Length > 0 ? found[0] : default(T);
+		}
+
+		// This object's components first, then its parent's, up to the root.
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			List<T> found = new List<T>();
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				T found = t.gameObject.GetComponent<T>();
-				if (found != null && t.gameObject.activeInHierarchy)
-					return found;
-			}
-			return default(T);
+				if (includeInactive || t.gameObject.activeInHierarchy)
+					foreach (Component c in t.gameObject.m_Components)
+						if (c is T && !(c is MissingScript))
+							found.Add((T)(object)c);
+			return found.ToArray();
 		}
 
 		public void SendMessage(string methodName, SendMessageOptions options)

@@ -4,6 +4,35 @@ using System;
 namespace UnityEngine
 {
 	[Serializable]
+	public struct Matrix4x4
+	{
+		float[] m_Values;
+
+		public static Matrix4x4 identity
+		{
+			get
+			{
+				Matrix4x4 m = new Matrix4x4 { m_Values = new float[16] };
+				m[0, 0] = m[1, 1] = m[2, 2] = m[3, 3] = 1f;
+				return m;
+			}
+		}
+
+		public float this[int row, int column]
+		{
+			get { return m_Values == null ? 0f : m_Values[row * 4 + column]; }
+			set
+			{
+				float[] values = new float[16];
+				if (m_Values != null)
+					m_Values.CopyTo(values, 0);
+				values[row * 4 + column] = value;
+				m_Values = values;
+			}
+		}
+	}
+
+	[Serializable]
 	public struct Quaternion
 	{
 		public float x;

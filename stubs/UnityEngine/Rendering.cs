@@ -67,6 +67,12 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 		}
+
+		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+
+		public static void ReleaseTemporary(RenderTexture temp) { }
+
+		public void DiscardContents(bool discardColor, bool discardDepth) { }
 	}
 
 	public static class Graphics

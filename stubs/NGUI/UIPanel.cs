@@ -1,0 +1,61 @@
+// Stand-in for the NGUI plug-in: panels with their alpha, depth and clipping region, scroll views, tables
+// and buttons.
+using UnityEngine;
+
+public class UIPanel : MonoBehaviour
+{
+	public float alpha = 1f;
+	public int depth;
+	// Centre (x, y) and size (z, w) of the clipping region, in the panel's space.
+	public Vector4 baseClipRegion = new Vector4(0f, 0f, 100f, 100f);
+	public Vector2 clipOffset;
+
+	public Transform cachedTransform { get { return transform; } }
+
+	// Bottom-left, top-left, top-right and bottom-right corners of the clipped area, moved by clipOffset.
+	public Vector3[] localCorners
+	{
+		get
+		{
+			float x0 = baseClipRegion.x + clipOffset.x - baseClipRegion.z * 0.5f, x1 = x0 + baseClipRegion.z;
+			float y0 = baseClipRegion.y + clipOffset.y - baseClipRegion.w * 0.5f, y1 = y0 + baseClipRegion.w;
+			return new[] { new Vector3(x0, y0), new Vector3(x0, y1), new Vector3(x1, y1), new Vector3(x1, y0) };
+		}
+	}
+}
+
+public class UIScrollView : MonoBehaviour
+{
+	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
+}
+
+// Lays its active children out in a column, top down, each as tall as its widget.
+public class UITable : MonoBehaviour
+{
+	public bool repositionNow;
+
+	void LateUpdate()
+	{
+		if (!repositionNow)
+			return;
+		repositionNow = false;
+		Reposition();
+	}
+
+	public void Reposition()
+	{
+		float y = 0f;
+		foreach (Transform child in transform)
+		{
+			if (!child.gameObject.activeSelf)
+				continue;
+			UIWidget widget = child.GetComponent<UIWidget>();
+			child.localPosition = new Vector3(0f, y, 0f);
+			y -= widget != null ? widget.height : 0f;
+		}
+	}
+}
+
+public class UIButton : MonoBehaviour
+{
+}
