@@ -1,9 +1,9 @@
 using UnityEngine;
-using SelnoRelClient;
-using SelnoRelClient.Store.Core;
-using SelnoRelClient.Store.Patchers;
-using SelnoRelClient.SimpleIAP.SimpleVerification;
-using SelnoRelClient.MiniJSON;
+using FuzzNetClient;
+using FuzzNetClient.Store.Core;
+using FuzzNetClient.Store.Patchers;
+using FuzzNetClient.SimpleIAP.SimpleVerification;
+using MiniJSON;
 
 public class IOSInAppPurchasePlatform : GenericInAppPurchasePlatform
 {

@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SelnoRelClient;
-using SelnoRelClient.Store.Cache;
-using SelnoRelClient.Store.Core;
-using SelnoRelClient.Store.Patchers;
+using FuzzNetClient;
+using FuzzNetClient.Store.Cache;
+using FuzzNetClient.Store.Core;
+using FuzzNetClient.Store.Patchers;
 using System;
 
 public class StoreDataCacheManager
@@ -79,7 +79,7 @@ public class StoreDataCacheManager
 		return cachedVersionNumber < receivedVersionNumber;
 	}
 
-	public static void GetCachedStoreData(BasicSelnoRelter selnoRelter, Action<GetStoreFrontsResponse> callback)
+	public static void GetCachedStoreData(BasicFuzzNetter selnoRelter, Action<GetStoreFrontsResponse> callback)
 	{
 		InitialisedShippedVersionOfCache();
 
@@ -87,9 +87,9 @@ public class StoreDataCacheManager
 
 		if (selnoRelter != null)
 		{
-			selnoRelter.Send(versionRequest, new BasicSelnoRelter.Options()
+			selnoRelter.Send(versionRequest, new BasicFuzzNetter.Options()
 			{
-				networkErrorAsSelnoRelError = true,
+				networkErrorAsFuzzNetError = true,
 			});
 		}
 		else
@@ -98,15 +98,15 @@ public class StoreDataCacheManager
 			return;
 		}
 
-		versionRequest.selnorelRequestCompleteCallback = (SelnoRelRequest cacheRequest) =>
+		versionRequest.fuzznetRequestCompleteCallback = (FuzzNetRequest cacheRequest) =>
 		{
-			if (cacheRequest.selnorelError != null)
+			if (cacheRequest.fuzznetError != null)
 			{
 				callback(FetchCurrentlyCachedGetStoreFrontsResponse());
 			}
 			else
 			{
-				GetStoreDataVersionResponse versionResponse = (GetStoreDataVersionResponse)cacheRequest.selnorelResponse;
+				GetStoreDataVersionResponse versionResponse = (GetStoreDataVersionResponse)cacheRequest.fuzznetResponse;
 
 				if (!CheckOnlineVersionIsNewerAndAcceptable(versionResponse))
 				{
@@ -115,21 +115,21 @@ public class StoreDataCacheManager
 				else
 				{
 					var gameCache = new GetStoreFronts();
-					selnoRelter.Send(gameCache, new BasicSelnoRelter.Options()
+					selnoRelter.Send(gameCache, new BasicFuzzNetter.Options()
 					{
-						networkErrorAsSelnoRelError = true,
+						networkErrorAsFuzzNetError = true,
 					});
 
-					gameCache.selnorelRequestCompleteCallback = (SelnoRelRequest req) =>
+					gameCache.fuzznetRequestCompleteCallback = (FuzzNetRequest req) =>
 					{
-						if (req.selnorelError != null)
+						if (req.fuzznetError != null)
 						{
 
 							callback(FetchCurrentlyCachedGetStoreFrontsResponse());
 						}
 						else
 						{
-							var storeFronts = (GetStoreFrontsResponse)req.selnorelResponse;
+							var storeFronts = (GetStoreFrontsResponse)req.fuzznetResponse;
 							UpdateCurrentlyCachedGetStoreFrontsResponse(storeFronts, versionResponse.RevisionNumber);
 							callback(storeFronts);
 						}

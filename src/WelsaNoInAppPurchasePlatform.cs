@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SelnoRelClient;
-using SelnoRelClient.Store.Core;
-using SelnoRelClient.MiniJSON;
+using FuzzNetClient;
+using FuzzNetClient.Store.Core;
+using MiniJSON;
 using System;
 using System.IO;
 

@@ -42,6 +42,15 @@ namespace UnityEngine
 				EngineHost.Register(this);
 		}
 
+		// The first active object of that name.
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject go in EngineHost.SceneObjects())
+				if (go.name == name && go.activeInHierarchy)
+					return go;
+			return null;
+		}
+
 		public Transform transform { get { return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_ActiveSelf; } }

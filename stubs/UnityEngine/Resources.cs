@@ -1,0 +1,54 @@
+// Stand-in for the Unity engine (UnityEngine): assets loaded by name from the Resources folder beside the
+// program, and WWW, which reads local files; there is no network here, so web addresses answer an error.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		public string text { get; internal set; }
+	}
+
+	public static class Resources
+	{
+		// A text file under Resources, named by its path without the extension; null when there is none.
+		public static Object Load(string path)
+		{
+			if (path == null)
+				return null;
+			string folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
+			if (!Directory.Exists(folder))
+				return null;
+			string[] files = Directory.GetFiles(folder, Path.GetFileName(path) + ".*");
+			if (files.Length == 0)
+				return null;
+			return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(files[0]) };
+		}
+	}
+
+	// Reads the whole file when made, so a coroutine that yields it goes on in the next frame.
+	public sealed class WWW : IDisposable
+	{
+		public WWW(string url)
+		{
+			this.url = url;
+			if (url.StartsWith("http://") || url.StartsWith("https://"))
+				error = "Could not resolve host: there is no network";
+			else
+			{
+				string path = url.StartsWith("file://") ? url.Substring("file://".Length) : url;
+				if (File.Exists(path))
+					text = File.ReadAllText(path);
+				else
+					error = "File not found: " + path;
+			}
+		}
+
+		public string url { get; private set; }
+		public string text { get; private set; }
+		public string error { get; private set; }
+
+		public void Dispose() { }
+	}
+}
