@@ -9,14 +9,28 @@ public enum eAvatar
 }
 
 /// <summary>
-/// The game's characters: their names, which of them this build offers, and which the player has unlocked by
-/// collecting MaxTokens of their tokens.
+/// The game's characters: their names, which of them this build offers, which the player has unlocked by
+/// collecting MaxTokens of their tokens, and the one the player runs with.
 /// </summary>
 public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
 {
     public string[] CharacterNames = new string[0];
     public bool[] CharacterEnabled = new bool[0];
     public int MaxTokens;
+
+    public int CharacterIndex { get; private set; }
+
+    public string CharacterName { get { return CharacterNames[CharacterIndex]; } }
+
+    /// <summary>
+    /// Takes up the character the player chose, as saved in their settings.
+    /// </summary>
+    public void ReloadCharacter()
+    {
+        int index;
+        User.Instance.GetSetting("Outfit_Character", out index);
+        CharacterIndex = index;
+    }
 
     public bool TryConvertToAvatar(int index, out eAvatar avatar)
     {
@@ -31,6 +45,7 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
 
     public bool IsCharacterUnlocked(int index)
     {
-        return index >= 0 && index < CharacterNames.Length && PlayerPrefs.GetInt("Tokens_" + CharacterNames[index]) >= MaxTokens;
+        int tokens;
+        return index >= 0 && index < CharacterNames.Length && User.Instance.GetSetting("Tokens_" + CharacterNames[index], out tokens) && tokens >= MaxTokens;
     }
 }

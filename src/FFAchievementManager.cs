@@ -251,7 +251,7 @@ public class FFAchievementManager : SingletonMonoBehaviour<FFAchievementManager>
 		return "Guest";
 	}
     
-    public String GetLeaderboardId( SelnoRelClient.MiderelTrollRace2.Leaderboard.LeaderboardType lLeaderboardType )
+    public String GetLeaderboardId( FuzzNetClient.HugoTrollRace2.Leaderboard.LeaderboardType lLeaderboardType )
     {
         // The enum member name must equal a leaderboard's m_Name exactly for the lookup to
         // succeed.

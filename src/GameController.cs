@@ -70,7 +70,7 @@ using UnityEditor;
             Rideable = Obstacle | LaneWalkerObstacle | Tap,
 			GameTriggers = RenderTransition | RespawnZones,
             HugoCollision = GUI | Frontend | GameTriggers | Track | Obstacles | Collectable,
-            AllCharacter = DecorationOcclusion | ShodowProjection | Cutscene,
+            AllCharacter = DecorationOcclusion | ShodowProjection,
         }
 
         private const float kLoadingBarInitial = 0.1f;
@@ -1091,8 +1091,8 @@ using UnityEditor;
             EffectsManager.Instance.DoEffect(zone);
 
             UpdateMusicMainMenu();
-            TrackConnectionPoint entryConnection = endlessController.currentNode.trackInstance.inputConnections[0];
-            HugoController.Instance.SetPositionAndOrientation(entryConnection.GetAlignSplineSpline().InterpolateFast(0.0f));
+            TrackRefConnectionPoint entryConnection = endlessController.currentNode.trackInstance.inputs[0];
+            HugoController.Instance.SetPositionAndOrientation(entryConnection.GetAlignment().InterpolateFast(0.0f));
         }
 
         #region Music
@@ -1294,8 +1294,8 @@ using UnityEditor;
             }
             TrackNode newTrackNode = currentTrackNode.childNodes[firstChildIndex];
 
-            TrackConnectionPoint entryConnection = currentTrackNode.trackInstance.outputConnections[firstChildIndex].other;
-            HugoController.Instance.SetPositionAndOrientation(entryConnection.GetAlignSplineSpline().InterpolateFast(0.0f));
+            TrackRefConnectionPoint entryConnection = currentTrackNode.trackInstance.outputs[firstChildIndex].other;
+            HugoController.Instance.SetPositionAndOrientation(entryConnection.GetAlignment().InterpolateFast(0.0f));
 
             trackController.SetCurrentNode(newTrackNode);
         }

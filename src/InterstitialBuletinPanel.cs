@@ -4,7 +4,7 @@ public class InterstitialBuletinPanel : UISingletonScreen<InterstitialBuletinPan
 {
 	public static void CreateMessage()
 	{
-		MessageManager.MessageData lMessage = SingletonMonoBehaviour<MessageManager>.Instance.CreateMessage( "Interstitial" );
+		SingletonMonoBehaviour<MessageManager>.Instance.CreateMessage( "Interstitial" );
 	} // CreateMessage
 	
 	protected override string m_ScreenName { get { return "MenuInterstitial"; } } 

@@ -271,8 +271,8 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
                                     {
                                         debugPrioritisePanel = null;
                                     }
-                                    //since we have removed an element from enumerator, we should reduce index by 1
-                                    i--;
+                                    //since we have removed an element from the queue, we should reduce its index j by 1
+                                    j--;
                                     continue;
                                 }
                             }

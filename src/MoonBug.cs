@@ -3,10 +3,17 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The in-game debug menu: functions listed under a priority, each with its label and action.
+/// The in-game debug menu: functions listed under a priority, each with its label and action, and a log.
 /// </summary>
 public class MoonBug : MonoBehaviour
 {
+    public enum eBehaviors
+    {
+        kBehaviorShow
+    }
+
+    public eBehaviors m_State;
+
     private class Function
     {
         public int priority;
@@ -15,6 +22,7 @@ public class MoonBug : MonoBehaviour
     }
 
     private static readonly List<Function> s_Functions = new List<Function>();
+    private static readonly List<string> s_Log = new List<string>();
 
     public static void AddFunction(int priority, string label, Action action)
     {
@@ -24,5 +32,26 @@ public class MoonBug : MonoBehaviour
     public static void RemoveFunction(int priority)
     {
         s_Functions.RemoveAll(f => f.priority == priority);
+    }
+
+    /// <summary>
+    /// Kept in the menu's log, and written to the console too unless logToConsole is false.
+    /// </summary>
+    public static void Log(string message, bool logToConsole = true)
+    {
+        s_Log.Add(message);
+        if (logToConsole) Debug.Log(message);
+    }
+
+    public static void LogWarning(string message)
+    {
+        s_Log.Add(message);
+        Debug.LogWarning(message);
+    }
+
+    public static void LogError(string message)
+    {
+        s_Log.Add(message);
+        Debug.LogError(message);
     }
 }

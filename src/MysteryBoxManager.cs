@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using MiniJSON;
 using Network;
-using SelnoRelClient.HugoTrollRace2.MysteryBox;
+using FuzzNetClient.HugoTrollRace2.MysteryBox;
 /// <summary>
 /// Holds one weighted prize table per box type, picks a rarity and then a prize within it, and
 /// credits the result to the user's settings.

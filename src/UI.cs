@@ -1,3 +1,5 @@
+using System;
+using FuzzNetClient.Store.Core;
 using UnityEngine;
 
 /// <summary>
@@ -5,22 +7,68 @@ using UnityEngine;
 /// </summary>
 public class UI : SingletonMonoBehaviour<UI>
 {
+    public event Action<UIPanel> OnPanelEnabled;
+    public event Action<UIPanel> OnPanelDisabled;
+
     /// <summary>
     /// Shows or hides the panel of that name and returns it, or null when UI holds no such panel.
     /// </summary>
     public UIPanel DisplayPanel(string panelName, bool show)
     {
-        UIPanel panel = FindChild<UIPanel>(panelName);
+        UIPanel panel = GetPanel(panelName);
         if (panel != null)
         {
             panel.gameObject.SetActive(show);
+            Action<UIPanel> handler = show ? OnPanelEnabled : OnPanelDisabled;
+            if (handler != null) handler(panel);
         }
         return panel;
+    }
+
+    public UIPanel GetPanel(string panelName)
+    {
+        return FindChild<UIPanel>(panelName);
     }
 
     public UISprite GetSprite(string spriteName)
     {
         return FindChild<UISprite>(spriteName);
+    }
+
+    /// <summary>
+    /// The loading screen shows while the game loads.
+    /// </summary>
+    public void BeginGame()
+    {
+        LoadingScreen.Instance.ShowMenu();
+    }
+
+    /// <summary>
+    /// Loading is done: the main menu replaces the loading screen.
+    /// </summary>
+    public void LoadingEndCallback()
+    {
+        LoadingScreen.Instance.HideMenu();
+        FindChild<UIScreen>("MainMenu").ShowMenu();
+    }
+
+    public void InitStore(StoreFront[] storeFronts)
+    {
+        StoreManager.Instance.StoreFronts = storeFronts;
+    }
+
+    /// <summary>
+    /// The screens that show the player's settings, such as their coins, read them again.
+    /// </summary>
+    public void UpdateValues()
+    {
+        BroadcastMessage("UpdateValues", SendMessageOptions.DontRequireReceiver);
+    }
+
+    public void DestroyItemNGUI(GameObject item)
+    {
+        item.transform.parent = null;
+        Destroy(item);
     }
 
     private T FindChild<T>(string objectName) where T : Component

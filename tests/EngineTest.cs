@@ -26,6 +26,13 @@ namespace Game.Tests
 			return component;
 		}
 
+		// The player's settings, with a game controller that is not started: only its state is read.
+		protected static User MakeUser()
+		{
+			new GameObject("Game", typeof(MoonBug)).AddComponent<GameController>().enabled = false;
+			return new GameObject("User").AddComponent<User>();
+		}
+
 		protected static void SetField(object target, string field, object value)
 		{
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);

@@ -74,7 +74,7 @@ namespace Game.Tests
 			characters.CharacterNames = new[] { "Hugo", "Hugolina", "Rat" };
 			characters.CharacterEnabled = new[] { true, true, false };
 			characters.MaxTokens = 10;
-			PlayerPrefs.SetInt("Tokens_Hugolina", 10);
+			MakeUser().SetSetting("Tokens_Hugolina", 10);
 			StoreItem outfit = Tagged(1, "Outfit_1", new ObjectTagRewardPackage { Tag = "Hugolina" }, new ObjectTagRewardPackage { Tag = "Rat" });
 			StoreItem bundle = Tagged(2, "Bundle_1", new ItemReferenceReward { ItemId = 1 }, new ObjectTagRewardPackage { Tag = "Hugo" }, new ObjectTagRewardPackage { Tag = "Hugolina" });
 			new GameObject("Store").AddComponent<StoreManager>().StoreFronts = new[] { Front("Gear", outfit, bundle) };

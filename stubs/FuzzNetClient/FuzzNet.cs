@@ -12,9 +12,9 @@ namespace FuzzNetClient
 {
 	public class FuzzNetError
 	{
-		public string Message;
+		public string message;
 
-		public FuzzNetError(string message) { Message = message; }
+		public FuzzNetError(string message) { this.message = message; }
 	}
 
 	public class FuzznetNetworkAccessError : FuzzNetError
@@ -58,22 +58,6 @@ namespace FuzzNetClient
 
 	public class AuthenticatedFuzzNetter : BasicFuzzNetter
 	{
-	}
-
-	// Times as the server counts them: milliseconds since 1970 (UTC).
-	public static class FuzzNetTime
-	{
-		static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
-		public static DateTime UtcNow { get { return DateTime.UtcNow; } }
-
-		public static long DateTimeToEpoch(DateTime time) { return (long)(time.ToUniversalTime() - Epoch).TotalMilliseconds; }
-
-		public static DateTime EpochToDateTime(long epoch, bool localTime)
-		{
-			DateTime time = Epoch.AddMilliseconds(epoch);
-			return localTime ? time.ToLocalTime() : time;
-		}
 	}
 
 	// The game's server, a plain stand-in: it knows only the answers registered with Handle.
@@ -169,5 +153,29 @@ namespace FuzzNetClient
 		{
 			return List(data, key).ConvertAll(item => read((Dictionary<string, object>)item)).ToArray();
 		}
+	}
+}
+
+// Times as the server counts them: milliseconds since 1970 (UTC). The library declares it outside its namespace,
+// where the scripts find it without naming FuzzNetClient.
+public static class FuzzNetTime
+{
+	static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+	public static DateTime UtcNow { get { return DateTime.UtcNow; } }
+
+	public static long DateTimeToEpoch(DateTime time) { return DateTimeToEpoch(time, true); }
+
+	// With convertToUtc, a local time is converted first; without, its clock reading is taken as UTC.
+	public static long DateTimeToEpoch(DateTime time, bool convertToUtc)
+	{
+		DateTime utc = convertToUtc ? time.ToUniversalTime() : DateTime.SpecifyKind(time, DateTimeKind.Utc);
+		return (long)(utc - Epoch).TotalMilliseconds;
+	}
+
+	public static DateTime EpochToDateTime(long epoch, bool localTime)
+	{
+		DateTime time = Epoch.AddMilliseconds(epoch);
+		return localTime ? time.ToLocalTime() : time;
 	}
 }

@@ -5,6 +5,20 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
+	// An edge of the widget tied to a point of its target's rectangle: relative 0 is the target's left or bottom
+	// edge and 1 its right or top edge, then `absolute` pixels on.
+	public class AnchorPoint
+	{
+		public Transform target;
+		public float relative;
+		public int absolute;
+	}
+
+	public AnchorPoint leftAnchor = new AnchorPoint();
+	public AnchorPoint rightAnchor = new AnchorPoint();
+	public AnchorPoint topAnchor = new AnchorPoint();
+	public AnchorPoint bottomAnchor = new AnchorPoint();
+
 	public int depth;
 	public int width = 100;
 	public int height = 100;
@@ -14,6 +28,20 @@ public class UIWidget : MonoBehaviour
 	{
 		get { return color.a; }
 		set { color.a = value; }
+	}
+
+	// Moves and sizes the widget to its anchors, given in the space of the left anchor's target.
+	public void UpdateAnchors()
+	{
+		if (leftAnchor.target == null)
+			return;
+		UIWidget target = leftAnchor.target.GetComponent<UIWidget>();
+		float w = target != null ? target.width : 0f, h = target != null ? target.height : 0f;
+		float left = (leftAnchor.relative - 0.5f) * w + leftAnchor.absolute, right = (rightAnchor.relative - 0.5f) * w + rightAnchor.absolute;
+		float bottom = (bottomAnchor.relative - 0.5f) * h + bottomAnchor.absolute, top = (topAnchor.relative - 0.5f) * h + topAnchor.absolute;
+		width = Mathf.RoundToInt(right - left);
+		height = Mathf.RoundToInt(top - bottom);
+		transform.position = leftAnchor.target.TransformPoint(new Vector3((left + right) * 0.5f, (bottom + top) * 0.5f, 0f));
 	}
 
 	// The widget's rectangle in the space of relativeTo.
@@ -36,4 +64,9 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
+}
+
+public class UITexture : UIWidget
+{
+	public Texture mainTexture;
 }

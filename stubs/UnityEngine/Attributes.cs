@@ -35,6 +35,14 @@ namespace UnityEngine
 		public HeaderAttribute(string header) { this.header = header; }
 	}
 
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class TooltipAttribute : PropertyAttribute
+	{
+		public readonly string tooltip;
+
+		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+	}
+
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
@@ -50,5 +58,15 @@ namespace UnityEngine
 	public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
+	}
+}
+
+namespace UnityEngine.Serialization
+{
+	// The field's values were saved under an older name, which still loads.
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class FormerlySerializedAs : Attribute
+	{
+		public FormerlySerializedAs(string oldName) { }
 	}
 }

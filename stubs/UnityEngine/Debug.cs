@@ -28,6 +28,10 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isPlaying { get { return true; } }
+		public static int targetFrameRate = -1;
+
+		// Replaces the scene at the end of the frame with the one the host registered under this index.
+		public static void LoadLevel(int index) { EngineHost.s_LevelToLoad = index; }
 		public static string streamingAssetsPath { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 	}
 

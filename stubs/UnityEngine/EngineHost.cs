@@ -35,6 +35,9 @@ namespace UnityEngine
 		static List<Invocation> s_Invocations = new List<Invocation>();
 		static List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
 		static Dictionary<Type, Dictionary<string, MethodInfo>> s_Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+		static Dictionary<int, Action> s_Scenes = new Dictionary<int, Action>();
+		static List<KeyCode> s_KeysToRelease = new List<KeyCode>();
+		internal static int s_LevelToLoad = -1;
 
 		// Every message logged through Debug since the last Reset.
 		public static readonly List<LogEntry> Logs = new List<LogEntry>();
@@ -53,6 +56,11 @@ namespace UnityEngine
 			s_Invocations.Clear();
 			s_Destroys.Clear();
 			Logs.Clear();
+			s_Scenes.Clear();
+			s_KeysToRelease.Clear();
+			s_LevelToLoad = -1;
+			Input.s_KeysUp.Clear();
+			SystemInfo.systemMemorySize = 2048;
 			Time.Reset();
 			PlayerPrefs.DeleteAll();
 			Random.seed = 0;
@@ -62,6 +70,9 @@ namespace UnityEngine
 		public static void RunFrame(float deltaTime = 1f / 60f)
 		{
 			Time.Advance(deltaTime);
+			Input.s_KeysUp.Clear();
+			Input.s_KeysUp.UnionWith(s_KeysToRelease);
+			s_KeysToRelease.Clear();
 			for (bool started = true; started; )
 			{
 				started = false;
@@ -85,6 +96,39 @@ namespace UnityEngine
 			RunCoroutines();
 			SendToAll("LateUpdate");
 			RunDestroys();
+			if (s_LevelToLoad >= 0)
+			{
+				int index = s_LevelToLoad;
+				s_LevelToLoad = -1;
+				LoadScene(index);
+			}
+		}
+
+		// What a scene file holds, built in code: the host registers a builder for each scene index.
+		public static void RegisterScene(int index, Action builder) { s_Scenes[index] = builder; }
+
+		// Destroys every object not kept with DontDestroyOnLoad, then builds the scene.
+		public static void LoadScene(int index)
+		{
+			foreach (GameObject go in s_Objects.ToArray())
+				if (go.m_Registered && go.transform.m_Parent == null && !go.m_KeepOnLoad)
+					go.DestroyObject();
+			s_Scenes[index]();
+		}
+
+		// The player releases a key: Input.GetKeyUp reports it during the next frame.
+		public static void PressKey(KeyCode key) { s_KeysToRelease.Add(key); }
+
+		// The device sends the application to the background (true) or brings it back (false): focus, then pause.
+		public static void SetApplicationPaused(bool paused)
+		{
+			foreach (string message in new[] { "OnApplicationFocus", "OnApplicationPause" })
+				foreach (Component c in LiveComponents())
+				{
+					MethodInfo m = FindMethod(c.GetType(), message, true);
+					if (m != null && m.GetParameters().Length == 1)
+						Invoke(c, m, new object[] { message == "OnApplicationPause" ? paused : !paused });
+				}
 		}
 
 		public static void RunFrames(int count, float deltaTime = 1f / 60f)

@@ -17,6 +17,7 @@ namespace UnityEngine
 		[NonSerialized] internal List<Component> m_Components = new List<Component>();
 		[NonSerialized] internal bool m_ActiveSelf = true;
 		[NonSerialized] internal bool m_Registered;
+		[NonSerialized] internal bool m_KeepOnLoad;
 		[NonSerialized] Transform m_Transform;
 
 		public int layer;

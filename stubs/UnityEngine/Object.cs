@@ -49,6 +49,14 @@ namespace UnityEngine
 
 		internal virtual void DestroyObject() { m_Destroyed = true; }
 
+		// Keeps the object's root when a new scene is loaded.
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target is Component ? ((Component)target).gameObject : target as GameObject;
+			if (go != null)
+				go.transform.root.gameObject.m_KeepOnLoad = true;
+		}
+
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> found = new List<T>();

@@ -12,19 +12,20 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		// A text file under Resources, named by its path without the extension; null when there is none.
+		// A text file under Resources, named by its path without the extension. Other assets (models, art) are
+		// not here: they load as a blank placeholder object, not in the scene, named after the path.
 		public static Object Load(string path)
 		{
 			if (path == null)
 				return null;
 			string folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path));
-			if (!Directory.Exists(folder))
-				return null;
-			string[] files = Directory.GetFiles(folder, Path.GetFileName(path) + ".*");
+			string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder, Path.GetFileName(path) + ".*") : new string[0];
 			if (files.Length == 0)
-				return null;
+				return new GameObject(Path.GetFileName(path), false);
 			return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(files[0]) };
 		}
+
+		public static void UnloadUnusedAssets() { }
 	}
 
 	// Reads the whole file when made, so a coroutine that yields it goes on in the next frame.

@@ -88,6 +88,8 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
+		public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
+
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
 		public void SetParent(Transform parent, bool worldPositionStays)

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using FuzzNetClient;
+using FuzzNetClient.Bulletin.Core;
+
+/// <summary>
+/// Fetches the player's bulletins, the server's messages to them, and keeps them.
+/// </summary>
+public class BulletinManager
+{
+    public static readonly BulletinManager Instance = new BulletinManager();
+
+    public readonly List<Bulletin> Bulletins = new List<Bulletin>();
+
+    public void RequestBulletins()
+    {
+        var request = new GetBulletins();
+        GameController.Instance.fuzzNetter.Send(request, new BasicFuzzNetter.Options { networkErrorAsFuzzNetError = true });
+        request.fuzznetRequestCompleteCallback = r =>
+        {
+            var response = r.fuzznetResponse as GetBulletinsResponse;
+            if (response != null) Bulletins.AddRange(response.Bulletins);
+        };
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's main camera, which follows the focus transform with the behaviour in use, such as "FollowCutscene".
+/// </summary>
+public class CameraController : SingletonMonoBehaviour<CameraController>
+{
+    public Camera mainCamera;
+    public Transform focusTransform;
+
+    public Transform mainCameraTransform { get { return mainCamera.transform; } }
+
+    public string CurrentBehaviour { get; private set; }
+    public float TransitionTime { get; private set; }
+
+    public void BeginUse(string behaviourName, bool doTransition)
+    {
+        BeginUse(behaviourName, doTransition ? 1f : 0f);
+    }
+
+    public void BeginUse(string behaviourName, float transitionTime)
+    {
+        CurrentBehaviour = behaviourName;
+        TransitionTime = transitionTime;
+    }
+}

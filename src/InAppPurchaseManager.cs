@@ -1,0 +1,23 @@
+using FuzzNetClient.Store.Core;
+using UnityEngine;
+
+/// <summary>
+/// Buys store items with real money through the device's store (the platform on this object) and hands each
+/// purchase that goes through to InAppPurchaseRewardManager.
+/// </summary>
+public class InAppPurchaseManager : SingletonMonoBehaviour<InAppPurchaseManager>
+{
+    public GenericInAppPurchasePlatform Platform;
+
+    public override void Awake()
+    {
+        base.Awake();
+        if (Platform == null) Platform = GetComponent<GenericInAppPurchasePlatform>() ?? gameObject.AddComponent<GenericInAppPurchasePlatform>();
+        Platform.OnPurchaseSuccess += (productId, currency, price, receipt, signature) => InAppPurchaseRewardManager.Instance.RedeemPurchase(productId);
+    }
+
+    public void Prepare(StoreFront[] storeFronts)
+    {
+        Platform.Prepare(storeFronts);
+    }
+}

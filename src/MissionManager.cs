@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Tracks the player's missions, and the progress made towards them in the current run.
+/// </summary>
+public class MissionManager : SingletonMonoBehaviour<MissionManager>
+{
+    protected readonly Dictionary<string, int> m_SessionProgress = new Dictionary<string, int>();
+
+    public void ResetSessionProgress()
+    {
+        m_SessionProgress.Clear();
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+
+/// <summary>
+/// The screen shown over a run the player has paused.
+/// </summary>
+public class PauseMenu : UISingletonScreen<PauseMenu>
+{
+}
+
+/// <summary>
+/// The screen shown while the game loads, with how far it has got (0 to 1).
+/// </summary>
+public class LoadingScreen : UISingletonScreen<LoadingScreen>
+{
+    public UILabel m_ProgressLabel;
+
+    public float Progress { get; private set; }
+
+    public void SetLoadingProgress(float progress)
+    {
+        Progress = progress;
+        if (m_ProgressLabel != null) m_ProgressLabel.text = UnityEngine.Mathf.RoundToInt(progress * 100f) + "%";
+    }
+}
+
+/// <summary>
+/// The screen that tells the player of their reward for connecting to Facebook.
+/// </summary>
+public class FacebookReward : UISingletonScreen<FacebookReward>
+{
+}
+
+/// <summary>
+/// The screen that opens a mystery box of the type set before it is shown.
+/// </summary>
+public class MysteryBoxRewardsPage : UISingletonScreen<MysteryBoxRewardsPage>
+{
+    public static MysteryBoxManager.EMysteryBoxType BoxType { get; private set; }
+
+    public static void SetType(MysteryBoxManager.EMysteryBoxType type)
+    {
+        BoxType = type;
+    }
+}
+
+/// <summary>
+/// A simple message to the player: a title and a text.
+/// </summary>
+public class Message : UISingletonScreen<Message>
+{
+    public UILabel m_Title;
+    public UILabel m_Body;
+
+    public void DisplaySimpleMessage(string title, string body)
+    {
+        m_Title.text = title;
+        m_Body.text = body;
+        ShowMenu();
+    }
+}
+
+/// <summary>
+/// Shows a new player how to buy in the store; once done, it is done for good.
+/// </summary>
+public class PurchaseTutorial : UISingletonScreen<PurchaseTutorial>
+{
+    public bool IsTutorialComplete()
+    {
+        bool complete;
+        User.Instance.GetSetting("PurchaseTutorialComplete", out complete);
+        return complete;
+    }
+}

@@ -1,0 +1,215 @@
+// Stand-in for the game server's client library (FuzzNetClient): the game's own requests (mystery box
+// settings, friends' race counts, locale, Facebook sign-in, ad priorities, bulletins, the connectivity check)
+// and their answers, converted to and from JSON objects as the service sends them.
+using System;
+using System.Collections.Generic;
+
+namespace FuzzNetClient
+{
+	// A request with nothing in its answer.
+	public class EmptyResponse : FuzzNetResponse
+	{
+		protected override Dictionary<string, object> SerialiseData() { return new Dictionary<string, object>(); }
+		public override void Deserialise(Dictionary<string, object> data) { }
+	}
+}
+
+namespace FuzzNetClient.Serviceside
+{
+	// A player as the server knows them.
+	public class User
+	{
+		public string Identifier;
+
+		public Dictionary<string, object> Serialise() { return new Dictionary<string, object> { { "Identifier", Identifier } }; }
+		public void Deserialise(Dictionary<string, object> data) { Identifier = JsonData.String(data, "Identifier"); }
+	}
+
+	// Asks whether the server can be reached.
+	public class Ping : FuzzNetRequest
+	{
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+}
+
+namespace FuzzNetClient.HugoTrollRace2.MysteryBox
+{
+	public class MysteryBoxRequest : FuzzNetRequest
+	{
+		protected internal override FuzzNetResponse CreateResponse() { return new MysteryBoxResponse(); }
+	}
+
+	public class MysteryBoxPrizeData
+	{
+		public string prizeName;
+		public double probability;
+		public int quantityMin;
+		public int quantityMax;
+	}
+
+	// The reward box's settings: whether it is on, how many ads a day may open it, and its prizes.
+	public class MysteryBoxResponse : FuzzNetResponse
+	{
+		public bool IsEnabled;
+		public int MaxAdViews;
+		public MysteryBoxPrizeData[] PrizeList = new MysteryBoxPrizeData[0];
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object>
+			{
+				{ "IsEnabled", IsEnabled }, { "MaxAdViews", MaxAdViews },
+				{ "PrizeList", Array.ConvertAll(PrizeList, p => (object)new Dictionary<string, object> { { "prizeName", p.prizeName }, { "probability", p.probability }, { "quantityMin", p.quantityMin }, { "quantityMax", p.quantityMax } }) }
+			};
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			IsEnabled = JsonData.Bool(data, "IsEnabled");
+			MaxAdViews = JsonData.Int(data, "MaxAdViews");
+			PrizeList = JsonData.Array(data, "PrizeList", d => new MysteryBoxPrizeData
+			{
+				prizeName = JsonData.String(d, "prizeName"),
+				probability = Convert.ToDouble(d.ContainsKey("probability") ? d["probability"] : 0),
+				quantityMin = JsonData.Int(d, "quantityMin"),
+				quantityMax = JsonData.Int(d, "quantityMax")
+			});
+		}
+	}
+}
+
+namespace FuzzNetClient.HugoTrollRace2.LeaderboardOverride
+{
+	// How many races a friend has run.
+	public class FriendRunCounter
+	{
+		public Serviceside.User User = new Serviceside.User();
+		public int Count;
+	}
+
+	public class GetFriendRaceCounts : FuzzNetRequest
+	{
+		protected internal override FuzzNetResponse CreateResponse() { return new GetFriendRaceCountsResponse(); }
+	}
+
+	public class GetFriendRaceCountsResponse : FuzzNetResponse
+	{
+		public FriendRunCounter[] FriendCounters = new FriendRunCounter[0];
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object> { { "FriendCounters", Array.ConvertAll(FriendCounters, f => (object)new Dictionary<string, object> { { "User", f.User.Serialise() }, { "Count", f.Count } }) } };
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			FriendCounters = JsonData.Array(data, "FriendCounters", d =>
+			{
+				FriendRunCounter counter = new FriendRunCounter { Count = JsonData.Int(d, "Count") };
+				counter.User.Deserialise(d["User"] as Dictionary<string, object>);
+				return counter;
+			});
+		}
+	}
+}
+
+namespace FuzzNetClient.HugoTrollRace2.Leaderboard
+{
+	public enum LeaderboardType
+	{
+		BestScore
+	}
+}
+
+namespace FuzzNetClient.Localisation.Core
+{
+	// Tells the server the player's language and time zone (offset from UTC in milliseconds).
+	public class RegisterUserLocale : FuzzNetRequest
+	{
+		public string LanguageCode;
+		public long TimeZoneOffset;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+}
+
+namespace FuzzNetClient.Facebook.SignIn
+{
+	// Joins the player's Facebook account to their game account.
+	public class ConnectFacebook : FuzzNetRequest
+	{
+		public string AccessToken;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+}
+
+namespace FuzzNetClient.AdPriority
+{
+	// Asks which ad sectors to use, with the server's flags for the game.
+	public class AdPriority : FuzzNetRequest
+	{
+		public class AdSectorMetaData
+		{
+			public string sectorName;
+			public bool isVideo;
+			public string additionalMisc = string.Empty;
+		}
+
+		public string GameVersion;
+		public int DeviceTier;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new AdPriorityResponse(); }
+	}
+
+	public class AdPriorityResponse : FuzzNetResponse
+	{
+		public string[] ServerFlags = new string[0];
+		public AdPriority.AdSectorMetaData[] Sectors = new AdPriority.AdSectorMetaData[0];
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object>
+			{
+				{ "ServerFlags", ServerFlags },
+				{ "Sectors", Array.ConvertAll(Sectors, s => (object)new Dictionary<string, object> { { "sectorName", s.sectorName }, { "isVideo", s.isVideo }, { "additionalMisc", s.additionalMisc } }) }
+			};
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			ServerFlags = JsonData.List(data, "ServerFlags").ConvertAll(f => (string)f).ToArray();
+			Sectors = JsonData.Array(data, "Sectors", d => new AdPriority.AdSectorMetaData { sectorName = JsonData.String(d, "sectorName"), isVideo = JsonData.Bool(d, "isVideo"), additionalMisc = JsonData.String(d, "additionalMisc") });
+		}
+	}
+}
+
+namespace FuzzNetClient.Bulletin.Core
+{
+	// A message from the server to the player, such as a sale. In JSON it names its kind under "Type".
+	public class Bulletin
+	{
+		public virtual Dictionary<string, object> Serialise() { return new Dictionary<string, object> { { "Type", GetType().Name } }; }
+		public virtual void Deserialise(Dictionary<string, object> data) { }
+	}
+
+	public class GetBulletins : FuzzNetRequest
+	{
+		protected internal override FuzzNetResponse CreateResponse() { return new GetBulletinsResponse(); }
+	}
+
+	public class GetBulletinsResponse : FuzzNetResponse
+	{
+		public Bulletin[] Bulletins = new Bulletin[0];
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object> { { "Bulletins", Array.ConvertAll(Bulletins, b => (object)b.Serialise()) } };
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			Bulletins = JsonData.Array(data, "Bulletins", d => { Bulletin b = new Bulletin(); b.Deserialise(d); return b; });
+		}
+	}
+}
