@@ -62,7 +62,10 @@ public class UI : SingletonMonoBehaviour<UI>
     /// </summary>
     public void UpdateValues()
     {
-        BroadcastMessage("UpdateValues", SendMessageOptions.DontRequireReceiver);
+        foreach (Transform screen in transform)
+        {
+            screen.BroadcastMessage("UpdateValues", SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public void DestroyItemNGUI(GameObject item)

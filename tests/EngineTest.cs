@@ -13,6 +13,9 @@ namespace Game.Tests
 		protected EngineTest()
 		{
 			EngineHost.Reset();
+			// BadgeManager shares its buttons' references in a static list, which one game session keeps.
+			((System.Collections.IList)typeof(BadgeManager.ScreenButtonReferenceWithCallback.ScreenButtonReference)
+				.GetField("m_activeReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 		}
 
 		// Adds a component to an inactive object, sets its inspector fields, then activates it, as a scene load does.
@@ -31,6 +34,17 @@ namespace Game.Tests
 		{
 			new GameObject("Game", typeof(MoonBug)).AddComponent<GameController>().enabled = false;
 			return new GameObject("User").AddComponent<User>();
+		}
+
+		// The game scene as the start builds it, run until the main menu is reached.
+		protected static GameController StartGame()
+		{
+			Scenes.Register();
+			EngineHost.LoadScene(1);
+			for (int i = 0; i < 100 && (GameController.Instance.state != GameController.State.MainMenu || GameController.Instance.isLoading); i++)
+				EngineHost.RunFrame();
+			EngineHost.RunFrame();
+			return GameController.Instance;
 		}
 
 		protected static void SetField(object target, string field, object value)

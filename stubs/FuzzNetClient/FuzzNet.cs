@@ -78,7 +78,11 @@ namespace FuzzNetClient
 		static ServerRunner Runner()
 		{
 			ServerRunner[] runners = UnityEngine.Object.FindObjectsOfType<ServerRunner>();
-			return runners.Length > 0 ? runners[0] : new GameObject("FuzzNetServer").AddComponent<ServerRunner>();
+			if (runners.Length > 0)
+				return runners[0];
+			GameObject server = new GameObject("FuzzNetServer");
+			UnityEngine.Object.DontDestroyOnLoad(server);
+			return server.AddComponent<ServerRunner>();
 		}
 
 		internal class ServerRunner : MonoBehaviour

@@ -62,12 +62,35 @@ namespace MiniJSON
 			return builder.ToString();
 		}
 
+		static void WriteString(StringBuilder builder, string text)
+		{
+			builder.Append('"');
+			foreach (char c in text)
+			{
+				switch (c)
+				{
+					case '"': builder.Append("\\\""); break;
+					case '\\': builder.Append("\\\\"); break;
+					case '\n': builder.Append("\\n"); break;
+					case '\r': builder.Append("\\r"); break;
+					case '\t': builder.Append("\\t"); break;
+					default:
+						if (c < ' ')
+							builder.Append("\\u").Append(((int)c).ToString("x4"));
+						else
+							builder.Append(c);
+						break;
+				}
+			}
+			builder.Append('"');
+		}
+
 		static void Write(StringBuilder builder, object value)
 		{
 			if (value == null)
 				builder.Append("null");
 			else if (value is string || value is char)
-				builder.Append(JsonSerializer.Serialize(value.ToString()));
+				WriteString(builder, value.ToString());
 			else if (value is bool)
 				builder.Append((bool)value ? "true" : "false");
 			else if (value is IDictionary)

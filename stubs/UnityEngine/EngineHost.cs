@@ -137,6 +137,16 @@ namespace UnityEngine
 				RunFrame(deltaTime);
 		}
 
+		// Takes an object built in the scene out of it, as a prefab asset: it stays out of the frames, and each
+		// Instantiate of it makes an active copy in the scene. Build it inactive, so that nothing in it wakes.
+		public static GameObject MakePrefab(GameObject root)
+		{
+			foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+				Unregister(t.gameObject);
+			root.m_ActiveSelf = true;
+			return root;
+		}
+
 		// What a scene holds in place of a script whose class is missing.
 		public static void AddMissingScript(GameObject go)
 		{
