@@ -15,6 +15,11 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
     }
 
     public Transform m_HugoTransformRoot;
+    /// <summary>
+    /// The runner's model, which cutscenes pose.
+    /// </summary>
+    public Transform m_HugoTransform;
+    public HugoAnimationManager m_HugoAnimationManager;
     public float m_StartVelocity = 10f;
     public float m_MaxVelocity = 20f;
     public float m_Acceleration = 0.5f;
@@ -37,6 +42,7 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
     {
         base.Awake();
         if (m_HugoTransformRoot == null) m_HugoTransformRoot = transform;
+        if (m_HugoTransform == null) m_HugoTransform = m_HugoTransformRoot;
         ResetVelocity();
         ResetSessionScoreMultipler();
     }

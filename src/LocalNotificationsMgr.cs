@@ -166,7 +166,7 @@ public class LocalNotificationsMgr : SingletonMonoBehaviour<LocalNotificationsMg
 		bool day1UniqueNotificationEnabled = false; // For A/B tests of a unique day 1 notification. Currently DISABLED.
 		long firstPlayedDate = 0;
 		SingletonMonoBehaviour<User>.Instance.GetSetting("FirstPlayedDate", out firstPlayedDate);
-		System.DateTime firstPlayedTime = SelnoRelTime.EpochToDateTime(firstPlayedDate, false);
+		System.DateTime firstPlayedTime = FuzzNetTime.EpochToDateTime(firstPlayedDate, false);
         System.DateTime firstPlayedTimeEndOfDay = new System.DateTime(firstPlayedTime.Year, firstPlayedTime.Month, firstPlayedTime.Day, 23, 59, 59); // Used to get the end of the day
 		
 		// If the user first played today then schedule the unique day 1 notification.

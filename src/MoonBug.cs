@@ -14,6 +14,34 @@ public class MoonBug : MonoBehaviour
 
     public eBehaviors m_State;
 
+    public enum Category
+    {
+        Debug
+    }
+
+    public static class Priority
+    {
+        public const int General = 0;
+    }
+
+    private class Toggle
+    {
+        public Category category;
+        public string label;
+        public bool value;
+        public Action<bool> onChange;
+    }
+
+    private static readonly List<Toggle> s_Toggles = new List<Toggle>();
+
+    /// <summary>
+    /// A switch in the menu under the category, starting at value; onChange gets each new value.
+    /// </summary>
+    public static void AddToggle(Category category, string label, bool value, Action<bool> onChange)
+    {
+        s_Toggles.Add(new Toggle { category = category, label = label, value = value, onChange = onChange });
+    }
+
     private class Function
     {
         public int priority;

@@ -10,7 +10,8 @@ namespace UnityEngine
 	{
 		Default = 0,
 		Once = 1,
-		Loop = 2
+		Loop = 2,
+		PingPong = 4
 	}
 
 	public class AnimationClip : Object
@@ -26,7 +27,10 @@ namespace UnityEngine
 		public float time { get; set; }
 		public float speed { get; set; } = 1f;
 		public bool enabled { get; set; }
+		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip.length; } }
+
+		public static implicit operator bool(AnimationState state) { return state != null; }
 	}
 
 	public class Animation : Behaviour
@@ -35,6 +39,7 @@ namespace UnityEngine
 		[NonSerialized] internal List<string> m_Queue = new List<string>();
 
 		public AnimationClip clip { get; set; }
+		public WrapMode wrapMode { get; set; }
 
 		public AnimationState this[string name]
 		{
@@ -47,7 +52,7 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			m_States[newName] = new AnimationState { name = newName, clip = clip };
+			m_States[newName] = new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode };
 		}
 
 		public bool IsPlaying(string name)
@@ -71,6 +76,8 @@ namespace UnityEngine
 				other.enabled = false;
 			if (!state.enabled)
 				state.time = 0f;
+			if (wrapMode != WrapMode.Default)
+				state.wrapMode = wrapMode;
 			state.enabled = true;
 			return true;
 		}
@@ -100,7 +107,7 @@ namespace UnityEngine
 				if (!state.enabled)
 					continue;
 				state.time += Time.deltaTime * state.speed;
-				if (state.clip.wrapMode != WrapMode.Loop && state.time >= state.length)
+				if (state.wrapMode != WrapMode.Loop && state.wrapMode != WrapMode.PingPong && state.time >= state.length)
 				{
 					state.enabled = false;
 					if (m_Queue.Count > 0)

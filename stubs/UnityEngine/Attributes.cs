@@ -49,6 +49,13 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent) { }
 	}
 
+	// An entry of the component's menu in the editor, which runs the method.
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class ContextMenu : Attribute
+	{
+		public ContextMenu(string itemName) { }
+	}
+
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute
 	{

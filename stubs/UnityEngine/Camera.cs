@@ -46,5 +46,13 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
+		public float volume = 1f;
+		[System.NonSerialized] internal System.Collections.Generic.List<AudioClip> m_OneShots = new System.Collections.Generic.List<AudioClip>();
+
+		public bool isPlaying { get; private set; }
+
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
+		public void PlayOneShot(AudioClip oneShot) { m_OneShots.Add(oneShot); }
 	}
 }

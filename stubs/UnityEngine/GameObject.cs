@@ -82,6 +82,11 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
+			if (componentType == typeof(Transform))
+			{
+				Debug.LogError("Can't add component 'Transform' to " + name + " because such a component is already added to the game object!", this);
+				return null;
+			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);

@@ -66,6 +66,8 @@ namespace UnityEngine
 		public static void BeginVertical(string style) { }
 		public static void EndVertical() { }
 		public static int SelectionGrid(int selected, string[] texts, int xCount) { return selected; }
+		public static float HorizontalSlider(float value, float leftValue, float rightValue) { return value; }
+		public static string TextField(string text) { return text; }
 	}
 
 	public class AndroidJavaObject

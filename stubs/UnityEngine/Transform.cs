@@ -72,6 +72,8 @@ namespace UnityEngine
 			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
 		}
 
+		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
+
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			Vector3 direction = worldPosition - position;

@@ -27,6 +27,8 @@ namespace JaltaVan
 	{
 		public float FireTime;
 		public float Duration;
+		// The object the event acts on.
+		public GameObject AffectedObject;
 
 		public virtual void FireEvent() { }
 		public virtual void ProcessEvent(float runningTime) { }
