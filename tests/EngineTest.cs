@@ -47,6 +47,24 @@ namespace Game.Tests
 			return GameController.Instance;
 		}
 
+		// The game started as above, with the track readied and a run begun.
+		protected static GameController StartRun()
+		{
+			GameController game = StartGame();
+			game.StartCoroutine(game.FinishInitialisingTrack());
+			EngineHost.RunFrames(10);
+			game.GameIntro();
+			game.StartEndless();
+			return game;
+		}
+
+		protected static T Child<T>(Component parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go.AddComponent<T>();
+		}
+
 		protected static void SetField(object target, string field, object value)
 		{
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);

@@ -113,11 +113,7 @@ namespace Game.Tests
 		[Fact]
 		public void PausingInARunStopsTimeAndShowsThePauseMenuOnResume()
 		{
-			GameController game = StartGame();
-			game.StartCoroutine(game.FinishInitialisingTrack());
-			EngineHost.RunFrames(10);
-			game.GameIntro();
-			game.StartEndless();
+			GameController game = StartRun();
 			EngineHost.SetApplicationPaused(true);
 			Assert.Equal(0f, Time.timeScale);
 			EngineHost.SetApplicationPaused(false);
@@ -178,8 +174,14 @@ namespace Game.Tests
 		[Fact]
 		public void UserOwnsItemsAndHoldsChangesBackDuringARun()
 		{
-			GameController game = StartGame();
+			GameController game = StartRun();
 			User user = User.Instance;
+			user.SetSetting("Currency_Coins", 77);
+			Assert.DoesNotContain("Currency_Coins", PlayerPrefs.GetString("UserSettings"));
+			game.Death();
+			EngineHost.RunFrame();
+			Assert.Contains("\"Currency_Coins\":77", PlayerPrefs.GetString("UserSettings"));
+
 			Assert.False(user.CheckPurchase(20));
 			user.Purchase(20);
 			Assert.True(user.CheckPurchase(20));
@@ -188,16 +190,6 @@ namespace Game.Tests
 			Assert.Contains("\"OwnedItems\":\"{\\\"Items\\\":[20]}\"", PlayerPrefs.GetString("UserSettings"));
 			user.SetSetting("BestScore", 1200);
 			Assert.Equal(1200, user.BestScore);
-
-			game.StartCoroutine(game.FinishInitialisingTrack());
-			EngineHost.RunFrames(10);
-			game.GameIntro();
-			game.StartEndless();
-			user.SetSetting("Currency_Coins", 77);
-			Assert.DoesNotContain("Currency_Coins", PlayerPrefs.GetString("UserSettings"));
-			game.Death();
-			EngineHost.RunFrame();
-			Assert.Contains("\"Currency_Coins\":77", PlayerPrefs.GetString("UserSettings"));
 		}
 	}
 }

@@ -9,13 +9,6 @@ namespace Game.Tests
 	// Objects met during a run, and the device services around it.
 	public class InRunTests : EngineTest
 	{
-		static T Child<T>(Transform parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent, false);
-			return go.AddComponent<T>();
-		}
-
 		static Transform Node(Transform parent, string name)
 		{
 			Transform node = new GameObject(name).transform;
@@ -106,16 +99,6 @@ namespace Game.Tests
 			Assert.True(glowObject.transform.forward == Vector3.right);
 			Assert.Equal(50f, glowy.localEulerAngles.z, 3);
 			Assert.Equal(1f, glowy.localScale.x, 4);
-		}
-
-		static GameController StartRun()
-		{
-			GameController game = StartGame();
-			game.StartCoroutine(game.FinishInitialisingTrack());
-			EngineHost.RunFrames(10);
-			game.GameIntro();
-			game.StartEndless();
-			return game;
 		}
 
 		[Fact]

@@ -9,13 +9,6 @@ namespace Game.Tests
 {
 	public class UITests : EngineTest
 	{
-		static T Child<T>(Component parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go.AddComponent<T>();
-		}
-
 		static UI MakeUI(params string[] panels)
 		{
 			UI ui = new GameObject("UI").AddComponent<UI>();
