@@ -3,7 +3,8 @@ using FuzzNetClient;
 using FuzzNetClient.Bulletin.Core;
 
 /// <summary>
-/// Fetches the player's bulletins, the server's messages to them, and keeps them.
+/// Fetches the player's bulletins, the server's messages to them, hands each to what deals with its kind (a push
+/// sale to PushSaleMgr) and keeps them.
 /// </summary>
 public class BulletinManager
 {
@@ -18,7 +19,17 @@ public class BulletinManager
         request.fuzznetRequestCompleteCallback = r =>
         {
             var response = r.fuzznetResponse as GetBulletinsResponse;
-            if (response != null) Bulletins.AddRange(response.Bulletins);
+            if (response != null) HandleBulletins(response.Bulletins);
         };
+    }
+
+    public void HandleBulletins(Bulletin[] bulletins)
+    {
+        foreach (var bulletin in bulletins)
+        {
+            var sale = bulletin as FuzzNetClient.HugoTrollRace2.GameBulletins.PushSalesBulletin;
+            if (sale != null) PushSaleMgr.Instance.OnBulletin(sale);
+            Bulletins.Add(bulletin);
+        }
     }
 }

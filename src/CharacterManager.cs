@@ -23,6 +23,11 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
     public string CharacterName { get { return CharacterNames[CharacterIndex]; } }
 
     /// <summary>
+    /// The sprite of the current character's tokens.
+    /// </summary>
+    public string TokenGraphicName { get { return "Icon_Graphic_Token_" + CharacterName; } }
+
+    /// <summary>
     /// Takes up the character the player chose, as saved in their settings.
     /// </summary>
     public void ReloadCharacter()

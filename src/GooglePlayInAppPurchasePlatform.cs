@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SelnoRelClient;
-using SelnoRelClient.Store.Core;
-using SelnoRelClient.SimpleIAP.SimpleVerification;
-using SelnoRelClient.MiniJSON;
+using FuzzNetClient;
+using FuzzNetClient.Store.Core;
+using FuzzNetClient.SimpleIAP.SimpleVerification;
+using MiniJSON;
 using System;
 
 public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
@@ -64,11 +64,11 @@ public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
 				{
 					string receipt = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(e.Receipt));
 					var verifyRequest = new VerifyGooglePlayReceipt(receipt);
-					verifyRequest.selnorelRequestCompleteCallback = (SelnoRelRequest req) =>
+					verifyRequest.fuzznetRequestCompleteCallback = (FuzzNetRequest req) =>
 					{
-						if (req.selnorelError != null)
+						if (req.fuzznetError != null)
 						{
-							if (req.selnorelError is SelnoRelClient.SelnorelNetworkAccessError)
+							if (req.fuzznetError is FuzzNetClient.FuzznetNetworkAccessError)
 							{
 								Debug.Log("[InAppPurchase] Unable to reach server for Google verification, giving benefit of the doubt.");
 								FirePurchaseSuccessEvent(e.PurchasedItem.Id, e.PurchasedItem.isoCurrencySymbol, (double)e.PurchasedItem.priceInLocalCurrency, receipt);
@@ -93,9 +93,9 @@ public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
 							}
 						}
 					};
-					SingletonMonoBehaviour<GameController>.Instance.selnoRelter.Send(verifyRequest, new BasicSelnoRelter.Options()
+					SingletonMonoBehaviour<GameController>.Instance.fuzzNetter.Send(verifyRequest, new BasicFuzzNetter.Options()
 					{
-						networkErrorAsSelnoRelError = true,
+						networkErrorAsFuzzNetError = true,
 					});
 				});
 

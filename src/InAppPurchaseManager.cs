@@ -20,4 +20,12 @@ public class InAppPurchaseManager : SingletonMonoBehaviour<InAppPurchaseManager>
     {
         Platform.Prepare(storeFronts);
     }
+
+    /// <summary>
+    /// The price the device's store shows for the cost, handed to the callback.
+    /// </summary>
+    public void GetCostOfItem(InAppPurchaseCost cost, System.Action<string> callback)
+    {
+        Platform.GetCostOfItem(cost, callback);
+    }
 }

@@ -52,6 +52,11 @@ public class LocalisationManager : SingletonMonoBehaviour<LocalisationManager>
         return m_Strings.TryGetValue(key, out text) ? text : key;
     }
 
+    public string GetLocalisation(LocalisationEnum key)
+    {
+        return GetLocalisation(key.ToString());
+    }
+
     /// <summary>
     /// The language's two-letter code, such as "zh".
     /// </summary>

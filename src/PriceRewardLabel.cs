@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using FuzzNetClient.Store.Core;
-using FuzzNetClient.MiderelTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 
 public class PriceRewardLabel : MonoBehaviour
 {

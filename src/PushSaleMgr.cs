@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MiniJSON;
-using SelnoRelClient;
-using bul = SelnoRelClient.HugoTrollRace2.GameBulletins;
+using FuzzNetClient;
+using bul = FuzzNetClient.HugoTrollRace2.GameBulletins;
 
 /// <summary>
 /// This manager is used to manage the current active push sale, and facilitates keeping state on 
@@ -31,7 +31,7 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr>
 			sale.Deserialise(Json.Deserialize(saleData) as Dictionary<string, object>);
 
             //if this is a sale we have not see before AND it's not expired, let us know about it!
-            if (lastSeenIdentifier != sale.Identifier && sale.EndTimestamp > SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow)) {
+            if (lastSeenIdentifier != sale.Identifier && sale.EndTimestamp > FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow)) {
                 MessageManager.Instance.CreateMessage("PushSale", sale);
             }
 		}
@@ -48,7 +48,7 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr>
 			return;
 
 		//don't do anything if the sale has ended
-		if (sale.EndTimestamp <= SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow))
+		if (sale.EndTimestamp <= FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow))
 			return;
 
 		activeSale = sale;
@@ -82,17 +82,17 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr>
 	private void TriggerDebugBulletin(string pJSON, float pExpiryMinutes, bool randomId)
 	{
 		// Prepare message
-		bul.PushSalesBulletin messageContents = (bul.PushSalesBulletin)SelnoRelClient.SelnoRelClientTools.ConvertObject(
+		bul.PushSalesBulletin messageContents = (bul.PushSalesBulletin)FuzzNetClient.FuzzNetClientTools.ConvertObject(
 			(Dictionary<string, object>)MiniJSON.Json.Deserialize(pJSON));
 
 		// Switched to a random Identifier in order to test weekly sales with, as it was caching previously shown sales messages.
 		messageContents.Identifier = "Test Bulletin:" + (randomId ? Random.Range(0, int.MaxValue).ToString() : "0");
 		messageContents.StartTimestamp = 0;
 		// Epoch values are in milliseconds, so 3 minutes adds 3 * 60 * 1000 = 180000.
-		messageContents.EndTimestamp = SelnoRelTime.DateTimeToEpoch(SelnoRelTime.UtcNow) + (long)(pExpiryMinutes * 60.0f * 1000.0f);
+		messageContents.EndTimestamp = FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow) + (long)(pExpiryMinutes * 60.0f * 1000.0f);
 		messageContents.TimeWindow = 0;
 
 		Debug.Log("[PushSalePopup] Triggering debug sale");
-		BulletinManager.Instance.HandleBulletins (new SelnoRelClient.Bulletin.Core.Bulletin[] {(SelnoRelClient.Bulletin.Core.Bulletin)messageContents});
+		BulletinManager.Instance.HandleBulletins (new FuzzNetClient.Bulletin.Core.Bulletin[] {(FuzzNetClient.Bulletin.Core.Bulletin)messageContents});
 	}
 }

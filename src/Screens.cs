@@ -57,6 +57,40 @@ public class Message : UISingletonScreen<Message>
         m_Body.text = body;
         ShowMenu();
     }
+
+    /// <summary>
+    /// Tells the player that this needs the game to be online.
+    /// </summary>
+    public void DisplayConnectionRequired()
+    {
+        LocalisationManager strings = LocalisationManager.Instance;
+        DisplaySimpleMessage(strings.GetLocalisation(LocalisationEnum.OfflineMsgTitle), strings.GetLocalisation(LocalisationEnum.OfflineMsgBody));
+    }
+}
+
+/// <summary>
+/// A store screen of which UI holds one.
+/// </summary>
+public class ShopBaseSingleton<T> : UISingletonScreen<T> where T : UIScreen
+{
+}
+
+/// <summary>
+/// The small store that opens over other screens to buy coins.
+/// </summary>
+public class MiniShopPopup : ShopBaseSingleton<MiniShopPopup>
+{
+}
+
+/// <summary>
+/// Asks the player to rate the game, on its store page.
+/// </summary>
+public class RateMeScreen : UISingletonScreen<RateMeScreen>
+{
+    public void OpenAppStoreURL()
+    {
+        UnityEngine.Application.OpenURL(BuildConfig.GetData("AppStoreURL"));
+    }
 }
 
 /// <summary>

@@ -34,10 +34,19 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
     }
 
     /// <summary>
-    /// Gives the player what the bought item holds: coins, gems, tokens of the current character, and the items
-    /// it refers to, which they then own.
+    /// Gives the player what the bought item holds, and owns it.
     /// </summary>
     public void ApplyInAppPurchase(StoreItem item)
+    {
+        ProcessItemRewards(item);
+        User.Instance.Purchase(item.ItemId);
+    }
+
+    /// <summary>
+    /// Gives the player what the item holds: coins, gems, tokens of the current character, and the items it
+    /// refers to, which they then own.
+    /// </summary>
+    public void ProcessItemRewards(StoreItem item)
     {
         foreach (var reward in item.Rewards)
         {
@@ -46,7 +55,6 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
             else if (reward is TokenPackage) User.Instance.IncrementSetting("Tokens_" + CharacterManager.Instance.CharacterName, ((TokenPackage)reward).Tokens);
             else if (reward is ItemReferenceReward) User.Instance.Purchase(((ItemReferenceReward)reward).ItemId);
         }
-        User.Instance.Purchase(item.ItemId);
         UI.Instance.UpdateValues();
     }
 }

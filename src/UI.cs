@@ -9,6 +9,23 @@ public class UI : SingletonMonoBehaviour<UI>
 {
     public event Action<UIPanel> OnPanelEnabled;
     public event Action<UIPanel> OnPanelDisabled;
+    /// <summary>
+    /// The player cancelled the wait panel with its back button.
+    /// </summary>
+    public event Action OnWaitBackButtonPressed;
+
+    /// <summary>
+    /// The player's skateboards.
+    /// </summary>
+    public int m_Skateboards
+    {
+        get
+        {
+            int boards;
+            User.Instance.GetSetting("Boost_Skateboard", out boards);
+            return boards;
+        }
+    }
 
     /// <summary>
     /// Shows or hides the panel of that name and returns it, or null when UI holds no such panel.
@@ -33,6 +50,32 @@ public class UI : SingletonMonoBehaviour<UI>
     public UISprite GetSprite(string spriteName)
     {
         return FindChild<UISprite>(spriteName);
+    }
+
+    public UILabel GetLabel(string labelName)
+    {
+        return FindChild<UILabel>(labelName);
+    }
+
+    public void SetSprite(UISprite sprite, string spriteName)
+    {
+        sprite.spriteName = spriteName;
+    }
+
+    /// <summary>
+    /// Shows or hides the "WaitPanel" over the screens while the game waits for the server; while it shows, the
+    /// back button cancels the wait.
+    /// </summary>
+    public void DisplayWaitPanelWithCancelButton(bool show)
+    {
+        DisplayPanel("WaitPanel", show);
+        if (GameController.Instance != null) GameController.Instance.BackButtonFN = show ? (GameController.backButtonDelegate)WaitBackButton : null;
+    }
+
+    private void WaitBackButton()
+    {
+        DisplayPanel("WaitPanel", false);
+        if (OnWaitBackButtonPressed != null) OnWaitBackButtonPressed();
     }
 
     /// <summary>

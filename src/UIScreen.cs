@@ -1,11 +1,22 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A screen of the game, shown through its panel in UI. The screen shown last is the top screen.
+/// A screen of the game, shown through its panel in UI. The screen shown last is the top screen; when it is hidden,
+/// the one shown before it is on top again.
 /// </summary>
 public class UIScreen : MonoBehaviour
 {
-    public static UIScreen TopScreen { get; private set; }
+    private static readonly List<UIScreen> s_Shown = new List<UIScreen>();
+
+    public static UIScreen TopScreen
+    {
+        get
+        {
+            s_Shown.RemoveAll(screen => screen == null);
+            return s_Shown.Count > 0 ? s_Shown[s_Shown.Count - 1] : null;
+        }
+    }
 
     /// <summary>
     /// The name of the screen's panel in UI; the screen object's own name unless a screen says otherwise.
@@ -23,15 +34,35 @@ public class UIScreen : MonoBehaviour
         }
     }
 
+    public virtual void Start()
+    {
+    }
+
+    /// <summary>
+    /// Shows the screen on top, where the back button closes it.
+    /// </summary>
     public virtual void ShowMenu()
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, true);
-        TopScreen = this;
+        s_Shown.Remove(this);
+        s_Shown.Add(this);
+        if (GameController.Instance != null) GameController.Instance.BackButtonFN = BackButton;
     }
 
     public virtual void HideMenu()
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, false);
-        if (TopScreen == this) TopScreen = null;
+        s_Shown.Remove(this);
+        if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = null;
+    }
+
+    protected virtual void BackButton()
+    {
+        HideMenu();
+    }
+
+    protected UILabel GetLabel(string labelName)
+    {
+        return SingletonMonoBehaviour<UI>.Instance.GetLabel(labelName);
     }
 }

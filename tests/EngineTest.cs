@@ -13,6 +13,7 @@ namespace Game.Tests
 		protected EngineTest()
 		{
 			EngineHost.Reset();
+			MySDKCaller.Billing.Instance.Operator = string.Empty;
 			// BadgeManager shares its buttons' references in a static list, which one game session keeps.
 			((System.Collections.IList)typeof(BadgeManager.ScreenButtonReferenceWithCallback.ScreenButtonReference)
 				.GetField("m_activeReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();

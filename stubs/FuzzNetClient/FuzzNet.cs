@@ -135,6 +135,12 @@ namespace FuzzNetClient
 			return data.TryGetValue(key, out value) && value != null ? Convert.ToInt32(value, CultureInfo.InvariantCulture) : 0;
 		}
 
+		public static long Long(Dictionary<string, object> data, string key)
+		{
+			object value;
+			return data.TryGetValue(key, out value) && value != null ? Convert.ToInt64(value, CultureInfo.InvariantCulture) : 0L;
+		}
+
 		public static string String(Dictionary<string, object> data, string key)
 		{
 			object value;

@@ -123,6 +123,30 @@ namespace FuzzNetClient.HugoTrollRace2.Leaderboard
 
 namespace FuzzNetClient.Localisation.Core
 {
+	// Asks for strings that ship with no build, by name, in a language.
+	public class GetLocalisedStrings : FuzzNetRequest
+	{
+		public string[] StringNames = new string[0];
+		public string LanguageCode;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new GetLocalisedStringsResponse(); }
+	}
+
+	// The strings found, each at the index of its name.
+	public class GetLocalisedStringsResponse : FuzzNetResponse
+	{
+		public string[] StringNames = new string[0];
+		public string[] Values = new string[0];
+
+		protected override Dictionary<string, object> SerialiseData() { return new Dictionary<string, object> { { "StringNames", StringNames }, { "Values", Values } }; }
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			StringNames = JsonData.List(data, "StringNames").ConvertAll(n => (string)n).ToArray();
+			Values = JsonData.List(data, "Values").ConvertAll(v => (string)v).ToArray();
+		}
+	}
+
 	// Tells the server the player's language and time zone (offset from UTC in milliseconds).
 	public class RegisterUserLocale : FuzzNetRequest
 	{
@@ -189,7 +213,16 @@ namespace FuzzNetClient.Bulletin.Core
 	// A message from the server to the player, such as a sale. In JSON it names its kind under "Type".
 	public class Bulletin
 	{
-		public virtual Dictionary<string, object> Serialise() { return new Dictionary<string, object> { { "Type", GetType().Name } }; }
+		public string Serialise() { return MiniJSON.Json.Serialize(ToDictionary()); }
+
+		internal Dictionary<string, object> ToDictionary()
+		{
+			Dictionary<string, object> data = new Dictionary<string, object> { { "Type", GetType().Name } };
+			Write(data);
+			return data;
+		}
+
+		protected virtual void Write(Dictionary<string, object> data) { }
 		public virtual void Deserialise(Dictionary<string, object> data) { }
 	}
 
@@ -204,12 +237,127 @@ namespace FuzzNetClient.Bulletin.Core
 
 		protected override Dictionary<string, object> SerialiseData()
 		{
-			return new Dictionary<string, object> { { "Bulletins", Array.ConvertAll(Bulletins, b => (object)b.Serialise()) } };
+			return new Dictionary<string, object> { { "Bulletins", Array.ConvertAll(Bulletins, b => (object)b.ToDictionary()) } };
 		}
 
 		public override void Deserialise(Dictionary<string, object> data)
 		{
-			Bulletins = JsonData.Array(data, "Bulletins", d => { Bulletin b = new Bulletin(); b.Deserialise(d); return b; });
+			Bulletins = JsonData.Array(data, "Bulletins", d => FuzzNetClientTools.ConvertObject(d) as Bulletin);
 		}
+	}
+}
+
+namespace FuzzNetClient.HugoTrollRace2.GameBulletins
+{
+	// A sale pushed to the player, running between two server times (milliseconds since 1970).
+	public class PushSalesBulletin : Bulletin.Core.Bulletin
+	{
+		public string Identifier;
+		public long StartTimestamp;
+		public long EndTimestamp;
+		public long TimeWindow;
+
+		protected override void Write(Dictionary<string, object> data)
+		{
+			data["Identifier"] = Identifier;
+			data["StartTimestamp"] = StartTimestamp;
+			data["EndTimestamp"] = EndTimestamp;
+			data["TimeWindow"] = TimeWindow;
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			Identifier = JsonData.String(data, "Identifier");
+			StartTimestamp = JsonData.Long(data, "StartTimestamp");
+			EndTimestamp = JsonData.Long(data, "EndTimestamp");
+			TimeWindow = JsonData.Long(data, "TimeWindow");
+		}
+	}
+}
+
+namespace FuzzNetClient
+{
+	public static class FuzzNetClientTools
+	{
+		// The library object a JSON object describes, by the kind it names under "Type", or null.
+		public static object ConvertObject(Dictionary<string, object> data)
+		{
+			string kind = JsonData.String(data, "Type");
+			Type type = Array.Find(typeof(FuzzNetClientTools).Assembly.GetTypes(), t => t.Name == kind && t.Namespace != null && t.Namespace.StartsWith("FuzzNetClient"));
+			if (type == null)
+				return null;
+			object converted = Activator.CreateInstance(type);
+			type.GetMethod("Deserialise", new[] { typeof(Dictionary<string, object>) }).Invoke(converted, new object[] { data });
+			return converted;
+		}
+	}
+
+	// The server is closed for maintenance.
+	public class DownForMaintenanceError : FuzzNetError
+	{
+		public DownForMaintenanceError() : base("The server is down for maintenance") { }
+	}
+}
+
+namespace FuzzNetClient.Store.RewardCode
+{
+	public class RedeemRewardCode : FuzzNetRequest
+	{
+		public string RewardCode;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new RedeemRewardCodeResponse(); }
+	}
+
+	// The store items a code gives.
+	public class RedeemRewardCodeResponse : FuzzNetResponse
+	{
+		public Store.Core.StoreItem[] RewardItems = new Store.Core.StoreItem[0];
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object> { { "RewardItems", Array.ConvertAll(RewardItems, i => (object)i.Serialise()) } };
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			RewardItems = JsonData.Array(data, "RewardItems", d => { var item = new Store.Core.StoreItem(); item.Deserialise(d); return item; });
+		}
+	}
+
+	// No such code was ever given out.
+	public class NoSuchRewardCode : FuzzNetError
+	{
+		public NoSuchRewardCode() : base("No such reward code") { }
+	}
+}
+
+namespace FuzzNetClient.SimpleIAP.SimpleVerification
+{
+	// Asks the server whether a Google Play receipt (Base64) is genuine.
+	public class VerifyGooglePlayReceipt : FuzzNetRequest
+	{
+		public string Receipt;
+
+		public VerifyGooglePlayReceipt(string receipt) { Receipt = receipt; }
+
+		// Null until the server answers.
+		public bool? IsConfirmedAndProperlySigned
+		{
+			get
+			{
+				VerifyGooglePlayReceiptResponse response = fuzznetResponse as VerifyGooglePlayReceiptResponse;
+				return response == null ? (bool?)null : response.IsConfirmedAndProperlySigned;
+			}
+		}
+
+		protected internal override FuzzNetResponse CreateResponse() { return new VerifyGooglePlayReceiptResponse(); }
+	}
+
+	public class VerifyGooglePlayReceiptResponse : FuzzNetResponse
+	{
+		public bool IsConfirmedAndProperlySigned;
+
+		protected override Dictionary<string, object> SerialiseData() { return new Dictionary<string, object> { { "IsConfirmedAndProperlySigned", IsConfirmedAndProperlySigned } }; }
+		public override void Deserialise(Dictionary<string, object> data) { IsConfirmedAndProperlySigned = JsonData.Bool(data, "IsConfirmedAndProperlySigned"); }
 	}
 }

@@ -201,5 +201,3 @@ namespace FuzzNetClient.Store.Cache
 namespace FuzzNetClient.Store { static class NamespaceMarker { } }
 namespace FuzzNetClient.Store.Xml { static class NamespaceMarker { } }
 namespace FuzzNetClient.Store.Patchers { static class NamespaceMarker { } }
-namespace FuzzNetClient.Serviceside { static class NamespaceMarker { } }
-namespace FuzzNetClient.SimpleIAP.SimpleVerification { static class NamespaceMarker { } }

@@ -58,4 +58,5 @@ public class UITable : MonoBehaviour
 
 public class UIButton : MonoBehaviour
 {
+	public bool isEnabled = true;
 }

@@ -64,6 +64,7 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
+	public string spriteName;
 }
 
 public class UITexture : UIWidget

@@ -30,6 +30,9 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate = -1;
 
+		// There is no browser or store here: the address is logged.
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+
 		// Replaces the scene at the end of the frame with the one the host registered under this index.
 		public static void LoadLevel(int index) { EngineHost.s_LevelToLoad = index; }
 		public static string streamingAssetsPath { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
