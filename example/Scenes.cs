@@ -93,7 +93,7 @@ public static class Scenes
 
 	static MysteryBoxPrizeDistribution.MysteryBoxPrize Prize(string id, float probability, int min, int max)
 	{
-		return new MysteryBoxPrizeDistribution.MysteryBoxPrize { m_Id = id, probability = probability, quantityMin = min, quantityMax = max };
+		return new MysteryBoxPrizeDistribution.MysteryBoxPrize { m_Id = id, probability = probability, quantityMin = min, quantityMax = max, m_rewardModel = (GameObject)Resources.Load("MysteryBox/" + id) };
 	}
 
 	public static void BuildGame()

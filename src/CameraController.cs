@@ -7,6 +7,10 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 {
     public Camera mainCamera;
     public Transform focusTransform;
+    /// <summary>
+    /// Whether the world bends away from the camera, as on the track; off for close-up scenes.
+    /// </summary>
+    public bool CurveWorld;
 
     public Transform mainCameraTransform { get { return mainCamera.transform; } }
 

@@ -28,6 +28,14 @@ public class CharacterManager : SingletonMonoBehaviour<CharacterManager>
     public string TokenGraphicName { get { return "Icon_Graphic_Token_" + CharacterName; } }
 
     /// <summary>
+    /// Shows the current character again, with its outfit as saved.
+    /// </summary>
+    public void ResetCharacter()
+    {
+        ReloadCharacter();
+    }
+
+    /// <summary>
     /// Takes up the character the player chose, as saved in their settings.
     /// </summary>
     public void ReloadCharacter()

@@ -20,6 +20,14 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
     /// </summary>
     public Transform m_HugoTransform;
     public HugoAnimationManager m_HugoAnimationManager;
+    /// <summary>
+    /// The mystery box scene in front of the runner, with its "GiftBox" and "OpenEffect".
+    /// </summary>
+    public GameObject m_CutsceneMysteryBox;
+    /// <summary>
+    /// Gift boxes picked up on runs and not yet opened.
+    /// </summary>
+    public int GiftBoxesCollected;
     public float m_StartVelocity = 10f;
     public float m_MaxVelocity = 20f;
     public float m_Acceleration = 0.5f;

@@ -13,7 +13,17 @@ public class InAppPurchaseManager : SingletonMonoBehaviour<InAppPurchaseManager>
     {
         base.Awake();
         if (Platform == null) Platform = GetComponent<GenericInAppPurchasePlatform>() ?? gameObject.AddComponent<GenericInAppPurchasePlatform>();
-        Platform.OnPurchaseSuccess += (productId, currency, price, receipt, signature) => InAppPurchaseRewardManager.Instance.RedeemPurchase(productId);
+        Platform.OnPurchaseSuccess += (productId, currency, price, receipt, signature) =>
+        {
+            UI.Instance.DisplayWaitPanelWithCancelButton(false);
+            InAppPurchaseRewardManager.Instance.RedeemPurchase(productId);
+        };
+        Platform.OnPurchaseFailure += () => UI.Instance.DisplayWaitPanelWithCancelButton(false);
+    }
+
+    public void PerformPurchase(InAppPurchaseCost cost)
+    {
+        Platform.PerformPurchase(cost);
     }
 
     public void Prepare(StoreFront[] storeFronts)

@@ -52,6 +52,15 @@ public class LocalisationManager : SingletonMonoBehaviour<LocalisationManager>
         return m_Strings.TryGetValue(key, out text) ? text : key;
     }
 
+    /// <summary>
+    /// The text for the key in the form for the count: the key's own for one, else its "_Plural" form if the
+    /// language has one.
+    /// </summary>
+    public string GetLocalisationPlural(string key, int count)
+    {
+        return count != 1 && m_Strings.ContainsKey(key + "_Plural") ? GetLocalisation(key + "_Plural") : GetLocalisation(key);
+    }
+
     public string GetLocalisation(LocalisationEnum key)
     {
         return GetLocalisation(key.ToString());

@@ -11,4 +11,11 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
     {
         m_SessionProgress.Clear();
     }
+
+    public void IncrementMissionScore(Mission.EObjectiveType objective)
+    {
+        int score;
+        m_SessionProgress.TryGetValue(objective.ToString(), out score);
+        m_SessionProgress[objective.ToString()] = score + 1;
+    }
 }

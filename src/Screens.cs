@@ -44,18 +44,32 @@ public class MysteryBoxRewardsPage : UISingletonScreen<MysteryBoxRewardsPage>
 }
 
 /// <summary>
-/// A simple message to the player: a title and a text.
+/// A simple message to the player: a title and a text, with a button, which can carry its own label, that closes
+/// it and calls onClose.
 /// </summary>
 public class Message : UISingletonScreen<Message>
 {
     public UILabel m_Title;
     public UILabel m_Body;
+    public UILabel m_ButtonLabel;
 
-    public void DisplaySimpleMessage(string title, string body)
+    private Action m_OnClose;
+
+    public void DisplaySimpleMessage(string title, string body, Action onClose = null, string buttonLabel = null)
     {
         m_Title.text = title;
         m_Body.text = body;
+        if (buttonLabel != null && m_ButtonLabel != null) m_ButtonLabel.text = buttonLabel;
+        m_OnClose = onClose;
         ShowMenu();
+    }
+
+    public void OnClosePressed()
+    {
+        HideMenu();
+        Action onClose = m_OnClose;
+        m_OnClose = null;
+        if (onClose != null) onClose();
     }
 
     /// <summary>
@@ -73,6 +87,28 @@ public class Message : UISingletonScreen<Message>
 /// </summary>
 public class ShopBaseSingleton<T> : UISingletonScreen<T> where T : UIScreen
 {
+}
+
+/// <summary>
+/// The last screen of the weekly hunt event.
+/// </summary>
+public class CelebrityScoopEndFlow : UISingletonScreen<CelebrityScoopEndFlow>
+{
+}
+
+/// <summary>
+/// Offers the weekly hunt's grand prize for sale.
+/// </summary>
+public class CelebrityScoopUpsellPopup : UISingletonScreen<CelebrityScoopUpsellPopup>
+{
+}
+
+/// <summary>
+/// The page shown over a run, with the weekly hunt's token counter.
+/// </summary>
+public class HUDEndlessPage : UIScreen
+{
+    public UnityEngine.GameObject m_tokenHUDRef;
 }
 
 /// <summary>

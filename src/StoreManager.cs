@@ -16,9 +16,62 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
         return reference == null ? null : FindItem(item => item.ItemId == reference.ItemId);
     }
 
+    /// <summary>
+    /// Raised when a purchase that did not finish at once, bought with real money, has gone through.
+    /// </summary>
+    public event System.EventHandler<StoreItem> PurchaseComplete;
+
+    private System.Action m_RetryPurchase;
+
     public StoreItem FindItemName(string name)
     {
         return FindItem(item => item.Name == name);
+    }
+
+    public StoreItem FindItemName(string storeFrontName, string name)
+    {
+        var storeFront = FindStoreFront(storeFrontName);
+        return storeFront == null ? null : System.Array.Find(storeFront.Items, item => item.Name == name);
+    }
+
+    public StoreFront FindStoreFront(string storeFrontName)
+    {
+        return System.Array.Find(StoreFronts, storeFront => storeFront.Name == storeFrontName);
+    }
+
+    public void MarkAsPurchased(StoreItem item)
+    {
+        User.Instance.Purchase(item.ItemId);
+    }
+
+    /// <summary>
+    /// Buys the item with its first cost. Coins or gems are taken at once and the item given: true. Real money
+    /// goes through the device's store, and PurchaseComplete follows if it is paid: false. Without enough coins or
+    /// gems the mini shop opens, and retry is called once the player has bought some: false.
+    /// </summary>
+    public bool Purchase(StoreItem item, System.Action retry)
+    {
+        Package cost = item.Costs.Length > 0 ? item.Costs[0] : null;
+        if (cost is InAppPurchaseCost)
+        {
+            UI.Instance.DisplayWaitPanelWithCancelButton(true);
+            InAppPurchaseManager.Instance.PerformPurchase((InAppPurchaseCost)cost);
+            return false;
+        }
+        string currency = cost is GemPackage ? "Currency_Gems" : "Currency_Coins";
+        int price = cost is GemPackage ? ((GemPackage)cost).Gems : cost is CoinPackage ? ((CoinPackage)cost).Coins : 0;
+        int owned;
+        User.Instance.GetSetting(currency, out owned);
+        if (owned < price)
+        {
+            m_RetryPurchase = retry;
+            ShopBaseSingleton<MiniShopPopup>.Instance.ShowMenu();
+            return false;
+        }
+        User.Instance.IncrementSetting(currency, -price);
+        ProcessItemRewards(item);
+        MarkAsPurchased(item);
+        return true;
     }
 
     private StoreItem FindItem(System.Predicate<StoreItem> match)
@@ -40,6 +93,10 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
     {
         ProcessItemRewards(item);
         User.Instance.Purchase(item.ItemId);
+        if (PurchaseComplete != null) PurchaseComplete(this, item);
+        System.Action retry = m_RetryPurchase;
+        m_RetryPurchase = null;
+        if (retry != null) retry();
     }
 
     /// <summary>

@@ -14,6 +14,13 @@ public class UI : SingletonMonoBehaviour<UI>
     /// </summary>
     public event Action OnWaitBackButtonPressed;
 
+    public GameObject m_MainCameraGO;
+
+    /// <summary>
+    /// The page shown over a run.
+    /// </summary>
+    public HUDEndlessPage GetHUDEndlessPage { get { return GetComponentInChildren<HUDEndlessPage>(true); } }
+
     /// <summary>
     /// The player's skateboards.
     /// </summary>
@@ -93,6 +100,22 @@ public class UI : SingletonMonoBehaviour<UI>
     {
         LoadingScreen.Instance.HideMenu();
         FindChild<UIScreen>("MainMenu").ShowMenu();
+    }
+
+    /// <summary>
+    /// The back button on the main menu leaves the game.
+    /// </summary>
+    public void ExitApplicationCallback()
+    {
+        Application.Quit();
+    }
+
+    /// <summary>
+    /// The character on the menus shows the player's current choice and outfit again.
+    /// </summary>
+    public void FrontendCharacterUpdate()
+    {
+        CharacterManager.Instance.ResetCharacter();
     }
 
     public void InitStore(StoreFront[] storeFronts)

@@ -25,6 +25,13 @@ public class UIScreen : MonoBehaviour
 
     public string ScreenName { get { return m_ScreenName; } }
 
+    /// <summary>
+    /// A popup shows over the top screen and does not take its place.
+    /// </summary>
+    protected bool m_Popup;
+
+    protected UI UiInstance { get { return SingletonMonoBehaviour<UI>.Instance; } }
+
     public bool IsScreenActive
     {
         get
@@ -45,7 +52,7 @@ public class UIScreen : MonoBehaviour
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, true);
         s_Shown.Remove(this);
-        s_Shown.Add(this);
+        if (!m_Popup) s_Shown.Add(this);
         if (GameController.Instance != null) GameController.Instance.BackButtonFN = BackButton;
     }
 

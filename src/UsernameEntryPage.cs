@@ -115,7 +115,7 @@ public class UsernameEntryPage : UISingletonScreen<UsernameEntryPage>
 				{
                     Debug.Log("Request returned.");
 					// A taken name leaves the page open so the player can try another; a
-					// connection error in MainMenu or Start reports false and closes it. Other
+					// connection error in MainMenu or Loading reports false and closes it. Other
 					// errors in other states show nothing and leave the page open.
 					if (lRequest.fuzznetError != null)
 					{
@@ -130,7 +130,7 @@ public class UsernameEntryPage : UISingletonScreen<UsernameEntryPage>
 								null, null);
 						}
                         else if (GameController.Instance.state == GameController.State.MainMenu ||
-                            GameController.Instance.state == GameController.State.Start)
+                            GameController.Instance.state == GameController.State.Loading)
                         {
                             Message.Instance.DisplaySimpleMessage(  LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Error_Title.ToString()),
                                                                     LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Error_Connectivity.ToString()),

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FuzzNetClient.Store.Core;
-using FuzzNetClient.MiderelTrollRace2.StoreItems;
+using FuzzNetClient.HugoTrollRace2.StoreItems;
 
 /// <summary>
 /// Event page for a three-week hunt: one tile per week plus a footer that offers, shows progress

@@ -66,6 +66,31 @@ namespace Game.Tests
 			return go.AddComponent<T>();
 		}
 
+		// A screen of UI, with its panel of the same name, hidden.
+		protected static T Screen<T>(string name) where T : UIScreen
+		{
+			T screen = Child<T>(UI.Instance, name);
+			Child<UIPanel>(screen, name).gameObject.SetActive(false);
+			return screen;
+		}
+
+		// Gives each empty object, widget and control field of the component a child of its own, as its prefab holds.
+		protected static T Wire<T>(T component) where T : Component
+		{
+			foreach (System.Reflection.FieldInfo f in component.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			{
+				System.Type t = f.FieldType;
+				bool control = t == typeof(GameObject) || typeof(UIWidget).IsAssignableFrom(t) || t == typeof(UIButton) || t == typeof(UIInput)
+					|| t == typeof(UIGrid) || t == typeof(UITable) || t == typeof(UIScrollView) || t == typeof(UIPlaySound) || t == typeof(ClippedProgressBar);
+				if (!control || (f.GetValue(component) as UnityEngine.Object) != null)
+					continue;
+				GameObject child = new GameObject(f.Name);
+				child.transform.SetParent(component.transform, false);
+				f.SetValue(component, t == typeof(GameObject) ? (object)child : child.AddComponent(t));
+			}
+			return component;
+		}
+
 		protected static void SetField(object target, string field, object value)
 		{
 			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);

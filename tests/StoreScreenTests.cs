@@ -14,13 +14,6 @@ namespace Game.Tests
 	// The store's screens and purchases, in the started game.
 	public class StoreScreenTests : EngineTest
 	{
-		static T Screen<T>(string name) where T : UIScreen
-		{
-			T screen = Child<T>(UI.Instance, name);
-			Child<UIPanel>(screen, name).gameObject.SetActive(false);
-			return screen;
-		}
-
 		[Fact]
 		public void GooglePlayPurchasesCountOnlyWithASignedReceipt()
 		{

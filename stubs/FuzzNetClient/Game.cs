@@ -20,9 +20,26 @@ namespace FuzzNetClient.Serviceside
 	public class User
 	{
 		public string Identifier;
+		public string DisplayName;
+		public string ImageUrl;
 
-		public Dictionary<string, object> Serialise() { return new Dictionary<string, object> { { "Identifier", Identifier } }; }
-		public void Deserialise(Dictionary<string, object> data) { Identifier = JsonData.String(data, "Identifier"); }
+		public Dictionary<string, object> Serialise() { return new Dictionary<string, object> { { "Identifier", Identifier }, { "DisplayName", DisplayName }, { "ImageUrl", ImageUrl } }; }
+
+		public void Deserialise(Dictionary<string, object> data)
+		{
+			Identifier = JsonData.String(data, "Identifier");
+			DisplayName = JsonData.String(data, "DisplayName");
+			ImageUrl = JsonData.String(data, "ImageUrl");
+		}
+
+		internal static User From(Dictionary<string, object> data, string key)
+		{
+			User user = new User();
+			object value;
+			if (data.TryGetValue(key, out value) && value is Dictionary<string, object>)
+				user.Deserialise((Dictionary<string, object>)value);
+			return user;
+		}
 	}
 
 	// Asks whether the server can be reached.
@@ -105,9 +122,7 @@ namespace FuzzNetClient.HugoTrollRace2.LeaderboardOverride
 		{
 			FriendCounters = JsonData.Array(data, "FriendCounters", d =>
 			{
-				FriendRunCounter counter = new FriendRunCounter { Count = JsonData.Int(d, "Count") };
-				counter.User.Deserialise(d["User"] as Dictionary<string, object>);
-				return counter;
+				return new FriendRunCounter { Count = JsonData.Int(d, "Count"), User = Serviceside.User.From(d, "User") };
 			});
 		}
 	}
@@ -224,6 +239,14 @@ namespace FuzzNetClient.Bulletin.Core
 
 		protected virtual void Write(Dictionary<string, object> data) { }
 		public virtual void Deserialise(Dictionary<string, object> data) { }
+	}
+
+	// Tells the server the player has dealt with these bulletins.
+	public class MarkBulletinsAsRead : FuzzNetRequest
+	{
+		public string[] Identifiers = new string[0];
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
 	}
 
 	public class GetBulletins : FuzzNetRequest
@@ -359,5 +382,122 @@ namespace FuzzNetClient.SimpleIAP.SimpleVerification
 
 		protected override Dictionary<string, object> SerialiseData() { return new Dictionary<string, object> { { "IsConfirmedAndProperlySigned", IsConfirmedAndProperlySigned } }; }
 		public override void Deserialise(Dictionary<string, object> data) { IsConfirmedAndProperlySigned = JsonData.Bool(data, "IsConfirmedAndProperlySigned"); }
+	}
+}
+
+namespace FuzzNetClient.Leaderboards.Standard
+{
+	// A player's place on a leaderboard.
+	public class LeaderboardEntry
+	{
+		public Serviceside.User User = new Serviceside.User();
+		public long Score;
+		public bool IsMe;
+	}
+
+	// The best scores of the player's friends, with the player's own when asked.
+	public class GetFriendsLeaderboard : FuzzNetRequest
+	{
+		public bool IncludeMe;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new GetFriendsLeaderboardResponse(); }
+	}
+
+	public class GetFriendsLeaderboardResponse : FuzzNetResponse
+	{
+		public LeaderboardEntry[] Entries = new LeaderboardEntry[0];
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object> { { "Entries", Array.ConvertAll(Entries, e => (object)new Dictionary<string, object> { { "User", e.User.Serialise() }, { "Score", e.Score }, { "IsMe", e.IsMe } }) } };
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			Entries = JsonData.Array(data, "Entries", d => new LeaderboardEntry { User = Serviceside.User.From(d, "User"), Score = JsonData.Long(d, "Score"), IsMe = JsonData.Bool(d, "IsMe") });
+		}
+	}
+}
+
+namespace FuzzNetClient.HugoTrollRace2.FriendInteraction
+{
+	// Nudges a friend to play.
+	public class PokeFriend : FuzzNetRequest
+	{
+		public string FriendIdentifier;
+
+		public PokeFriend(string friendIdentifier) { FriendIdentifier = friendIdentifier; }
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+
+	// Collects the races friends have run since the last collection, which starts their counts again.
+	public class CollectFriendRaceCount : FuzzNetRequest
+	{
+		public string[] Identifiers = new string[0];
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+}
+
+namespace FuzzNetClient.HugoTrollRace2.Gifting
+{
+	// Sends a friend a gift from a mystery box.
+	public class SendGift : FuzzNetRequest
+	{
+		public string GiftType;
+		public int Quantity;
+		public string TargetIdentifier;
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+
+	// A gift a friend sent the player.
+	public class GiftBulletin : Bulletin.Core.Bulletin
+	{
+		public string Identifier;
+		public Serviceside.User Sender = new Serviceside.User();
+		public string GiftType;
+		public int Quantity;
+
+		protected override void Write(Dictionary<string, object> data)
+		{
+			data["Identifier"] = Identifier;
+			data["Sender"] = Sender.Serialise();
+			data["GiftType"] = GiftType;
+			data["Quantity"] = Quantity;
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			Identifier = JsonData.String(data, "Identifier");
+			Sender = Serviceside.User.From(data, "Sender");
+			GiftType = JsonData.String(data, "GiftType");
+			Quantity = JsonData.Int(data, "Quantity");
+		}
+	}
+}
+
+namespace FuzzNetClient.NonSocialNetwork.SignIn
+{
+	// Gives the player's anonymous account a name of their own.
+	public class ConnectNonSocial : FuzzNetRequest
+	{
+		public string AnonymousIdentifier;
+		public string Username;
+
+		public ConnectNonSocial(string anonymousIdentifier, string username)
+		{
+			AnonymousIdentifier = anonymousIdentifier;
+			Username = username;
+		}
+
+		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
+	}
+
+	// Another player has that name.
+	public class UserNameAlreadyExists : FuzzNetError
+	{
+		public UserNameAlreadyExists() : base("The user name is taken") { }
 	}
 }

@@ -64,13 +64,23 @@ namespace FuzzNetClient.Store.Core
 		protected override void Read(Dictionary<string, object> data) { Tag = JsonData.String(data, "Tag"); }
 	}
 
-	// Another store item, given as the reward.
+	// Another store item, given as the reward, and the storefront it is in.
 	public class ItemReferenceReward : Package
 	{
 		public int ItemId;
+		public string StoreRef;
 
-		protected override void Write(Dictionary<string, object> data) { data["ItemId"] = ItemId; }
-		protected override void Read(Dictionary<string, object> data) { ItemId = JsonData.Int(data, "ItemId"); }
+		protected override void Write(Dictionary<string, object> data)
+		{
+			data["ItemId"] = ItemId;
+			data["StoreRef"] = StoreRef;
+		}
+
+		protected override void Read(Dictionary<string, object> data)
+		{
+			ItemId = JsonData.Int(data, "ItemId");
+			StoreRef = JsonData.String(data, "StoreRef");
+		}
 	}
 
 	public class StoreItem

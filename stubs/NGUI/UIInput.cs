@@ -7,7 +7,10 @@ public class UIInput : MonoBehaviour
 	public delegate char OnValidate(string text, int charIndex, char addedChar);
 
 	public string value = string.Empty;
+	public int cursorPosition;
 	public OnValidate onValidate;
+	// Shows what has been typed.
+	public UILabel label;
 
 	// The player types text at the end of the input.
 	public void Type(string text)
@@ -18,5 +21,7 @@ public class UIInput : MonoBehaviour
 			if (accepted != '\0')
 				value += accepted;
 		}
+		if (label != null)
+			label.text = value;
 	}
 }

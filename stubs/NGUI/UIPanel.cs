@@ -1,5 +1,6 @@
 // Stand-in for the NGUI plug-in: panels with their alpha, depth and clipping region, scroll views, tables
 // and buttons.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPanel : MonoBehaviour
@@ -27,6 +28,14 @@ public class UIPanel : MonoBehaviour
 public class UIScrollView : MonoBehaviour
 {
 	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
+
+	// Scrolls back to the start of the content.
+	public void ResetPosition()
+	{
+		transform.localPosition = Vector3.zero;
+		if (panel != null)
+			panel.clipOffset = Vector2.zero;
+	}
 }
 
 // Lays its active children out in a column, top down, each as tall as its widget.
@@ -56,7 +65,40 @@ public class UITable : MonoBehaviour
 	}
 }
 
+// A click (the OnClick message) runs the button's onClick list, with the button as UIButton.current meanwhile.
 public class UIButton : MonoBehaviour
 {
+	public static UIButton current;
+
 	public bool isEnabled = true;
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	void OnClick()
+	{
+		if (!isEnabled)
+			return;
+		current = this;
+		EventDelegate.Execute(onClick);
+		current = null;
+	}
+}
+
+// Lays its active children out in a row of cells cellWidth apart.
+public class UIGrid : MonoBehaviour
+{
+	public float cellWidth = 200f;
+
+	public void Reposition()
+	{
+		int i = 0;
+		foreach (Transform child in transform)
+			if (child.gameObject.activeSelf)
+				child.localPosition = new Vector3(cellWidth * i++, 0f, 0f);
+	}
+}
+
+// Plays its clip when clicked.
+public class UIPlaySound : MonoBehaviour
+{
+	public AudioClip audioClip;
 }

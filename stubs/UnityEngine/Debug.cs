@@ -33,6 +33,9 @@ namespace UnityEngine
 		// There is no browser or store here: the address is logged.
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
+		// The player leaves the game; the host's program goes on, so this is logged.
+		public static void Quit() { Debug.Log("Application.Quit"); }
+
 		// Replaces the scene at the end of the frame with the one the host registered under this index.
 		public static void LoadLevel(int index) { EngineHost.s_LevelToLoad = index; }
 		public static string streamingAssetsPath { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
@@ -52,6 +55,7 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { s_Values[key] = value; }
 		public static void SetString(string key, string value) { s_Values[key] = value; }
+		public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
 		public static void DeleteAll() { s_Values.Clear(); }
 		public static void Save() { }
 	}

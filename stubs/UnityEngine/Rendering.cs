@@ -186,6 +186,10 @@ namespace UnityEngine
 		public float time { get { return m_Time; } set { m_Time = value; } }
 
 		// Moves the system on by t seconds, or restarts it at t; with withChildren, the systems below too.
+		public bool isPlaying { get; private set; }
+
+		public void Play() { isPlaying = true; }
+
 		public void Simulate(float t, bool withChildren, bool restart)
 		{
 			m_Time = restart ? t : m_Time + t;

@@ -47,6 +47,11 @@ namespace UnityEngine
 		}
 
 		public string url { get; private set; }
+		// The downloaded picture; nothing is downloaded here.
+		public Texture2D textureNonReadable { get { return new Texture2D(1, 1); } }
+
+		public void LoadImageIntoTexture(Texture2D texture) { texture.Resize(1, 1); }
+
 		public string text { get; private set; }
 		public string error { get; private set; }
 
