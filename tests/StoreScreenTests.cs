@@ -34,6 +34,7 @@ namespace Game.Tests
 			Assert.Equal("ERROR", google.GetCostOfItem(new InAppPurchaseCost { GooglePlay = "none" }));
 
 			google.PerformPurchase(coins);
+			google.PerformPurchase(new InAppPurchaseCost { GooglePlay = "none" });
 			bool signed = true;
 			FuzzNetServer.Handle<VerifyGooglePlayReceipt>(r => new VerifyGooglePlayReceiptResponse { IsConfirmedAndProperlySigned = signed && r.Receipt == "cjE=" });
 			Unibiller.AcceptNextPurchase("r1");
@@ -43,7 +44,7 @@ namespace Game.Tests
 			Unibiller.AcceptNextPurchase("r1");
 			google.PerformPurchase(coins);
 			EngineHost.RunFrames(2);
-			Assert.Equal(new[] { "ready", "failed", "paid coinbag_1 cjE=", "failed" }, events);
+			Assert.Equal(new[] { "ready", "failed", "failed", "paid coinbag_1 cjE=", "failed" }, events);
 		}
 
 		static PushSalesBulletin Sale(string id, double hoursLeft)

@@ -1,6 +1,7 @@
 // Stand-in for the Unibill billing plug-in, which can't be had here: written from the game's calls. There is no
 // device store here: the products register without prices, the biller reports that it started with a biller
-// error, and every purchase is cancelled, unless a test calls AcceptNextPurchase first.
+// error, a purchase of a product not registered fails, and every other purchase is cancelled, unless a test calls
+// AcceptNextPurchase first.
 using System;
 using System.Collections.Generic;
 
@@ -65,10 +66,15 @@ public static class Unibiller
 
 	public static void initiatePurchase(string productId, string developerPayload)
 	{
-		PurchasableItem item = Array.Find(AllPurchasableItems, i => i.Id == productId) ?? new PurchasableItem { Id = productId };
+		PurchasableItem item = Array.Find(AllPurchasableItems, i => i.Id == productId);
 		string receipt = s_NextReceipt;
 		s_NextReceipt = null;
-		if (receipt == null)
+		if (item == null)
+		{
+			if (onPurchaseFailed != null)
+				onPurchaseFailed(new PurchasableItem { Id = productId });
+		}
+		else if (receipt == null)
 		{
 			if (onPurchaseCancelled != null)
 				onPurchaseCancelled(item);
