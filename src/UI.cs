@@ -94,12 +94,13 @@ public class UI : SingletonMonoBehaviour<UI>
     }
 
     /// <summary>
-    /// Loading is done: the main menu replaces the loading screen.
+    /// Loading is done: the main menu replaces the loading screen, and there the back button leaves the game.
     /// </summary>
     public void LoadingEndCallback()
     {
         LoadingScreen.Instance.HideMenu();
         FindChild<UIScreen>("MainMenu").ShowMenu();
+        GameController.Instance.BackButtonFN = ExitApplicationCallback;
     }
 
     /// <summary>

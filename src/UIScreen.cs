@@ -46,7 +46,7 @@ public class UIScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the screen on top, where the back button closes it.
+    /// Shows the screen on top, where the back button closes it; once it is hidden, the back button leaves the game.
     /// </summary>
     public virtual void ShowMenu()
     {
@@ -60,7 +60,7 @@ public class UIScreen : MonoBehaviour
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, false);
         s_Shown.Remove(this);
-        if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = null;
+        if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = UiInstance.ExitApplicationCallback;
     }
 
     protected virtual void BackButton()
