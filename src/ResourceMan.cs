@@ -33,8 +33,6 @@ namespace ResourceMan
 
         private readonly List<string> m_LoadedThemes = new List<string>();
 
-        public IList<string> LoadedThemes { get { return m_LoadedThemes; } }
-
         public void LoadThemeIndex(string themeName)
         {
             if (!m_LoadedThemes.Contains(themeName)) m_LoadedThemes.Add(themeName);

@@ -177,8 +177,6 @@ namespace FuzzNetClient.Facebook.SignIn
 	// Joins the player's Facebook account to their game account.
 	public class ConnectFacebook : FuzzNetRequest
 	{
-		public string AccessToken;
-
 		protected internal override FuzzNetResponse CreateResponse() { return new EmptyResponse(); }
 	}
 }
