@@ -17,19 +17,21 @@ public class EventDelegate
 	public string methodName;
 	public Parameter[] parameters = new Parameter[0];
 
+	readonly MethodInfo m_Method;
+
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		this.target = target;
 		this.methodName = methodName;
-		MethodInfo method = target.GetType().GetMethod(methodName, Flags);
-		parameters = new Parameter[method.GetParameters().Length];
+		m_Method = target.GetType().GetMethod(methodName, Flags);
+		parameters = new Parameter[m_Method.GetParameters().Length];
 		for (int i = 0; i < parameters.Length; i++)
 			parameters[i] = new Parameter();
 	}
 
 	public void Execute()
 	{
-		target.GetType().GetMethod(methodName, Flags).Invoke(target, System.Array.ConvertAll(parameters, p => p.value));
+		m_Method.Invoke(target, System.Array.ConvertAll(parameters, p => p.value));
 	}
 
 	public static void Execute(List<EventDelegate> list)
