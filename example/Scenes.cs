@@ -56,17 +56,17 @@ public static class Scenes
 		return screen;
 	}
 
-	// A straight track piece along z: an alignment spline and two lanes, joined to its input and output.
-	public static TrackRefBase TrackPiece(string name, float length)
+	// A track piece: an alignment spline through the points and two lanes beside it, joined to its input and output.
+	public static TrackRefBase TrackPiece(string name, params Vector3[] points)
 	{
 		TrackRefBase piece = TrackRefBase.Create<TrackRefBase>(name);
 		piece.gameObject.SetActive(false);
-		TrackRefSpline align = Spline(piece.alignmentSplineGroup, 0f, length);
+		TrackRefSpline align = Spline(piece.alignmentSplineGroup, 0f, points);
 		piece.inputs[0].alignmentSplineCP = align.GetFirstControlPoint();
 		piece.outputs[0].alignmentSplineCP = align.GetLastControlPoint();
 		foreach (float x in new[] { -1.5f, 1.5f })
 		{
-			TrackRefSpline lane = Spline(piece.laneSplineGroup, x, length);
+			TrackRefSpline lane = Spline(piece.laneSplineGroup, x, points);
 			piece.inputs[0].laneCPs.Add(lane.GetFirstControlPoint());
 			piece.outputs[0].laneCPs.Add(lane.GetLastControlPoint());
 		}
@@ -75,12 +75,16 @@ public static class Scenes
 		return (TrackRefBase)EngineHost.MakePrefab(piece.gameObject).GetComponent<TrackRefBase>();
 	}
 
-	static TrackRefSpline Spline(Transform parent, float x, float length)
+	// A spline through the points, moved x to their right.
+	static TrackRefSpline Spline(Transform parent, float x, Vector3[] points)
 	{
-		TrackRefSpline spline = TrackRefSpline.CreateDefault();
+		TrackRefSpline spline = TrackRefSpline.Create();
 		spline.transform.parent = parent;
-		spline.ControlPoints[0].Position = new Vector3(x, 0f, 0f);
-		spline.ControlPoints[1].Position = new Vector3(x, 0f, length);
+		for (int i = 0; i < points.Length; i++)
+		{
+			Vector3 along = points[Mathf.Min(i + 1, points.Length - 1)] - points[Mathf.Max(i - 1, 0)];
+			spline.Add(points[i] + Vector3.Cross(Vector3.up, along).normalized * x);
+		}
 		return spline;
 	}
 
@@ -168,13 +172,19 @@ public static class Scenes
 		achievements.m_Leaderboards = new[] { new FFAchievementManager.FLeaderboard { m_Name = "BestScore", m_ID = "leaderboard_best" } };
 
 		// The track: its pieces, the endless track that places them, and the game controller.
-		TrackRefBase start = TrackPiece("Start", 40f);
-		TrackRefBase straight = TrackPiece("Straight", 30f);
+		TrackRefBase start = TrackPiece("Start", Vector3.zero, new Vector3(0f, 0f, 40f));
+		TrackRefBase straight = TrackPiece("Straight", Vector3.zero, new Vector3(0f, 0f, 30f));
+		TrackRefBase bend = TrackPiece("Bend", Vector3.zero, new Vector3(0f, 0f, 10f), new Vector3(10f, 0f, 20f), new Vector3(20f, 0f, 20f));
 		GameObject endless = Inactive("EndlessTrack");
 		EndlessTrackController endlessTrack = endless.AddComponent<EndlessTrackController>();
 		endlessTrack.startTrack = start;
-		endlessTrack.defaultTracks = new[] { straight };
-		endlessTrack.transitionDimensions = new[] { new EndlessTrackController.TransitionDimension { isSkippable = true, transitionLength = 100f, exitZoneLength = 20f } };
+		endlessTrack.defaultTracks = new[] { straight, bend };
+		// Into the theme's day bridge, which a run may start past, then into its night.
+		endlessTrack.transitionDimensions = new[]
+		{
+			new EndlessTrackController.TransitionDimension { isSkippable = true, transitionLength = 100f, exitZoneLength = 20f },
+			new EndlessTrackController.TransitionDimension { isSkippable = false, transitionLength = 100f, exitZoneLength = 20f }
+		};
 		endlessTrack.intialTransitionDistance = 200f;
 		endlessTrack.transitionMinDistance = 50f;
 		EngineHost.MakePrefab(endless);

@@ -40,6 +40,8 @@ public class EndlessTrackController : TrackBase, ITrackController
     private readonly List<TrackNode> m_Placed = new List<TrackNode>();
     private ResourceMan.Context m_QueueContext;
     private int m_NextDefaultTrack;
+    private ThemeData m_Theme;
+    private float m_PlacedDistance;
 
     public TrackQueueState trackQueueState { get; private set; }
     public TrackNode currentNode { get; private set; }
@@ -57,6 +59,7 @@ public class EndlessTrackController : TrackBase, ITrackController
     /// </summary>
     public IEnumerator Build(ThemeData theme, DecorationLevel decoration, YieldTimer timer, Action<float> progress)
     {
+        m_Theme = theme;
         foreach (var themeName in theme.GetUniqueThemeNames()) ResourceMan.ResMan.Instance.LoadThemeIndex(themeName);
         var pieces = new List<TrackRefBase>(AllPieces());
         for (int i = 0; i < pieces.Count; i++)
@@ -87,14 +90,15 @@ public class EndlessTrackController : TrackBase, ITrackController
     }
 
     /// <summary>
-    /// Takes every placed piece off the track and empties the queue.
+    /// Takes every placed piece off the track, back to its pool, and empties the queue.
     /// </summary>
     public void Reset()
     {
-        foreach (var node in m_Placed) Destroy(node.gameObject);
+        foreach (var node in m_Placed) Recycle(node);
         m_Placed.Clear();
         m_Queue.Clear();
         currentNode = null;
+        m_PlacedDistance = 0f;
         trackQueueState = TrackQueueState.Automatic;
     }
 
@@ -115,29 +119,28 @@ public class EndlessTrackController : TrackBase, ITrackController
     {
         distanceToTransition = distanceToNextTransition;
         nextTransitionIndex = transitionIndex;
-        Enqueue(ref tracksAdded, startTrack);
+        Enqueue(startTrack);
     }
 
     public void EnqueueTrack(ref int tracksAdded, ResourceMan.Context context, EndlessTrackCriteriaData criteria)
     {
         SetQueueThemeContext(context);
-        Enqueue(ref tracksAdded, criteria.tracks);
+        Enqueue(criteria.tracks);
     }
 
     public void EnqueueTransition(ref int tracksAdded, EndlessTransitionCriteria transition)
     {
-        Enqueue(ref tracksAdded, transition.tracks);
+        Enqueue(transition.tracks);
     }
 
     public void EnqueueTestTracks(ref int tracksAdded, TrackSectionListData section)
     {
-        Enqueue(ref tracksAdded, section.tracks);
+        Enqueue(section.tracks);
     }
 
-    private void Enqueue(ref int tracksAdded, params TrackRefBase[] pieces)
+    private void Enqueue(params TrackRefBase[] pieces)
     {
         m_Queue.AddRange(pieces);
-        UpdateLayersAhead(ref tracksAdded);
     }
 
     /// <summary>
@@ -172,11 +175,24 @@ public class EndlessTrackController : TrackBase, ITrackController
         piece.gameObject.SetActive(true);
         TrackNode last = m_Placed.Count > 0 ? m_Placed[m_Placed.Count - 1] : null;
         Vector3 joint = last != null ? last.trackInstance.outputs[0].alignmentSplineCP.Position : transform.position;
+        Quaternion facing = last != null ? last.trackInstance.outputs[0].GetAlignment().GetOrientationFast(1f) : transform.rotation;
+        piece.transform.rotation = facing * Quaternion.Inverse(piece.inputs[0].GetAlignment().GetOrientationFast(0f)) * piece.transform.rotation;
         piece.transform.position += joint - piece.inputs[0].alignmentSplineCP.Position;
         piece.FinaliseForInstance(this);
 
+        // Past the distance to the next transition the pieces move on to the next theme: the day bridge after a
+        // transition that a run may start past, the night after the last one.
+        if (nextTransitionIndex < transitionDimensions.Length && m_PlacedDistance >= distanceToTransition)
+        {
+            TransitionDimension transition = transitionDimensions[nextTransitionIndex++];
+            m_QueueContext = transition.isSkippable ? m_Theme.dayBridge : m_Theme.night;
+            distanceToTransition += transition.transitionLength + transition.exitZoneLength;
+        }
+        m_PlacedDistance += piece.inputs[0].GetAlignment().Length * HugoController.Instance.DistanceScale;
+
         TrackNode node = piece.gameObject.AddComponent<TrackNode>();
         node.trackInstance = piece;
+        node.trackPrefab = prefab;
         node.themeContext = m_QueueContext;
         node.childNodes = new TrackNode[piece.outputs.Count];
         if (last != null)
@@ -191,8 +207,23 @@ public class EndlessTrackController : TrackBase, ITrackController
     public void SetCurrentNode(TrackNode node)
     {
         currentNode = node;
+        for (int left = m_Placed.IndexOf(node); left > 0; left--)
+        {
+            Recycle(m_Placed[0]);
+            m_Placed.RemoveAt(0);
+        }
         int tracksAdded = 0;
         UpdateLayersAhead(ref tracksAdded);
+    }
+
+    /// <summary>
+    /// Takes a piece that the runner has left off the track and hands it back to its pool.
+    /// </summary>
+    private void Recycle(TrackNode node)
+    {
+        node.trackInstance.DisconnectAll();
+        builder.AddToPool(node.trackPrefab, node.trackInstance);
+        DestroyImmediate(node);
     }
 
     /// <summary>

@@ -1,8 +1,10 @@
+using System;
 using UnityEngine;
 
 /// <summary>
-/// The runner: moves along the track while running, speeding up to its top speed, and keeps the distance it has
-/// covered this run.
+/// The runner: moves along the track while running, following the current piece's alignment spline on to the next
+/// piece, speeding up to its top speed, and keeps the distance it has covered this run. It collects the pickups it
+/// touches.
 /// </summary>
 public class HugoController : SingletonMonoBehaviour<HugoController>
 {
@@ -46,6 +48,8 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
     public float SessionScoreMultiplier { get; private set; }
     public Vector3? RespawnPoint { get; set; }
 
+    private float m_TrackDistance;
+
     public override void Awake()
     {
         base.Awake();
@@ -62,7 +66,39 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
         Velocity = Mathf.Min(Velocity + m_Acceleration * Time.deltaTime, m_MaxVelocity);
         DrivingVelocityDelta = Velocity * Time.deltaTime;
         Distance += DrivingVelocityDelta;
-        m_HugoTransformRoot.position += m_HugoTransformRoot.forward * DrivingVelocityDelta;
+        FollowTrack();
+    }
+
+    /// <summary>
+    /// Moves along the current piece's alignment spline, facing along it, and on to the next piece once past its
+    /// output.
+    /// </summary>
+    private void FollowTrack()
+    {
+        ITrackController track = GameController.Instance.GetCurrentTrackController();
+        TrackRefSpline alignment = track.currentNode.trackInstance.inputs[0].GetAlignment();
+        m_TrackDistance += DrivingVelocityDelta;
+        if (m_TrackDistance >= alignment.Length && Array.Exists(track.currentNode.childNodes, child => child != null))
+        {
+            float beyond = m_TrackDistance - alignment.Length;
+            GameController.Instance.MoveHugoToNextTrack();
+            m_TrackDistance = beyond;
+            alignment = track.currentNode.trackInstance.inputs[0].GetAlignment();
+        }
+        float tf = alignment.DistanceToTF(m_TrackDistance);
+        m_HugoTransformRoot.position = alignment.InterpolateFast(tf);
+        m_HugoTransformRoot.rotation = alignment.GetOrientationFast(tf);
+    }
+
+    /// <summary>
+    /// Collects a pickup that the runner touches, unless it is left for others to collect.
+    /// </summary>
+    private void OnTriggerEnter(Collider other)
+    {
+        PickupBase pickup = other.GetComponent<PickupBase>();
+        if (pickup == null || (pickup.m_BehaviourFlags & PickupBase.eBehaviour.IgnoredByPickup) != 0) return;
+        pickup.OnPickup();
+        if ((pickup.m_BehaviourFlags & PickupBase.eBehaviour.DontDisableOnCollect) == 0) pickup.gameObject.SetActive(false);
     }
 
     public void StartRunning()
@@ -78,9 +114,13 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
         return m_HugoTransformRoot.position;
     }
 
+    /// <summary>
+    /// Puts the runner at the start of the current piece.
+    /// </summary>
     public void SetPositionAndOrientation(Vector3 position)
     {
         m_HugoTransformRoot.position = position;
+        m_TrackDistance = 0f;
     }
 
     public void ResetCamera()

@@ -7,6 +7,10 @@ public class TrackNode : MonoBehaviour
 {
     public ResourceMan.Context themeContext;
     public TrackRefBase trackInstance;
+    /// <summary>
+    /// The piece this one was placed from, whose pool it goes back to.
+    /// </summary>
+    public TrackRefBase trackPrefab;
     public TrackNode[] childNodes = new TrackNode[0];
 }
 

@@ -576,9 +576,9 @@ public partial class TrackRefBase : MonoBehaviour
                     return false;
                 }
 
-                // The x is measured in the connection point's own space; equal values pass, so two
-                // points at the same x are allowed.
-                var curX = curCon.transform.InverseTransformPoint(curCon.alignmentSplineCP.Position).x;
+                // The x is measured in the piece's space; equal values pass, so two points at the
+                // same x are allowed.
+                var curX = transform.InverseTransformPoint(curCon.alignmentSplineCP.Position).x;
                 if (curX < lastX)
                 {
                     if (logErrors) Debug.LogError(name + " TrackGeneration expects connection order to be left to right, left most being positioned further down the x axis. ", curCon.gameObject);
@@ -610,7 +610,7 @@ public partial class TrackRefBase : MonoBehaviour
 
                     for (int j = 0; j < curCon.laneCPs.Count; j++)
                     {
-                        if (j == i) continue;
+                        if (j == i || curCon.laneCPs[j] == null) continue;
 
                         if (curLaneCp.Spline == curCon.laneCPs[j].Spline)
                         {

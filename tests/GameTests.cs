@@ -47,7 +47,7 @@ namespace Game.Tests
 			}
 			GameController game = GameController.Instance;
 			Assert.Equal(GameController.State.MainMenu, game.state);
-			Assert.Equal(new[] { 0f, 0.5f, 1f }, progress);
+			Assert.Equal(new[] { 0f, 1f / 3f, 1f }, progress);
 			Assert.Equal("MainMenu", UIScreen.TopScreen.ScreenName);
 
 			int boards;

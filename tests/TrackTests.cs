@@ -159,6 +159,22 @@ namespace Game.Tests
 			EngineHost.Logs.Clear();
 			Assert.False(piece.ValidateSetupForReference());
 			Assert.Contains("cannot re-use lane splines", EngineHost.Logs[0].message);
+
+			// Outputs out of order, measured in the piece's space once the connection points sit on their splines.
+			piece.outputs[1].laneCPs.RemoveAt(1);
+			CurvySplineSegment left = piece.outputs[0].alignmentSplineCP;
+			piece.outputs[0].alignmentSplineCP = piece.outputs[1].alignmentSplineCP;
+			piece.outputs[1].alignmentSplineCP = left;
+			piece.UpdateConnectionPointPositions();
+			EngineHost.Logs.Clear();
+			Assert.False(piece.AreAllConnectionsSetup());
+			Assert.Contains("left to right", EngineHost.Logs[0].message);
+			piece.outputs[1].alignmentSplineCP = piece.outputs[0].alignmentSplineCP;
+			piece.outputs[0].alignmentSplineCP = left;
+			piece.inputs[0].laneCPs[1] = null;
+			EngineHost.Logs.Clear();
+			Assert.False(piece.AreAllConnectionsSetup());
+			Assert.Contains("lanes are not all setup", EngineHost.Logs[0].message);
 		}
 
 		[Fact]

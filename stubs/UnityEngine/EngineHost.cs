@@ -131,6 +131,13 @@ namespace UnityEngine
 				}
 		}
 
+		// The physics reports that two colliders have met: the scripts on each object get OnTriggerEnter with the other.
+		public static void Touch(Collider a, Collider b)
+		{
+			a.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+			b.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+		}
+
 		public static void RunFrames(int count, float deltaTime = 1f / 60f)
 		{
 			for (int i = 0; i < count; i++)
