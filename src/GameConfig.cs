@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using FuzzNetClient;
+using FuzzNetClient.HugoTrollRace2.Config;
 using MiniJSON;
 using UnityEngine;
 
@@ -10,6 +12,19 @@ public class HTR2GlobalConfig
     public static readonly HTR2GlobalConfig Instance = new HTR2GlobalConfig();
 
     public Dictionary<string, object> MessageManagementData;
+
+    /// <summary>
+    /// Asks the server for the game's settings and keeps their message management data.
+    /// </summary>
+    public void Request(BasicFuzzNetter fuzzNetter)
+    {
+        var request = new GetGlobalConfig();
+        request.fuzznetRequestCompleteCallback = answered =>
+        {
+            if (answered.fuzznetError == null) MessageManagementData = ((GetGlobalConfigResponse)answered.fuzznetResponse).MessageManagementData;
+        };
+        fuzzNetter.Send(request, new BasicFuzzNetter.Options { networkErrorAsFuzzNetError = true });
+    }
 }
 
 /// <summary>

@@ -663,6 +663,9 @@ using UnityEditor;
             {
                 StartCoroutine(RegisterForPushNotifications());
                 StoreDataCacheManager.GetCachedStoreData(fuzzNetter, OnStoreDataCacheManagerReady);
+                HTR2GlobalConfig.Instance.Request(fuzzNetter);
+                if (state == State.MainMenu)
+                    CheckCollectLeaderboard();
                 FacebookLoginManager.Singleton.RestoreFacebookSession(fuzzNetter, (ConnectFacebook facebookRequest) =>
                 {
                     UnityEngine.Debug.Log("[Facebook] RestoreFacebookSession callback was called.");
@@ -1153,6 +1156,10 @@ using UnityEditor;
                     HugoController.Instance.ResetVelocity();
                     HugoController.Instance.ResetSessionScoreMultipler();
                     MissionManager.Instance.ResetSessionProgress();
+                    MessageManager.Instance.ResetTriggerEvent();
+                    BackButtonFN = UI.Instance.ExitApplicationCallback;
+                    if (HasInternet)
+                        CheckCollectLeaderboard();
 
 					string zone = EffectsManager.Instance.FindZoneName(GetActiveThemeData().day);
 
@@ -1249,6 +1256,7 @@ using UnityEditor;
         {
             MoonBug.Log("[GameController] StartEndless");
             SetState(State.Endless);
+            MessageManager.Instance.OnNewRunStarted();
         }
 
         public void RestartGame(System.Action OnEndlessTrackReady)

@@ -5,6 +5,14 @@ using System;
 /// </summary>
 public class PauseMenu : UISingletonScreen<PauseMenu>
 {
+    /// <summary>
+    /// Hiding the menu, by its resume or its back button, sets the run going again.
+    /// </summary>
+    public override void HideMenu()
+    {
+        base.HideMenu();
+        UnityEngine.Time.timeScale = 1f;
+    }
 }
 
 /// <summary>

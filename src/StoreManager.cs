@@ -39,15 +39,22 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
         return System.Array.Find(StoreFronts, storeFront => storeFront.Name == storeFrontName);
     }
 
+    /// <summary>
+    /// Owns the item and the items it refers to.
+    /// </summary>
     public void MarkAsPurchased(StoreItem item)
     {
         User.Instance.Purchase(item.ItemId);
+        foreach (var reward in item.Rewards)
+        {
+            if (reward is ItemReferenceReward) User.Instance.Purchase(((ItemReferenceReward)reward).ItemId);
+        }
     }
 
     /// <summary>
-    /// Buys the item with its first cost. Coins or gems are taken at once and the item given: true. Real money
-    /// goes through the device's store, and PurchaseComplete follows if it is paid: false. Without enough coins or
-    /// gems the mini shop opens, and retry is called once the player has bought some: false.
+    /// Buys the item with its first cost. Coins, gems or the current character's tokens are taken at once and the
+    /// item given: true. Real money goes through the device's store, and PurchaseComplete follows if it is paid:
+    /// false. Without enough of them the mini shop opens, and retry is called once the player has bought some: false.
     /// </summary>
     public bool Purchase(StoreItem item, System.Action retry)
     {
@@ -58,8 +65,8 @@ public class StoreManager : SingletonMonoBehaviour<StoreManager>
             InAppPurchaseManager.Instance.PerformPurchase((InAppPurchaseCost)cost);
             return false;
         }
-        string currency = cost is GemPackage ? "Currency_Gems" : "Currency_Coins";
-        int price = cost is GemPackage ? ((GemPackage)cost).Gems : cost is CoinPackage ? ((CoinPackage)cost).Coins : 0;
+        string currency = cost is GemPackage ? "Currency_Gems" : cost is TokenPackage ? "Tokens_" + CharacterManager.Instance.CharacterName : "Currency_Coins";
+        int price = cost is GemPackage ? ((GemPackage)cost).Gems : cost is CoinPackage ? ((CoinPackage)cost).Coins : cost is TokenPackage ? ((TokenPackage)cost).Tokens : 0;
         int owned;
         User.Instance.GetSetting(currency, out owned);
         if (owned < price)

@@ -16,6 +16,8 @@ public class UI : SingletonMonoBehaviour<UI>
 
     public GameObject m_MainCameraGO;
 
+    private GameController.backButtonDelegate m_BackButtonBeforeWait;
+
     /// <summary>
     /// The page shown over a run.
     /// </summary>
@@ -71,12 +73,14 @@ public class UI : SingletonMonoBehaviour<UI>
 
     /// <summary>
     /// Shows or hides the "WaitPanel" over the screens while the game waits for the server; while it shows, the
-    /// back button cancels the wait.
+    /// back button cancels the wait, and once it is hidden the back button does what it did before.
     /// </summary>
     public void DisplayWaitPanelWithCancelButton(bool show)
     {
         DisplayPanel("WaitPanel", show);
-        if (GameController.Instance != null) GameController.Instance.BackButtonFN = show ? (GameController.backButtonDelegate)WaitBackButton : null;
+        if (GameController.Instance == null) return;
+        if (show) m_BackButtonBeforeWait = GameController.Instance.BackButtonFN;
+        GameController.Instance.BackButtonFN = show ? (GameController.backButtonDelegate)WaitBackButton : m_BackButtonBeforeWait;
     }
 
     private void WaitBackButton()

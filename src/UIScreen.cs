@@ -30,6 +30,8 @@ public class UIScreen : MonoBehaviour
     /// </summary>
     protected bool m_Popup;
 
+    private GameController.backButtonDelegate m_ReplacedBackButton;
+
     protected UI UiInstance { get { return SingletonMonoBehaviour<UI>.Instance; } }
 
     public bool IsScreenActive
@@ -46,21 +48,24 @@ public class UIScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the screen on top, where the back button closes it; once it is hidden, the back button leaves the game.
+    /// Shows the screen on top, where the back button closes it; once it is hidden, the back button does what it did
+    /// before.
     /// </summary>
     public virtual void ShowMenu()
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, true);
         s_Shown.Remove(this);
         if (!m_Popup) s_Shown.Add(this);
-        if (GameController.Instance != null) GameController.Instance.BackButtonFN = BackButton;
+        if (GameController.Instance == null) return;
+        if (GameController.Instance.BackButtonFN != BackButton) m_ReplacedBackButton = GameController.Instance.BackButtonFN;
+        GameController.Instance.BackButtonFN = BackButton;
     }
 
     public virtual void HideMenu()
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, false);
         s_Shown.Remove(this);
-        if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = UiInstance.ExitApplicationCallback;
+        if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = m_ReplacedBackButton;
     }
 
     protected virtual void BackButton()

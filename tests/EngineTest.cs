@@ -14,6 +14,7 @@ namespace Game.Tests
 		{
 			EngineHost.Reset();
 			MySDKCaller.Billing.Instance.Operator = string.Empty;
+			HTR2GlobalConfig.Instance.MessageManagementData = null;
 			// BadgeManager shares its buttons' references in a static list, which one game session keeps.
 			((System.Collections.IList)typeof(BadgeManager.ScreenButtonReferenceWithCallback.ScreenButtonReference)
 				.GetField("m_activeReferences", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();

@@ -64,11 +64,46 @@ namespace Game.Tests
 
 			UI.Instance.DisplayPanel("Later", false);
 			game.tutorialComplete = true;
-			messages.OnNewRunStarted();
-			messages.OnNewRunStarted();
-			messages.ResetTriggerEvent();
+			game.StartCoroutine(game.FinishInitialisingTrack());
+			EngineHost.RunFrames(10);
+			for (int run = 0; run < 2; run++)
+			{
+				game.GameIntro();
+				game.StartEndless();
+				game.ExitGame(null);
+			}
 			EngineHost.RunFrame();
 			Assert.Equal("Veteran", messages.GetActiveMessage().panelName);
+		}
+
+		[Fact]
+		public void MessageHoursCountFromTheFirstPlayOnADeviceAheadOfUtc()
+		{
+			string zone = System.Environment.GetEnvironmentVariable("TZ");
+			System.Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+			System.TimeZoneInfo.ClearCachedData();
+			try
+			{
+				StartGame();
+				User.Instance.SetSetting("PurchaseTutorialComplete", true);
+				User.Instance.SetSetting("FirstPlayedDate", FuzzNetTime.DateTimeToEpoch(System.DateTime.UtcNow.AddHours(-20), false));
+				MessageManager messages = MessageManager.Instance;
+				foreach (string name in new[] { "Daily", "Soon" })
+				{
+					Panel(name, UI.Instance.transform);
+					messages.MessageTypes.Add(Type(name));
+					messages.CreateMessage(name);
+				}
+				messages.MessageTypes[1].firstShownHours = 24f;
+				messages.MessageTypes[2].firstShownHours = 12f;
+				EngineHost.RunFrame();
+				Assert.Equal("Soon", messages.GetActiveMessage().panelName);
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("TZ", zone);
+				System.TimeZoneInfo.ClearCachedData();
+			}
 		}
 
 		[Fact]

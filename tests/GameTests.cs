@@ -98,7 +98,7 @@ namespace Game.Tests
 			bool exited = false;
 			game.BackButtonFN = () => { };
 			game.ExitGame(() => exited = true);
-			Assert.True(exited && game.BackButtonFN == null);
+			Assert.True(exited && game.BackButtonFN == (GameController.backButtonDelegate)UI.Instance.ExitApplicationCallback);
 			Assert.Equal(0f, HugoController.Instance.Distance);
 			game.RestartGame(null);
 			Assert.Equal(new[] { "exit MainMenu", "begin Intro", "exit Intro", "begin Endless", "exit Endless", "begin Death", "exit Death", "begin Result",
@@ -119,8 +119,12 @@ namespace Game.Tests
 			EngineHost.SetApplicationPaused(false);
 			Assert.True(PauseMenu.Instance.IsScreenActive);
 			Assert.Equal(0f, Time.timeScale);
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.RunFrame();
+			Assert.False(PauseMenu.Instance.IsScreenActive);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Null(game.BackButtonFN);
 
-			Time.timeScale = 1f;
 			game.SkipPauseOnNextResume(true);
 			EngineHost.SetApplicationPaused(true);
 			EngineHost.SetApplicationPaused(false);
@@ -137,24 +141,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ServerSettingsForTheRewardBoxAndFriendsRaceCounts()
+		public void ServerSettingsForTheRewardBoxMessagesAndFriendsRaceCountsOnceOnline()
 		{
 			FuzzNetClient.FuzzNetServer.Handle<MysteryBoxRequest>(r => new MysteryBoxResponse
 			{
 				IsEnabled = true, MaxAdViews = 5,
 				PrizeList = new[] { new MysteryBoxPrizeData { prizeName = "MysteryBox_Gem", probability = 1, quantityMin = 2, quantityMax = 4 } }
 			});
+			FuzzNetClient.FuzzNetServer.Handle<GetFriendRaceCounts>(r => new GetFriendRaceCountsResponse
+			{
+				FriendCounters = new[] { Counter("ann", 50), Counter("bob", 49), Counter("cat", 70) }
+			});
+			FuzzNetClient.FuzzNetServer.Handle<FuzzNetClient.HugoTrollRace2.Config.GetGlobalConfig>(r => new FuzzNetClient.HugoTrollRace2.Config.GetGlobalConfigResponse
+			{
+				MessageManagementData = new Dictionary<string, object> { { "MaxPopupsPerScreen", 2 } }
+			});
+			FuzzNetClient.FuzzNetServer.Handle<FuzzNetClient.Serviceside.Ping>(r => new FuzzNetClient.EmptyResponse());
 			GameController game = StartGame();
 			MysteryBoxManager boxes = MysteryBoxManager.Instance;
 			Assert.Equal("MysteryBox_Gem", Assert.Single(boxes.mysteryBoxLite.m_rarities[0].prizes).m_Id);
 			Assert.Equal(5, boxes.RewardBoxMax);
 
-			FuzzNetClient.FuzzNetServer.Handle<GetFriendRaceCounts>(r => new GetFriendRaceCountsResponse
-			{
-				FriendCounters = new[] { Counter("ann", 50), Counter("bob", 49), Counter("cat", 70) }
-			});
-			game.CheckCollectLeaderboard();
 			EngineHost.RunFrames(2);
+			Assert.True(game.HasInternet);
+			game.MainMenu(true);
+			Assert.Equal(2, MessageManager.Instance.m_MaxTriggersPerScreen);
 			BadgeManager badges = BadgeManager.Instance;
 			foreach (var friend in new[] { "ann", "cat" })
 				Assert.True(badges.HasMatchingPath(FriendPath(friend)));

@@ -203,7 +203,7 @@ namespace Game.Tests
 
 			Assert.True(hunt.CanUpsellReward());
 			hunt.EquipReward(hunt.RewardProduct);
-			Assert.True(User.Instance.CheckPurchase(30));
+			Assert.True(User.Instance.CheckPurchase(30) && User.Instance.CheckPurchase(31));
 			string outfit;
 			Assert.True(User.Instance.GetSetting("Outfit_Hugo_Gear", out outfit) && outfit == "Jacket_1");
 			Assert.False(hunt.CanUpsellReward());

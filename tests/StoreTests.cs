@@ -23,6 +23,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATokenPriceIsTakenFromTheCurrentCharactersTokens()
+		{
+			StartGame();
+			User.Instance.SetSetting("Tokens_Hugo", 5);
+			StoreItem cap = new StoreItem { ItemId = 40, Name = "Cap", Costs = new Package[] { new TokenPackage { Tokens = 3 } } };
+			Assert.True(StoreManager.Instance.Purchase(cap, null));
+			int tokens;
+			User.Instance.GetSetting("Tokens_Hugo", out tokens);
+			Assert.Equal(2, tokens);
+			Assert.True(User.Instance.CheckPurchase(40));
+		}
+
+		[Fact]
 		public void CachedStoreDataComesFromTheShippedFilesWithoutAClient()
 		{
 			GetStoreFrontsResponse shipped = Fetch(null);

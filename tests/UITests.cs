@@ -17,6 +17,30 @@ namespace Game.Tests
 			return ui;
 		}
 
+		static void PressBack()
+		{
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.RunFrame();
+		}
+
+		[Fact]
+		public void BackButtonGoesBackToWhatEachClosedScreenOrWaitReplaced()
+		{
+			StartGame();
+			UIScreen gifts = Screen<UIScreen>("Gifts");
+			UIScreen picker = Screen<UIScreen>("Picker");
+			gifts.ShowMenu();
+			picker.ShowMenu();
+			PressBack();
+			Assert.False(picker.IsScreenActive);
+			Assert.True(gifts.IsScreenActive);
+			UI.Instance.DisplayWaitPanelWithCancelButton(true);
+			UI.Instance.DisplayWaitPanelWithCancelButton(false);
+			PressBack();
+			Assert.False(gifts.IsScreenActive);
+			Assert.True(GameController.Instance.BackButtonFN == (GameController.backButtonDelegate)UI.Instance.ExitApplicationCallback);
+		}
+
 		[Fact]
 		public void UIUtilPlaysTweenGroupsAndSetsDepths()
 		{

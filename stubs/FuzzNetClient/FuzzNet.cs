@@ -176,10 +176,11 @@ public static class FuzzNetTime
 
 	public static long DateTimeToEpoch(DateTime time) { return DateTimeToEpoch(time, true); }
 
-	// With convertToUtc, a local time is converted first; without, its clock reading is taken as UTC.
+	// A local time is converted first, and so is one of unspecified kind with convertToUtc; otherwise its clock
+	// reading is taken as UTC.
 	public static long DateTimeToEpoch(DateTime time, bool convertToUtc)
 	{
-		DateTime utc = convertToUtc ? time.ToUniversalTime() : DateTime.SpecifyKind(time, DateTimeKind.Utc);
+		DateTime utc = convertToUtc || time.Kind == DateTimeKind.Local ? time.ToUniversalTime() : DateTime.SpecifyKind(time, DateTimeKind.Utc);
 		return (long)(utc - Epoch).TotalMilliseconds;
 	}
 

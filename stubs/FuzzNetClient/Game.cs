@@ -268,6 +268,30 @@ namespace FuzzNetClient.Bulletin.Core
 	}
 }
 
+namespace FuzzNetClient.HugoTrollRace2.Config
+{
+	public class GetGlobalConfig : FuzzNetRequest
+	{
+		protected internal override FuzzNetResponse CreateResponse() { return new GetGlobalConfigResponse(); }
+	}
+
+	// The settings for the whole game: how the game's messages are paced, as a JSON object.
+	public class GetGlobalConfigResponse : FuzzNetResponse
+	{
+		public Dictionary<string, object> MessageManagementData;
+
+		protected override Dictionary<string, object> SerialiseData()
+		{
+			return new Dictionary<string, object> { { "MessageManagementData", MessageManagementData } };
+		}
+
+		public override void Deserialise(Dictionary<string, object> data)
+		{
+			MessageManagementData = data.ContainsKey("MessageManagementData") ? data["MessageManagementData"] as Dictionary<string, object> : null;
+		}
+	}
+}
+
 namespace FuzzNetClient.HugoTrollRace2.GameBulletins
 {
 	// A sale pushed to the player, running between two server times (milliseconds since 1970).
