@@ -1,16 +1,20 @@
 using System.Collections.Generic;
 using FuzzNetClient;
 using FuzzNetClient.Bulletin.Core;
+using FuzzNetClient.HugoTrollRace2.Gifting;
 
 /// <summary>
 /// Fetches the player's bulletins, the server's messages to them, hands each to what deals with its kind (a push
-/// sale to PushSaleMgr) and keeps them.
+/// sale to PushSaleMgr, a received gift to the gift box page, one at a time) and keeps them.
 /// </summary>
 public class BulletinManager
 {
     public static readonly BulletinManager Instance = new BulletinManager();
 
     public readonly List<Bulletin> Bulletins = new List<Bulletin>();
+
+    private readonly Queue<GiftBulletin> m_Gifts = new Queue<GiftBulletin>();
+    private bool m_ShowingGift;
 
     public void RequestBulletins()
     {
@@ -29,7 +33,18 @@ public class BulletinManager
         {
             var sale = bulletin as FuzzNetClient.HugoTrollRace2.GameBulletins.PushSalesBulletin;
             if (sale != null) PushSaleMgr.Instance.OnBulletin(sale);
+            if (bulletin is GiftBulletin) m_Gifts.Enqueue((GiftBulletin)bulletin);
             Bulletins.Add(bulletin);
         }
+        if (!m_ShowingGift) ShowNextGift();
+    }
+
+    /// <summary>
+    /// Shows the next received gift on the gift box page; once the page calls back, the one after it.
+    /// </summary>
+    private void ShowNextGift()
+    {
+        m_ShowingGift = m_Gifts.Count > 0;
+        if (m_ShowingGift) GiftBoxPage.Instance.ShowMenu(m_Gifts.Dequeue(), received => ShowNextGift());
     }
 }

@@ -130,6 +130,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
     public void GiftTheGift( LeaderboardEntry entry )
     {
+        MysteryBoxPrizeDistribution.MysteryBoxPrize gift = mysteryBoxReward;
         // Show Gifted
         SendGift sendGiftRequest = new SendGift()
         {
@@ -155,8 +156,8 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
                         parameters = new Dictionary<string, string>();
                         parameters.Add("status", "gifted");
-                        parameters.Add("gift", mysteryBoxReward.m_Id);
-                        parameters.Add("quantity",mysteryBoxReward.quantityAwarded.ToString());
+                        parameters.Add("gift", gift.m_Id);
+                        parameters.Add("quantity",gift.quantityAwarded.ToString());
 
                         MetricsManager.LogEventWithParameters("Gifting", parameters);
                     }
@@ -310,8 +311,6 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
         // Track that the gifts were skipped
         if (m_Mode == GiftingMode.Give)
         {
-            SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected--;
-
             if (mysteryBoxReward != null)
             {
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
@@ -322,6 +321,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
             }
             else
             {
+                SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected--;
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("status", "gifted");
                 parameters.Add("gift", "Unknown");
@@ -335,13 +335,16 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
     public void RewardContinuePressed()
     {
-        SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected--;
-        if (m_GiftRecieveCallback != null)
+        System.Action<bool> callback = m_GiftRecieveCallback;
+        if( mysteryBoxPrize != null )
         {
-            m_GiftRecieveCallback(true);
+            Destroy(mysteryBoxPrize.gameObject);
         }
-
-        SkipPressed();
+        MysteryBoxExitCallback();
+        if (callback != null)
+        {
+            callback(true);
+        }
     }
 
     void MysteryBoxFadeToBlackComplete()

@@ -23,12 +23,13 @@ public class PushSaleMgr : SingletonMonoBehaviour<PushSaleMgr>
 		User.Instance.GetSetting("PushSale LastSeen", out lastSeenIdentifier);
 
 		string saleData;
-		// Restores the last stored sale at start-up and shows it again if it has not been marked
-		// seen and has not expired. It does not restore activeSale.
+		// Restores the last stored sale at start-up as the active sale, and shows it again if it has
+		// not been marked seen and has not expired.
 		if (User.Instance.GetSetting("PushSale", out saleData))
 		{
 			bul.PushSalesBulletin sale = new bul.PushSalesBulletin();
 			sale.Deserialise(Json.Deserialize(saleData) as Dictionary<string, object>);
+			activeSale = sale;
 
             //if this is a sale we have not see before AND it's not expired, let us know about it!
             if (lastSeenIdentifier != sale.Identifier && sale.EndTimestamp > FuzzNetTime.DateTimeToEpoch(FuzzNetTime.UtcNow)) {

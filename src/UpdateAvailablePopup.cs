@@ -47,6 +47,7 @@ public class UpdateAvailablePopup : UISingletonScreen<UpdateAvailablePopup>, IMe
 	/// </summary>
 	public void MessageSetup(MessageManager.MessageData pMsg)
 	{
+		gotText = false;
 		//blank the labels
 		title.text = string.Empty;
 		content1.text = string.Empty;

@@ -85,7 +85,10 @@ namespace Game.Tests
 			cutscenes.m_SubCutsceneCameraGameObject = new GameObject("SubCamera");
 			cutscenes.m_SubCutsceneCamera = cutscenes.m_SubCutsceneCameraGameObject.AddComponent<Camera>();
 			UI.Instance.m_MainCameraGO = CameraController.Instance.mainCamera.gameObject;
-			Screen<GiftBoxGive>("GiftBoxGive");
+			GiftBoxGive give = Wire(Screen<GiftBoxGive>("GiftBoxGive"));
+			GameObject row = new GameObject("Row", typeof(UIButton));
+			Child<UILabel>(row.transform, "Name");
+			give.m_FriendTemplate = EngineHost.MakePrefab(row);
 			GiftBoxPage page = Wire(Screen<GiftBoxPage>("GiftBoxInternal"));
 			page.CharacterHackTransform = new GameObject("Stage").transform;
 			page.mysteryBoxScaleAnimation = Linear(1f, 1f);
@@ -116,31 +119,46 @@ namespace Game.Tests
 			EngineHost.RunFrames(2);
 			GiftBoxGive give = GiftBoxGive.Instance;
 			Assert.Equal("MysteryBox_Gem", give.Prize.m_Id);
-			give.SendTo(give.Friends[1]);
+			UIButton annRow = give.m_FriendTable.transform.Find("Friend_ann").GetComponent<UIButton>();
+			Assert.Equal("ANN", annRow.GetComponentInChildren<UILabel>().text);
+			annRow.SendMessage("OnClick");
 			EngineHost.RunFrames(2);
 			Assert.Equal("MysteryBox_Gem " + give.Prize.quantityAwarded + " ann", Assert.Single(sent));
 			Assert.Equal("GiftSentMessage", Message.Instance.m_Body.text);
 			Assert.True(page.IsScreenActive);
+			Assert.DoesNotContain(EngineHost.Logs, l => l.type == LogType.Exception);
 
 			page.SendMessage("BackButton");
 			Assert.Equal(1, hugo.GiftBoxesCollected);
+			page.OpenPressed();
 			page.SkipPressed();
 			Assert.Equal(0, hugo.GiftBoxesCollected);
 			Assert.False(page.IsScreenActive);
 			Assert.True(UI.Instance.m_MainCameraGO.activeSelf && !CameraController.Instance.CurveWorld);
 
-			bool? received = null;
-			hugo.GiftBoxesCollected = 1;
-			page.ShowMenu(new GiftBulletin { Identifier = "g1", GiftType = "MysteryBox_Gem", Quantity = 4, Sender = new ServerUser { DisplayName = "Ann" } }, ok => received = ok);
-			page.OpenPressed();
-			int gems;
-			User.Instance.GetSetting("Currency_Gems", out gems);
-			Assert.Equal(4, gems);
+			// Gifts received from friends once the game is online, one after the other, with boxes of the player's own waiting.
+			hugo.GiftBoxesCollected = 2;
+			FuzzNetServer.Handle<GetBulletins>(r => new GetBulletinsResponse { Bulletins = new Bulletin[] { Gift("g1", 4), Gift("g2", 1) } });
+			FuzzNetServer.Handle<FuzzNetClient.Serviceside.Ping>(r => new EmptyResponse());
+			EngineHost.RunFrames(400);
+			foreach (int total in new[] { 4, 5 })
+			{
+				Assert.True(page.IsScreenActive);
+				page.OpenPressed();
+				int gems;
+				User.Instance.GetSetting("Currency_Gems", out gems);
+				Assert.Equal(total, gems);
+				page.RewardContinuePressed();
+			}
 			EngineHost.RunFrames(2);
-			Assert.Equal("read g1", sent[1]);
-			page.RewardContinuePressed();
-			Assert.True(received.Value);
+			Assert.Equal(new[] { "read g1", "read g2" }, sent.GetRange(1, 2));
+			Assert.Equal(2, hugo.GiftBoxesCollected);
 			Assert.False(page.IsScreenActive);
+		}
+
+		static GiftBulletin Gift(string id, int gems)
+		{
+			return new GiftBulletin { Identifier = id, GiftType = "MysteryBox_Gem", Quantity = gems, Sender = new ServerUser { DisplayName = "Ann" } };
 		}
 
 		static WeeklyHuntManager Hunt(int daysAgo)

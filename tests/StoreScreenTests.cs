@@ -84,13 +84,20 @@ namespace Game.Tests
 			sales.MarkAsSeen();
 
 			Object.DestroyImmediate(sales.gameObject);
-			new GameObject("Sales").AddComponent<PushSaleMgr>();
+			sales = new GameObject("Sales").AddComponent<PushSaleMgr>();
+			EngineHost.RunFrame();
+			Assert.False(popup.IsScreenActive);
+			MessageManager.Instance.ResetTriggerEvent();
+			sales.OnBulletin(Sale("spring", 2));
 			EngineHost.RunFrame();
 			Assert.False(popup.IsScreenActive);
 			User.Instance.SetSetting("PushSale LastSeen", "winter");
-			new GameObject("Sales").AddComponent<PushSaleMgr>();
+			sales = new GameObject("Sales").AddComponent<PushSaleMgr>();
 			EngineHost.RunFrame();
 			Assert.True(popup.IsScreenActive);
+			sales.MarkAsSeen();
+			string seen;
+			Assert.True(User.Instance.GetSetting("PushSale LastSeen", out seen) && seen == "spring");
 		}
 
 		[Fact]
@@ -256,6 +263,11 @@ namespace Game.Tests
 			Assert.Equal(new[] { "zh: update", "New tracks!", "" }, new[] { labels[0].text, labels[1].text, labels[2].text });
 			popup.OnUpdateClicked();
 			Assert.Contains(EngineHost.Logs, l => l.message == "Application.OpenURL: market://details?id=com.example.trollrace2");
+
+			FuzzNetServer.Handle<GetLocalisedStrings>(r => { r.fuzznetError = new FuzzNetError("down"); return null; });
+			popup.MessageSetup(null);
+			EngineHost.RunFrames(2);
+			Assert.False(popup.ReadyToDisplayMessage());
 		}
 	}
 }
