@@ -197,16 +197,16 @@ public class FxMath
         {
             return sin_lookup(i2, mod);
         }
-        else if (i2 <= 180)
+        else if (i2 < 180)
         {
-            return sin_lookup(180 - i2, mod);
+            return mod > 0 ? sin_lookup(179 - i2, 10 - mod) : sin_lookup(180 - i2, mod);
         }
         else if (i2 <= 270)
         {
             return -sin_lookup((i2 - 180), mod);
         }
         {
-            return -sin_lookup((360 - i2), mod);
+            return -(mod > 0 ? sin_lookup(359 - i2, 10 - mod) : sin_lookup(360 - i2, mod));
         }
     }
 

@@ -13,6 +13,11 @@ public class PickupZRotate : MonoBehaviour
 	{
 
 	}
+
+	public void OnEnable()
+	{
+		_animTime = 0;
+	}
 	
 	void Update() 
 	{

@@ -16,9 +16,10 @@ public class UnscaledTimeParticles : MonoBehaviour
     {
         for (Int32 i = 0; i < systems.Length; ++i)
         {
-            // Unscaled delta keeps effects moving while Time.timeScale is zero; child systems are
-            // stepped too, and restart false continues from the current state.
-            systems[i].Simulate(Time.unscaledDeltaTime * speed, true, false);
+            // Unscaled delta keeps effects moving while Time.timeScale is zero; each system, children
+            // included, is in the list, so each is stepped alone, and restart false continues from
+            // the current state.
+            systems[i].Simulate(Time.unscaledDeltaTime * speed, false, false);
         }
     }
 }

@@ -64,20 +64,32 @@ namespace Game.Tests
 			PickupZRotate spin = AddInactive<PickupZRotate>(new GameObject("Gem"), z => z.m_ZRotate = Linear(2f, 2f));
 			EngineHost.RunFrame(1f);
 			Assert.Equal(5f, spin.transform.localEulerAngles.z, 3);
+			// A pooled pickup enabled again starts its curve over.
+			spin.gameObject.SetActive(false);
+			spin.gameObject.SetActive(true);
+			EngineHost.RunFrame(0.5f);
+			Assert.Equal(2.5f, spin.transform.localEulerAngles.z, 3);
 		}
 
 		[Fact]
 		public void AnimateUVsScrollsAndWraps()
 		{
+			// Lava and mud share one material; each scrolls a copy of its own.
+			Material shared = new Material();
 			GameObject water = new GameObject("Water");
-			water.AddComponent<Renderer>();
+			water.AddComponent<Renderer>().sharedMaterial = shared;
 			AnimateUVs uvs = water.AddComponent<AnimateUVs>();
 			uvs.speed = new Vector2(0.75f, -0.75f);
 			uvs.hasBumpMap = false;
+			GameObject mud = new GameObject("Mud");
+			mud.AddComponent<Renderer>().sharedMaterial = shared;
+			mud.AddComponent<AnimateUVs>().speed = new Vector2(0.25f, 0f);
 			EngineHost.RunFrame(1f);
 			EngineHost.RunFrame(1f);
 			Material material = water.GetComponent<Renderer>().material;
 			Assert.Equal(new Vector2(0.5f, -0.5f), material.GetTextureOffset("_MainTex"));
+			Assert.Equal(new Vector2(0.5f, 0f), mud.GetComponent<Renderer>().material.GetTextureOffset("_MainTex"));
+			Assert.Equal(Vector2.zero, shared.GetTextureOffset("_MainTex"));
 			Assert.Equal(Vector2.zero, material.GetTextureOffset("_BumpMap"));
 			uvs.hasBumpMap = true;
 			EngineHost.RunFrame(1f);
@@ -92,10 +104,11 @@ namespace Game.Tests
 			sparks.transform.parent = root.transform;
 			sparks.SetActive(false);
 			ParticleSystem system = sparks.AddComponent<ParticleSystem>();
+			ParticleSystem smoke = root.AddComponent<ParticleSystem>();
 			root.AddComponent<UnscaledTimeParticles>().speed = 2f;
 			Time.timeScale = 0f;
 			EngineHost.RunFrame(0.5f);
-			Assert.Equal(1f, system.time);
+			Assert.Equal(new[] { 1f, 1f }, new[] { smoke.time, system.time });
 		}
 
 		[Fact]

@@ -9,14 +9,6 @@ namespace Game.Tests
 	// Screen capture, camera effects and cutscenes.
 	public class CutsceneTests : EngineTest
 	{
-		class LifecycleRecorder : MonoBehaviour
-		{
-			public List<string> calls = new List<string>();
-			void Start() { calls.Add("Start"); }
-			void Update() { calls.Add("Update"); }
-			void LateUpdate() { calls.Add("LateUpdate"); }
-		}
-
 		[Fact]
 		public void ScreenCaptureGivesATextureOfTheAskedSizeAndRestoresTheCamera()
 		{
@@ -41,13 +33,22 @@ namespace Game.Tests
 			Assert.Equal(16f / 9f, camera.aspect);
 			Assert.Equal(CameraClearFlags.SolidColor, camera.clearFlags);
 
+			// The panel's widgets are started and updated before the capture: a badge takes its place at the top right.
 			UIPanel panel = new GameObject("Panel").AddComponent<UIPanel>();
-			LifecycleRecorder recorder = panel.gameObject.AddComponent<LifecycleRecorder>();
+			panel.gameObject.AddComponent<UIWidget>();
+			UIWidget badge = Child<UIWidget>(panel, "Badge");
+			foreach (UIWidget.AnchorPoint anchor in new[] { badge.leftAnchor, badge.rightAnchor, badge.topAnchor, badge.bottomAnchor })
+			{
+				anchor.target = panel.transform;
+				anchor.relative = 1f;
+			}
+			badge.rightAnchor.absolute = badge.topAnchor.absolute = 20;
 			panel.gameObject.SetActive(false);
 			Texture2D reused = new Texture2D(8, 8);
 			Assert.Same(reused, capture.CaptureScreenshotUI(camera, panel, 16, reused));
 			Assert.Equal(8, reused.width);
-			Assert.Equal(new[] { "Start", "Update", "LateUpdate" }, recorder.calls);
+			Assert.Equal(new Vector3(60f, 60f, 0f), badge.transform.localPosition);
+			Assert.DoesNotContain(EngineHost.Logs, l => l.message.Contains("has no receiver"));
 			Assert.False(panel.gameObject.activeSelf);
 		}
 

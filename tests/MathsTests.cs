@@ -27,7 +27,12 @@ namespace Game.Tests
 			Assert.Equal(FxMath.One, FxMath.Cos(0));
 			// Between table entries the tenths of a degree are interpolated: sin(0.084) is 343.6 in fx.
 			Assert.InRange(FxMath.Sin(FxMath.ToFixed(0.084f)), 341, 345);
-			Assert.InRange(FxMath.Sin(FxMath.ToFixed(2.5f)), 2445 - 40, 2451 + 40);
+			// In every quadrant, for sin and for cos, which is sin a quarter turn on.
+			for (float angle = -3.2f; angle < 6.3f; angle += 0.01f)
+			{
+				Assert.InRange(FxMath.Sin(FxMath.ToFixed(angle)) - Math.Sin(angle) * FxMath.One, -9, 9);
+				Assert.InRange(FxMath.Cos(FxMath.ToFixed(angle)) - Math.Cos(angle) * FxMath.One, -9, 9);
+			}
 		}
 
 		[Fact]

@@ -13,6 +13,14 @@ public class UIPanel : MonoBehaviour
 
 	public Transform cachedTransform { get { return transform; } }
 
+	// NGUI's panel starts, updates and, late in the frame, builds what its widgets draw; drawing is not modelled
+	// here, so these keep nothing.
+	void Start() { }
+
+	void Update() { }
+
+	void LateUpdate() { }
+
 	// Bottom-left, top-left, top-right and bottom-right corners of the clipped area, moved by clipOffset.
 	public Vector3[] localCorners
 	{

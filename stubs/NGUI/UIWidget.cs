@@ -30,6 +30,11 @@ public class UIWidget : MonoBehaviour
 		set { color.a = value; }
 	}
 
+	// As in NGUI, a widget takes its anchors when it starts and again each frame.
+	void Start() { UpdateAnchors(); }
+
+	void Update() { UpdateAnchors(); }
+
 	// Moves and sizes the widget to its anchors, given in the space of the left anchor's target.
 	public void UpdateAnchors()
 	{

@@ -91,6 +91,15 @@ namespace UnityEngine
 	{
 		Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
 
+		public Material() { }
+
+		// A copy of the source with settings of its own.
+		public Material(Material source)
+		{
+			name = source.name;
+			m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
+		}
+
 		public void SetTextureOffset(string name, Vector2 offset) { m_Offsets[name] = offset; }
 
 		public Vector2 GetTextureOffset(string name)
@@ -124,7 +133,7 @@ namespace UnityEngine
 			{
 				if (!m_OwnMaterial)
 				{
-					sharedMaterial = sharedMaterial != null ? (Material)Instantiate(sharedMaterial) : new Material();
+					sharedMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material();
 					m_OwnMaterial = true;
 				}
 				return sharedMaterial;
