@@ -5,13 +5,11 @@ using FuzzNetClient.HugoTrollRace2.Gifting;
 
 /// <summary>
 /// Fetches the player's bulletins, the server's messages to them, hands each to what deals with its kind (a push
-/// sale to PushSaleMgr, a received gift to the gift box page, one at a time) and keeps them.
+/// sale to PushSaleMgr, a received gift to the gift box page, one at a time).
 /// </summary>
 public class BulletinManager
 {
     public static readonly BulletinManager Instance = new BulletinManager();
-
-    public readonly List<Bulletin> Bulletins = new List<Bulletin>();
 
     private readonly Queue<GiftBulletin> m_Gifts = new Queue<GiftBulletin>();
     private bool m_ShowingGift;
@@ -34,7 +32,6 @@ public class BulletinManager
             var sale = bulletin as FuzzNetClient.HugoTrollRace2.GameBulletins.PushSalesBulletin;
             if (sale != null) PushSaleMgr.Instance.OnBulletin(sale);
             if (bulletin is GiftBulletin) m_Gifts.Enqueue((GiftBulletin)bulletin);
-            Bulletins.Add(bulletin);
         }
         if (!m_ShowingGift) ShowNextGift();
     }

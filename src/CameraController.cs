@@ -15,7 +15,6 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
     public Transform mainCameraTransform { get { return mainCamera.transform; } }
 
     public string CurrentBehaviour { get; private set; }
-    public float TransitionTime { get; private set; }
 
     public void BeginUse(string behaviourName, bool doTransition)
     {
@@ -25,6 +24,5 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
     public void BeginUse(string behaviourName, float transitionTime)
     {
         CurrentBehaviour = behaviourName;
-        TransitionTime = transitionTime;
     }
 }

@@ -8,8 +8,6 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
 {
     public TransitionList[] m_Zones = new TransitionList[0];
 
-    public TransitionList CurrentZone { get; private set; }
-
     /// <summary>
     /// The name of the zone of the theme context, or null when there is none.
     /// </summary>
@@ -27,8 +25,6 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
         foreach (var zone in m_Zones)
         {
             if (zone.zoneName != zoneName) continue;
-            CurrentZone = new TransitionList();
-            CurrentZone.CopyFrom(zone);
             if (zone.audioChange && MusicBehaviour.Instance != null)
             {
                 MusicBehaviour.Instance.playing = zone.m_Music;

@@ -6,11 +6,9 @@ using UnityEngine;
 public class FollowManager : SingletonMonoBehaviour<FollowManager>
 {
     public float Distance { get; private set; }
-    public Transform Follower { get; private set; }
 
     public void UpdateDistance(float distance, Transform follower)
     {
         Distance = distance;
-        Follower = follower;
     }
 }

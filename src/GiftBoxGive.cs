@@ -13,27 +13,24 @@ public class GiftBoxGive : UISingletonScreen<GiftBoxGive>
 
     private Action<bool> m_Callback;
 
-    public MysteryBoxPrizeDistribution.MysteryBoxPrize Prize { get; private set; }
-    public LeaderboardEntry[] Friends { get; private set; }
-
     public void SetGiftingCallback(Action<bool> callback)
     {
         m_Callback = callback;
     }
 
+    /// <summary>
+    /// Shows the friends to send the prize to; the gift box page sends its own prize.
+    /// </summary>
     public void Display(MysteryBoxPrizeDistribution.MysteryBoxPrize prize)
     {
-        Prize = prize;
-        Friends = new LeaderboardEntry[0];
         ShowMenu();
         LeaderboardHelper.GetFriendsLeaderboard(false, ShowFriends);
     }
 
     private void ShowFriends(LeaderboardEntry[] entries)
     {
-        Friends = entries ?? new LeaderboardEntry[0];
         Generic.DestroyChildren(m_FriendTable.transform);
-        foreach (LeaderboardEntry friend in Friends)
+        foreach (LeaderboardEntry friend in entries ?? new LeaderboardEntry[0])
         {
             GameObject row = (GameObject)Instantiate(m_FriendTemplate);
             row.name = "Friend_" + friend.User.Identifier;

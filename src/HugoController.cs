@@ -45,7 +45,6 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
     /// The distance covered in the last frame.
     /// </summary>
     public float DrivingVelocityDelta { get; private set; }
-    public float SessionScoreMultiplier { get; private set; }
     public Vector3? RespawnPoint { get; set; }
 
     private float m_TrackDistance;
@@ -56,7 +55,6 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
         if (m_HugoTransformRoot == null) m_HugoTransformRoot = transform;
         if (m_HugoTransform == null) m_HugoTransform = m_HugoTransformRoot;
         ResetVelocity();
-        ResetSessionScoreMultipler();
     }
 
     private void Update()
@@ -144,9 +142,11 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
         Velocity = m_StartVelocity;
     }
 
+    /// <summary>
+    /// No score multiplier is kept for the session, so there is nothing to reset.
+    /// </summary>
     public void ResetSessionScoreMultipler()
     {
-        SessionScoreMultiplier = 1f;
     }
 
     /// <summary>

@@ -7,8 +7,6 @@ public class PickupManager : SingletonMonoBehaviour<PickupManager>
 {
     private readonly List<PickupBase> m_ActivePickups = new List<PickupBase>();
 
-    public IList<PickupBase> ActivePickups { get { return m_ActivePickups; } }
-
     public void CollectionRegisterPickup(PickupBase pickup)
     {
         if (!m_ActivePickups.Contains(pickup)) m_ActivePickups.Add(pickup);

@@ -31,11 +31,11 @@ namespace ResourceMan
     {
         public static ResMan Instance { get; set; }
 
-        private readonly List<string> m_LoadedThemes = new List<string>();
-
+        /// <summary>
+        /// Assets load when asked for, from Resources, so a theme has no index to read ahead.
+        /// </summary>
         public void LoadThemeIndex(string themeName)
         {
-            if (!m_LoadedThemes.Contains(themeName)) m_LoadedThemes.Add(themeName);
         }
 
         public T LoadObjectWithContext<T>(Context context, string objectName) where T : UnityEngine.Object

@@ -39,15 +39,12 @@ public class FacebookReward : UISingletonScreen<FacebookReward>
 }
 
 /// <summary>
-/// The screen that opens a mystery box of the type set before it is shown.
+/// The screen that opens a mystery box; the type set before it is shown is not kept, as nothing reads it.
 /// </summary>
 public class MysteryBoxRewardsPage : UISingletonScreen<MysteryBoxRewardsPage>
 {
-    public static MysteryBoxManager.EMysteryBoxType BoxType { get; private set; }
-
     public static void SetType(MysteryBoxManager.EMysteryBoxType type)
     {
-        BoxType = type;
     }
 }
 

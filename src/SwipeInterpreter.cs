@@ -1,20 +1,15 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Turns the player's touches into swipes for the runner.
 /// </summary>
 public class SwipeInterpreter : SingletonMonoBehaviour<SwipeInterpreter>
 {
     /// <summary>
-    /// The swipes waiting to be acted on.
+    /// The swipe input, reset when a run starts; no swipe is kept here.
     /// </summary>
     public class SwipeInputController
     {
-        public readonly Queue<string> PendingSwipes = new Queue<string>();
-
         public void Reset()
         {
-            PendingSwipes.Clear();
         }
     }
 

@@ -89,18 +89,21 @@ namespace Game.Tests
 		[Fact]
 		public void RunnerCollectsThePickupsItTouches()
 		{
-			PickupManager manager = new GameObject("Pickups").AddComponent<PickupManager>();
+			new GameObject("Pickups").AddComponent<PickupManager>();
 			Collider runner = new GameObject("Hugo", typeof(HugoController)).AddComponent<Collider>();
-			CoinPickup coin = new GameObject("Coin").AddComponent<CoinPickup>();
-			CoinPickup held = new GameObject("Held").AddComponent<CoinPickup>();
-			held.m_BehaviourFlags = PickupBase.eBehaviour.IgnoredByPickup;
-			CoinPickup kept = new GameObject("Kept").AddComponent<CoinPickup>();
-			kept.m_BehaviourFlags = PickupBase.eBehaviour.DontDisableOnCollect;
-			foreach (PickupBase pickup in new PickupBase[] { coin, held, kept })
-				EngineHost.Touch(runner, pickup.gameObject.AddComponent<Collider>());
+			// A ring stays to send its coins to the runner, and they can be collected only once it has been.
+			GameObject ringObject = new GameObject("Ring");
+			ringObject.SetActive(false);
+			CoinPickup coin = Child<CoinPickup>(ringObject.transform, "Coin");
+			Collider coinCollider = coin.gameObject.AddComponent<Collider>();
+			ringObject.AddComponent<RingPickup>().m_BehaviourFlags = PickupBase.eBehaviour.DontDisableOnCollect;
+			ringObject.SetActive(true);
+			EngineHost.Touch(runner, coinCollider);
+			Assert.True(coin.gameObject.activeSelf);
+			EngineHost.Touch(runner, ringObject.AddComponent<Collider>());
+			Assert.True(ringObject.activeSelf);
+			EngineHost.Touch(runner, coinCollider);
 			Assert.False(coin.gameObject.activeSelf);
-			Assert.Equal(new PickupBase[] { held, kept }, manager.ActivePickups);
-			Assert.True(kept.gameObject.activeSelf);
 		}
 	}
 }

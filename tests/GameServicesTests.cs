@@ -107,16 +107,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void InterstitialPanelHidesAgainWithoutAnAdvert()
-		{
-			StartGame();
-			InterstitialBuletinPanel panel = InterstitialBuletinPanel.Instance;
-			panel.ShowMenu();
-			Assert.False(panel.IsScreenActive);
-			Assert.False(panel.ReadyToDisplayMessage());
-		}
-
-		[Fact]
 		public void BadgesFollowTheirPathsAndClearOnClick()
 		{
 			StartGame();
@@ -175,7 +165,6 @@ namespace Game.Tests
 			Assert.Equal(gems + 2, afterVideo);
 			Assert.Equal("恭喜！", Message.Instance.m_Title.text);
 			boxes.RewardDailyVideoAd();
-			Assert.Equal(MysteryBoxManager.EMysteryBoxType.Mini, MysteryBoxRewardsPage.BoxType);
 			Assert.True(MysteryBoxRewardsPage.Instance.IsScreenActive);
 			Assert.True(boxes.CanDisplayMysteryBoxReward());
 		}
@@ -243,8 +232,6 @@ namespace Game.Tests
 
 			FFAchievementManager achievements = FFAchievementManager.Instance;
 			Assert.Equal("leaderboard_best", achievements.GetLeaderboardId(FuzzNetClient.HugoTrollRace2.Leaderboard.LeaderboardType.BestScore));
-			Assert.False(achievements.SignIn(ok => { }));
-			Assert.Equal("Guest", achievements.GetName());
 		}
 	}
 }

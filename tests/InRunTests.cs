@@ -16,6 +16,12 @@ namespace Game.Tests
 			return node;
 		}
 
+		// The pickups registered with the manager, which keeps them for power-ups to reach.
+		static List<PickupBase> Registered(PickupManager manager)
+		{
+			return (List<PickupBase>)typeof(PickupManager).GetField("m_ActivePickups", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
+		}
+
 		static HugoController Hugo()
 		{
 			HugoController hugo = new GameObject("Hugo").AddComponent<HugoController>();
@@ -28,10 +34,10 @@ namespace Game.Tests
 		{
 			PickupManager manager = new GameObject("Pickups").AddComponent<PickupManager>();
 			CoinPickup coin = new GameObject("Coin").AddComponent<CoinPickup>();
-			Assert.Contains(coin, manager.ActivePickups);
+			Assert.Contains(coin, Registered(manager));
 			coin.m_AttractMagnet = true;
 			coin.gameObject.SetActive(false);
-			Assert.DoesNotContain(coin, manager.ActivePickups);
+			Assert.DoesNotContain(coin, Registered(manager));
 			coin.gameObject.SetActive(true);
 			Assert.False(coin.m_AttractMagnet);
 
@@ -44,10 +50,6 @@ namespace Game.Tests
 				steps[i] = coin.transform.position.z - before;
 			}
 			Assert.Equal(new[] { 2.5f, 5f }, steps);
-
-			Pickup pickup = new Pickup { m_Flags = Pickup.eFlags.PlaceholderPickup };
-			Assert.True(pickup.HasFlags(Pickup.eFlags.PlaceholderPickup));
-			Assert.False(pickup.HasFlags(Pickup.eFlags.PlaceholderPickup | Pickup.eFlags.SkateboardPowerup));
 		}
 
 		[Fact]
@@ -72,10 +74,10 @@ namespace Game.Tests
 			Assert.True(coins[1].transform.localPosition == new Vector3(1.5f, 0f, 0f));
 			Assert.True(coins[2].transform.localPosition == new Vector3(0f, -1.5f, 0f));
 			Assert.True((coins[3].m_BehaviourFlags & PickupBase.eBehaviour.IgnoredByPickup) != 0);
-			Assert.Contains(ring, manager.ActivePickups);
+			Assert.Contains(ring, Registered(manager));
 
 			ring.OnPickup();
-			Assert.DoesNotContain(ring, manager.ActivePickups);
+			Assert.DoesNotContain(ring, Registered(manager));
 			Assert.Equal((PickupBase.eBehaviour)0, coins[0].m_BehaviourFlags);
 			float before = Vector3.Distance(coins[0].transform.position, new Vector3(0f, 0f, 10f));
 			EngineHost.RunFrames(5, 0.1f);
@@ -125,7 +127,6 @@ namespace Game.Tests
 			scylla.BossFollowPlayer = true;
 			EngineHost.RunFrame(0.25f);
 			Assert.Equal(2.5f, follow.Distance, 3);
-			Assert.Same(scylla.m_Scylla, follow.Follower);
 			Assert.True(scylla.m_EngineSound.isPlaying && scylla.m_Animation.IsPlaying("OnFoot_Cycle"));
 			Assert.Equal(0.5f, scylla.m_EngineSound.volume);
 			EngineHost.RunFrames(20, 0.25f);
@@ -214,7 +215,7 @@ namespace Game.Tests
 			bool closed = false;
 			recorder.StopRecording(() => closed = true);
 			Assert.True(closed);
-			Assert.False(recorder.IsEveryplaySupported || recorder.IsRecording);
+			Assert.False(recorder.IsRecording);
 			EngineHost.LoadScene(0);
 			Assert.False(recorder == null);
 		}

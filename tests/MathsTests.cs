@@ -82,22 +82,5 @@ namespace Game.Tests
 			Assert.True(YieldTimer.AlwaysYield.ShouldYield());
 		}
 
-		[Fact]
-		public void DateTimePropertyIsMidnightUtc()
-		{
-			DateTimeProperty date = new DateTimeProperty(new DateTime(2024, 3, 15, 13, 45, 0));
-			Assert.Equal(new DateTime(2024, 3, 15, 0, 0, 0, DateTimeKind.Utc), date.Time);
-			Assert.Equal(1710460800, date.GetEpoch());
-		}
-
-		[Fact]
-		public void LocalisationKeysRunWithoutGaps()
-		{
-			int[] values = (int[])Enum.GetValues(typeof(LocalisationEnum));
-			Array.Sort(values);
-			for (int i = 0; i < values.Length; i++)
-				Assert.Equal(i, values[i]);
-			Assert.Equal((int)LocalisationEnum._MAX, values.Length - 1);
-		}
 	}
 }

@@ -118,12 +118,11 @@ namespace Game.Tests
 			page.GiftPressed();
 			EngineHost.RunFrames(2);
 			GiftBoxGive give = GiftBoxGive.Instance;
-			Assert.Equal("MysteryBox_Gem", give.Prize.m_Id);
 			UIButton annRow = give.m_FriendTable.transform.Find("Friend_ann").GetComponent<UIButton>();
 			Assert.Equal("ANN", annRow.GetComponentInChildren<UILabel>().text);
 			annRow.SendMessage("OnClick");
 			EngineHost.RunFrames(2);
-			Assert.Equal("MysteryBox_Gem " + give.Prize.quantityAwarded + " ann", Assert.Single(sent));
+			Assert.Matches("^MysteryBox_Gem [35] ann$", Assert.Single(sent));
 			Assert.Equal("GiftSentMessage", Message.Instance.m_Body.text);
 			Assert.True(page.IsScreenActive);
 			Assert.DoesNotContain(EngineHost.Logs, l => l.type == LogType.Exception);

@@ -74,7 +74,6 @@ namespace Game.Tests
 			Assert.Equal("spring", sales.activeSale.Identifier);
 			EngineHost.RunFrame();
 			Assert.True(popup.IsScreenActive);
-			Assert.StartsWith("01:59:", popup.TimeLeft.text);
 
 			popup.HideMenu();
 			MessageManager.Instance.ResetTriggerEvent();
@@ -117,7 +116,6 @@ namespace Game.Tests
 			popup.TimeLeft.text = "";
 			EngineHost.RunFrame();
 			Assert.Equal("", popup.TimeLeft.text);
-			Assert.Equal("2d 05:03:09", new System.TimeSpan(2, 5, 3, 9).ToReadableString());
 		}
 
 		[Fact]

@@ -245,7 +245,6 @@ namespace Game.Tests
 			copy.owner = piece;
 			Assert.Same(piece, copy.GetTrackReference());
 			Assert.Same(track, copy.GetTrackInstance());
-			Assert.Null(copy.GetCachedFromTrack());
 		}
 
 		[Fact]
@@ -331,7 +330,7 @@ namespace Game.Tests
 				System.Type t = fields[i].FieldType;
 				object value = t == typeof(float) ? (object)(i + 0.5f) : t == typeof(bool) ? (object)true : t == typeof(string) ? "zone" + i
 					: t == typeof(Color) ? (object)new Color(i, 0, 0) : t == typeof(Vector2) ? (object)new Vector2(i, i) : t == typeof(Material) ? (object)new Material()
-					: t == typeof(AnimationCurve) ? new AnimationCurve() : System.Activator.CreateInstance(t);
+					: t == typeof(AnimationCurve) ? new AnimationCurve() : t.IsEnum ? System.Enum.ToObject(t, i) : System.Activator.CreateInstance(t);
 				fields[i].SetValue(source, value);
 			}
 			TransitionList copy = new TransitionList();

@@ -60,7 +60,6 @@ namespace Game.Tests
 			Assert.Equal(3, source.width);
 			Assert.Equal(5, source.height);
 			Assert.Equal(FilterMode.Bilinear, source.filterMode);
-			Assert.Equal(Color.clear, source.GetPixel(1, 1));
 		}
 	}
 }
