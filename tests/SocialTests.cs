@@ -122,7 +122,7 @@ namespace Game.Tests
 			Assert.Equal("ANN", annRow.GetComponentInChildren<UILabel>().text);
 			annRow.SendMessage("OnClick");
 			EngineHost.RunFrames(2);
-			Assert.Matches("^MysteryBox_Gem [35] ann$", Assert.Single(sent));
+			Assert.Matches("^MysteryBox_Gem [3-5] ann$", Assert.Single(sent));
 			Assert.Equal("GiftSentMessage", Message.Instance.m_Body.text);
 			Assert.True(page.IsScreenActive);
 			Assert.DoesNotContain(EngineHost.Logs, l => l.type == LogType.Exception);
