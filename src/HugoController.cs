@@ -75,10 +75,11 @@ public class HugoController : SingletonMonoBehaviour<HugoController>
     {
         ITrackController track = GameController.Instance.GetCurrentTrackController();
         TrackRefSpline alignment = track.currentNode.trackInstance.inputs[0].GetAlignment();
+        float length = alignment.Length;
         m_TrackDistance += DrivingVelocityDelta;
-        if (m_TrackDistance >= alignment.Length && Array.Exists(track.currentNode.childNodes, child => child != null))
+        if (m_TrackDistance >= length && Array.Exists(track.currentNode.childNodes, child => child != null))
         {
-            float beyond = m_TrackDistance - alignment.Length;
+            float beyond = m_TrackDistance - length;
             GameController.Instance.MoveHugoToNextTrack();
             m_TrackDistance = beyond;
             alignment = track.currentNode.trackInstance.inputs[0].GetAlignment();
