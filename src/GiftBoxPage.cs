@@ -336,11 +336,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
     public void RewardContinuePressed()
     {
         System.Action<bool> callback = m_GiftRecieveCallback;
-        if( mysteryBoxPrize != null )
-        {
-            Destroy(mysteryBoxPrize.gameObject);
-        }
-        MysteryBoxExitCallback();
+        MysteryBoxFadeToBlackComplete();
         if (callback != null)
         {
             callback(true);
@@ -356,7 +352,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
         mysteryBoxTarget = 0;
 
-        if( SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected > 0 )
+        if( m_Mode == GiftingMode.Give && SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected > 0 )
         {
             SetupGifting();    
         }
