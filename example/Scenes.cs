@@ -140,6 +140,7 @@ public static class Scenes
 		LoadingScreen loading = Screen<LoadingScreen>(ui, "Loading");
 		loading.m_ProgressLabel = Add<UILabel>("Progress", loading.transform);
 		Screen<UIScreen>(ui, "MainMenu");
+		Screen<HUDEndlessPage>(ui, "HUDEndlessPage");
 		Screen<PauseMenu>(ui, "PauseMenu");
 		Screen<FacebookReward>(ui, "FacebookReward");
 		Screen<MysteryBoxRewardsPage>(ui, "MysteryBoxRewards");
@@ -148,6 +149,9 @@ public static class Scenes
 		Message message = Screen<Message>(ui, "Message");
 		message.m_Title = Add<UILabel>("Title", message.transform);
 		message.m_Body = Add<UILabel>("Body", message.transform);
+		UIButton close = Add<UIButton>("Button", message.transform);
+		message.m_ButtonLabel = Add<UILabel>("ButtonLabel", close.transform);
+		close.onClick.Add(new EventDelegate(message, "OnClosePressed"));
 		foreach (string panel in new[] { "Resume", "SpinWheel", "InnerSocialMenu", "Friends" })
 			Add<UIPanel>(panel, ui.transform).gameObject.SetActive(false);
 

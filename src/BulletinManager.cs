@@ -13,6 +13,10 @@ public class BulletinManager
 
     private readonly Queue<GiftBulletin> m_Gifts = new Queue<GiftBulletin>();
     private bool m_ShowingGift;
+    /// <summary>
+    /// The received gifts queued this session, each once however often the bulletins are fetched.
+    /// </summary>
+    private readonly HashSet<string> m_QueuedGiftIdentifiers = new HashSet<string>();
 
     public void RequestBulletins()
     {
@@ -31,13 +35,15 @@ public class BulletinManager
         {
             var sale = bulletin as FuzzNetClient.HugoTrollRace2.GameBulletins.PushSalesBulletin;
             if (sale != null) PushSaleMgr.Instance.OnBulletin(sale);
-            if (bulletin is GiftBulletin) m_Gifts.Enqueue((GiftBulletin)bulletin);
+            var gift = bulletin as GiftBulletin;
+            if (gift != null && m_QueuedGiftIdentifiers.Add(gift.Identifier)) m_Gifts.Enqueue(gift);
         }
         if (!m_ShowingGift) ShowNextGift();
     }
 
     /// <summary>
-    /// Shows the next received gift on the gift box page; once the page calls back, the one after it.
+    /// Shows the next received gift on the gift box page; once the page calls back, however the gift ended, the one
+    /// after it.
     /// </summary>
     private void ShowNextGift()
     {

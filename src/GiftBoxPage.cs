@@ -124,8 +124,12 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
 	public override void HideMenu() {
 		base.HideMenu();
+        // However a received gift ends, its callback learns whether it was opened.
+        System.Action<bool> callback = m_GiftRecieveCallback;
+        bool received = m_RecievingData == null;
         m_GiftRecieveCallback = null;
         m_RecievingData = null;
+        if (callback != null) callback(received);
     }
 
     public void GiftTheGift( LeaderboardEntry entry )
@@ -335,12 +339,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
     public void RewardContinuePressed()
     {
-        System.Action<bool> callback = m_GiftRecieveCallback;
         MysteryBoxFadeToBlackComplete();
-        if (callback != null)
-        {
-            callback(true);
-        }
     }
 
     void MysteryBoxFadeToBlackComplete()

@@ -78,6 +78,14 @@ public class Message : UISingletonScreen<Message>
     }
 
     /// <summary>
+    /// Back does what the message's button does.
+    /// </summary>
+    protected override void BackButton()
+    {
+        OnClosePressed();
+    }
+
+    /// <summary>
     /// Tells the player that this needs the game to be online.
     /// </summary>
     public void DisplayConnectionRequired()
@@ -114,6 +122,13 @@ public class CelebrityScoopUpsellPopup : UISingletonScreen<CelebrityScoopUpsellP
 public class HUDEndlessPage : UIScreen
 {
     public UnityEngine.GameObject m_tokenHUDRef;
+
+    /// <summary>
+    /// Back does nothing in a run.
+    /// </summary>
+    protected override void BackButton()
+    {
+    }
 }
 
 /// <summary>

@@ -103,8 +103,36 @@ public class UI : SingletonMonoBehaviour<UI>
     public void LoadingEndCallback()
     {
         LoadingScreen.Instance.HideMenu();
+        ShowMainMenu();
+    }
+
+    private void ShowMainMenu()
+    {
         FindChild<UIScreen>("MainMenu").ShowMenu();
         GameController.Instance.BackButtonFN = ExitApplicationCallback;
+    }
+
+    public void Start()
+    {
+        if (GameController.Instance != null) GameController.Instance.OnDidBeginState += OnGameStateBegan;
+    }
+
+    /// <summary>
+    /// The screens follow the game: a run shows its page in place of the main menu, which is shown again when the
+    /// game comes back from a run.
+    /// </summary>
+    private void OnGameStateBegan(GameController.State oldState, GameController.State newState)
+    {
+        if (newState == GameController.State.Intro)
+        {
+            FindChild<UIScreen>("MainMenu").HideMenu();
+            GetHUDEndlessPage.ShowMenu();
+        }
+        else if (newState == GameController.State.MainMenu && oldState > GameController.State.MainMenu)
+        {
+            GetHUDEndlessPage.HideMenu();
+            ShowMainMenu();
+        }
     }
 
     /// <summary>

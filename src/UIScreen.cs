@@ -7,6 +7,9 @@ using UnityEngine;
 /// </summary>
 public class UIScreen : MonoBehaviour
 {
+    /// <summary>
+    /// The screens shown, popups too, in the order they were shown.
+    /// </summary>
     private static readonly List<UIScreen> s_Shown = new List<UIScreen>();
 
     public static UIScreen TopScreen
@@ -14,7 +17,7 @@ public class UIScreen : MonoBehaviour
         get
         {
             s_Shown.RemoveAll(screen => screen == null);
-            return s_Shown.Count > 0 ? s_Shown[s_Shown.Count - 1] : null;
+            return s_Shown.FindLast(screen => !screen.m_Popup);
         }
     }
 
@@ -54,8 +57,8 @@ public class UIScreen : MonoBehaviour
     public virtual void ShowMenu()
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, true);
-        s_Shown.Remove(this);
-        if (!m_Popup) s_Shown.Add(this);
+        LeaveBackChain();
+        s_Shown.Add(this);
         if (GameController.Instance == null) return;
         if (GameController.Instance.BackButtonFN != BackButton) m_ReplacedBackButton = GameController.Instance.BackButtonFN;
         GameController.Instance.BackButtonFN = BackButton;
@@ -64,8 +67,21 @@ public class UIScreen : MonoBehaviour
     public virtual void HideMenu()
     {
         SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, false);
-        s_Shown.Remove(this);
+        LeaveBackChain();
         if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = m_ReplacedBackButton;
+    }
+
+    /// <summary>
+    /// The screen is no longer shown where it was: a shown screen that had replaced this screen's back takes what
+    /// this screen had replaced instead, so that back always goes through the screens still shown.
+    /// </summary>
+    private void LeaveBackChain()
+    {
+        s_Shown.Remove(this);
+        foreach (UIScreen screen in s_Shown)
+        {
+            if (screen != null && screen.m_ReplacedBackButton == BackButton) screen.m_ReplacedBackButton = m_ReplacedBackButton;
+        }
     }
 
     protected virtual void BackButton()

@@ -111,6 +111,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheRunsPageTakesTheMainMenusPlaceUntilTheGameComesBackToIt()
+		{
+			GameController game = StartRun();
+			Assert.Equal("HUDEndlessPage", UIScreen.TopScreen.ScreenName);
+			Assert.False(UI.Instance.GetPanel("MainMenu").gameObject.activeSelf);
+			game.ExitGame(null);
+			Assert.Equal("MainMenu", UIScreen.TopScreen.ScreenName);
+			Assert.False(UI.Instance.GetHUDEndlessPage.IsScreenActive);
+			Assert.True(game.BackButtonFN == (GameController.backButtonDelegate)UI.Instance.ExitApplicationCallback);
+		}
+
+		[Fact]
 		public void PausingInARunStopsTimeAndShowsThePauseMenuOnResume()
 		{
 			GameController game = StartRun();

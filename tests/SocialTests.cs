@@ -104,7 +104,6 @@ namespace Game.Tests
 			AnswerFriends();
 			List<string> sent = new List<string>();
 			FuzzNetServer.Handle<SendGift>(r => { sent.Add(r.GiftType + " " + r.Quantity + " " + r.TargetIdentifier); return new EmptyResponse(); });
-			FuzzNetServer.Handle<MarkBulletinsAsRead>(r => { sent.Add("read " + r.Identifiers[0]); return new EmptyResponse(); });
 			EngineHost.RunFrame();
 
 			hugo.GiftBoxesCollected = 3;
@@ -134,13 +133,28 @@ namespace Game.Tests
 			Assert.Equal(0, hugo.GiftBoxesCollected);
 			Assert.False(page.IsScreenActive);
 			Assert.True(UI.Instance.m_MainCameraGO.activeSelf && !CameraController.Instance.CurveWorld);
+		}
 
+		[Fact]
+		public void ReceivedGiftsFollowOneAnotherHoweverEachEndsAndEachIsShownOnce()
+		{
+			StartGame();
+			HugoController hugo = HugoController.Instance;
+			GiftBoxPage page = GiftScreens(hugo);
+			List<string> read = new List<string>();
+			FuzzNetServer.Handle<MarkBulletinsAsRead>(r => { read.Add(r.Identifiers[0]); return new EmptyResponse(); });
 			// Gifts received from friends once the game is online, one after the other, with boxes of the player's own waiting.
 			hugo.GiftBoxesCollected = 2;
-			FuzzNetServer.Handle<GetBulletins>(r => new GetBulletinsResponse { Bulletins = new Bulletin[] { Gift("g1", 4), Gift("g2", 1) } });
+			FuzzNetServer.Handle<GetBulletins>(r => new GetBulletinsResponse { Bulletins = new Bulletin[] { Gift("g1", 4), Gift("g2", 1), Gift("g3", 2) } });
 			FuzzNetServer.Handle<FuzzNetClient.Serviceside.Ping>(r => new EmptyResponse());
 			EngineHost.RunFrames(400);
-			foreach (int total in new[] { 4, 5 })
+			// Back leaves the first unopened, and the next follows.
+			EngineHost.PressKey(KeyCode.Escape);
+			EngineHost.RunFrame();
+			// Fetched again, as when the connection comes back: the gifts already queued or shown are not queued again.
+			BulletinManager.Instance.RequestBulletins();
+			EngineHost.RunFrames(2);
+			foreach (int total in new[] { 1, 3 })
 			{
 				Assert.True(page.IsScreenActive);
 				page.OpenPressed();
@@ -150,7 +164,7 @@ namespace Game.Tests
 				page.RewardContinuePressed();
 			}
 			EngineHost.RunFrames(2);
-			Assert.Equal(new[] { "read g1", "read g2" }, sent.GetRange(1, 2));
+			Assert.Equal(new[] { "g2", "g3" }, read);
 			Assert.Equal(2, hugo.GiftBoxesCollected);
 			Assert.False(page.IsScreenActive);
 		}
@@ -162,7 +176,7 @@ namespace Game.Tests
 
 		static WeeklyHuntManager Hunt(int daysAgo)
 		{
-			HUDEndlessPage hud = Child<HUDEndlessPage>(UI.Instance, "HUDEndless");
+			HUDEndlessPage hud = UI.Instance.GetHUDEndlessPage;
 			hud.m_tokenHUDRef = new GameObject("Tokens");
 			hud.m_tokenHUDRef.transform.SetParent(hud.transform, false);
 			Child<UILabel>(hud, "ManagedLabel Tokens");

@@ -24,20 +24,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BackButtonGoesBackToWhatEachClosedScreenOrWaitReplaced()
+		public void BackButtonGoesThroughTheScreensStillShownThenToWhatTheFirstReplaced()
 		{
 			StartGame();
 			UIScreen gifts = Screen<UIScreen>("Gifts");
 			UIScreen picker = Screen<UIScreen>("Picker");
 			gifts.ShowMenu();
 			picker.ShowMenu();
+			gifts.ShowMenu();
 			PressBack();
-			Assert.False(picker.IsScreenActive);
-			Assert.True(gifts.IsScreenActive);
+			Assert.False(gifts.IsScreenActive);
+			Assert.True(picker.IsScreenActive);
 			UI.Instance.DisplayWaitPanelWithCancelButton(true);
 			UI.Instance.DisplayWaitPanelWithCancelButton(false);
 			PressBack();
-			Assert.False(gifts.IsScreenActive);
+			Assert.False(picker.IsScreenActive);
+			Assert.True(GameController.Instance.BackButtonFN == (GameController.backButtonDelegate)UI.Instance.ExitApplicationCallback);
+		}
+
+		[Fact]
+		public void MessageClosesWithItsCallbackByBackOrByItsButton()
+		{
+			StartGame();
+			int closed = 0;
+			Message.Instance.DisplaySimpleMessage("Offline", "Try again later", () => closed++);
+			PressBack();
+			Assert.Equal(1, closed);
+			Message.Instance.DisplaySimpleMessage("Offline", "Try again later", () => closed++, "OK");
+			Assert.Equal("OK", Message.Instance.m_ButtonLabel.text);
+			Message.Instance.m_ButtonLabel.transform.parent.SendMessage("OnClick");
+			Assert.Equal(2, closed);
+			Assert.False(Message.Instance.IsScreenActive);
 			Assert.True(GameController.Instance.BackButtonFN == (GameController.backButtonDelegate)UI.Instance.ExitApplicationCallback);
 		}
 
