@@ -1306,6 +1306,9 @@ using UnityEditor;
             HugoController.Instance.SetPositionAndOrientation(entryConnection.GetAlignment().InterpolateFast(0.0f));
 
             trackController.SetCurrentNode(newTrackNode);
+
+            if (!newTrackNode.themeContext.Equals(currentTrackNode.themeContext))
+                EffectsManager.Instance.DoEffect(EffectsManager.Instance.FindZoneName(newTrackNode.themeContext));
         }
 
         void AddMoonBugFuncs()

@@ -37,6 +37,7 @@ public class RazzleDazzle : MonoBehaviour
     {
         for (int i = 0; i < m_sparkles.Count; ++i)
         {
+            UIUtil.DisableAllTweens(m_sparkles[i].gameObject);
             m_sparkles[i].alpha = 0f;
         }
     }

@@ -39,12 +39,22 @@ public class FacebookReward : UISingletonScreen<FacebookReward>
 }
 
 /// <summary>
-/// The screen that opens a mystery box; the type set before it is shown is not kept, as nothing reads it.
+/// The screen that opens a mystery box of the type set before it is shown, and gives the player its prize.
 /// </summary>
 public class MysteryBoxRewardsPage : UISingletonScreen<MysteryBoxRewardsPage>
 {
+    private static MysteryBoxManager.EMysteryBoxType s_Type;
+
     public static void SetType(MysteryBoxManager.EMysteryBoxType type)
     {
+        s_Type = type;
+    }
+
+    public override void ShowMenu()
+    {
+        base.ShowMenu();
+        MysteryBoxManager boxes = SingletonMonoBehaviour<MysteryBoxManager>.Instance;
+        boxes.RewardPlayerForPrize(boxes.GenerateRandomPrize(s_Type));
     }
 }
 

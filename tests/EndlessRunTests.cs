@@ -60,9 +60,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThemeMovesOnAtTheTransitionsAndEveryRunStarts()
+		public void ThemeMovesOnAtTheTransitionsWithItsZoneAndEveryRunStarts()
 		{
 			GameController game = StartRun(true);
+			MusicBehaviour.Music nightMusic = (MusicBehaviour.Music)1;
+			EffectsManager.Instance.m_Zones[1].m_Music = nightMusic;
 			ThemeData theme = game.GetActiveThemeData();
 			List<string> themes = new List<string>();
 			for (int frame = 0; frame < 1800; frame++)
@@ -74,6 +76,7 @@ namespace Game.Tests
 			}
 			Assert.Equal(new[] { theme.day.name, theme.dayBridge.name, theme.night.name }, themes);
 			Assert.Equal(0f, game.stats.vegasDayDistance);
+			Assert.Equal(nightMusic, MusicBehaviour.Instance.playing);
 
 			// After a run that ended in the day bridge, the next starts the transition's least distance before the night.
 			game.stats.vegasDayDistance = 1000f;

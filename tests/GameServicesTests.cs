@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BrivaRo.Adverts;
 using FuzzNetClient.AdPriority;
 using UnityEngine;
@@ -164,8 +165,13 @@ namespace Game.Tests
 			User.Instance.GetSetting("Currency_Gems", out afterVideo);
 			Assert.Equal(gems + 2, afterVideo);
 			Assert.Equal("恭喜！", Message.Instance.m_Title.text);
+			// Later videos that day open a Mini box, whose prize the player gets.
+			string[] prizeSettings = { "Currency_Coins", "Currency_Gems", "Boost_Skateboard", "Boost_BoostStart" };
+			System.Func<int> owned = () => prizeSettings.Sum(setting => { int value; User.Instance.GetSetting(setting, out value); return value; });
+			int ownedBefore = owned();
 			boxes.RewardDailyVideoAd();
 			Assert.True(MysteryBoxRewardsPage.Instance.IsScreenActive);
+			Assert.True(owned() > ownedBefore);
 			Assert.True(boxes.CanDisplayMysteryBoxReward());
 		}
 
@@ -209,7 +215,7 @@ namespace Game.Tests
 				ServerFlags = new[] { "REDUCED_ANALYTICS_IDX=2" },
 				Sectors = new[]
 				{
-					new AdPriority.AdSectorMetaData { sectorName = "GeneralInterstitial", additionalMisc = "IGNORE_FIRST_REQUEST" },
+					new AdPriority.AdSectorMetaData { sectorName = "GeneralInterstitial", additionalMisc = "IGNORE_FIRST_REQUEST", isVideo = true },
 					new AdPriority.AdSectorMetaData { sectorName = "SaveMe", isVideo = true }
 				}
 			});
@@ -224,10 +230,12 @@ namespace Game.Tests
 			List<AdvertDisplayResult> results = new List<AdvertDisplayResult>();
 			adverts.DisplayAdvert(HugoAdverts.AdSector.INTERSTITIAL, results.Add);
 			adverts.DisplayAdvert(HugoAdverts.AdSector.SAVE_ME, results.Add);
+			// The second interstitial reaches the ad manager, which has no ad ready to show: the music plays on.
+			adverts.DisplayAdvert(HugoAdverts.AdSector.INTERSTITIAL, results.Add);
 			Assert.False(adverts.isTakeoverAdActive);
 			Assert.False(MusicBehaviour.Instance.IsPaused);
 			new GameObject("Unstarted").AddComponent<HugoAdverts>().DisplayAdvert(HugoAdverts.AdSector.SAVE_ME, results.Add);
-			Assert.Equal(new[] { AdvertDisplayResult.NotReady, AdvertDisplayResult.NotReady, AdvertDisplayResult.Failed }, results);
+			Assert.Equal(new[] { AdvertDisplayResult.NotReady, AdvertDisplayResult.NotReady, AdvertDisplayResult.NotReady, AdvertDisplayResult.Failed }, results);
 			Assert.Equal("SkateboardOffer", adverts.GetSectorName(HugoAdverts.AdSector.SKATEBOARD_OFFER));
 
 			FFAchievementManager achievements = FFAchievementManager.Instance;

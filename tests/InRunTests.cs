@@ -107,7 +107,8 @@ namespace Game.Tests
 		public void ScyllaClosesInOnTheRunnerThenFallsBack()
 		{
 			StartRun();
-			FollowManager follow = new GameObject("Follow").AddComponent<FollowManager>();
+			new GameObject("Follow").AddComponent<FollowManager>();
+			Transform runner = HugoController.Instance.m_HugoTransformRoot;
 			GameObject root = new GameObject("Scylla");
 			root.SetActive(false);
 			Scylla scylla = root.AddComponent<Scylla>();
@@ -123,20 +124,22 @@ namespace Game.Tests
 			scylla.m_HornClips = new[] { new AudioClip { name = "horn" } };
 			scylla.m_EngineVolume = 0.5f;
 			root.SetActive(true);
+			// How far behind the runner the pursuer is, along the way the runner faces.
+			System.Func<float> behind = () => Vector3.Dot(runner.position - scylla.m_Scylla.position, runner.forward);
 
 			scylla.BossFollowPlayer = true;
 			EngineHost.RunFrame(0.25f);
-			Assert.Equal(2.5f, follow.Distance, 3);
+			Assert.Equal(2.5f, behind(), 3);
 			Assert.True(scylla.m_EngineSound.isPlaying && scylla.m_Animation.IsPlaying("OnFoot_Cycle"));
 			Assert.Equal(0.5f, scylla.m_EngineSound.volume);
 			EngineHost.RunFrames(20, 0.25f);
-			Assert.InRange(follow.Distance, 10f, 11f);
+			Assert.InRange(behind(), 10f, 11f);
 			Assert.NotEqual(Vector3.zero, scylla.m_ScyllaSub.localPosition);
 			Assert.NotEmpty(scylla.m_HornSound.m_OneShots);
 
 			scylla.BossFollowPlayer = false;
 			EngineHost.RunFrame(0.5f);
-			Assert.Equal(5f, follow.Distance, 3);
+			Assert.Equal(5f, behind(), 3);
 			EngineHost.RunFrame(0.5f);
 			Assert.False(scylla.m_ScyllaSub.gameObject.activeSelf || scylla.m_EngineSound.isPlaying);
 		}

@@ -229,13 +229,24 @@ namespace Game.Tests
 			GameObject razzleObject = new GameObject("Razzle");
 			razzleObject.transform.parent = tile.transform;
 			razzleObject.AddComponent<TweenScale>();
-			RazzleDazzle razzle = AddInactive<RazzleDazzle>(razzleObject, r => r.m_sparkles = new List<UISprite> { Sparkle(razzleObject.transform) });
+			UISprite sparkle = Sparkle(razzleObject.transform);
+			RazzleDazzle razzle = AddInactive<RazzleDazzle>(razzleObject, r => { r.m_sparkles = new List<UISprite> { sparkle }; r.minTime = 0.1f; r.maxTime = 0.1f; });
 			SetField(tile, "m_DayLabel", day);
 			SetField(tile, "m_DayLabelWhite", white);
 			SetField(tile, "m_QuantityLabel", quantity);
 			SetField(tile, "m_BackgroundSprite", background);
 			SetField(tile, "m_Tick", tick);
 
+			tile.Init("Day 4", false, 5, Color.white, false, true);
+			Assert.Equal("Day 4", white.text);
+			Assert.False(day.gameObject.activeSelf || tick.activeSelf);
+			Assert.Equal(1f, tile.transform.localScale.x);
+			Assert.True(razzle.enabled && razzleObject.GetComponent<TweenScale>().enabled);
+			Assert.False(tile.GetComponent<UIButton>().enabled);
+			EngineHost.RunFrames(8, 0.02f);
+			Assert.InRange(sparkle.alpha, 0.01f, 0.9f);
+
+			// Told to show no sparkle, the tile's sparkle that was fading in goes out and stays out.
 			tile.Init("Day 3", true, 50, Color.black, true, false);
 			Assert.Equal("Day 3", day.text);
 			Assert.False(white.gameObject.activeSelf);
@@ -245,13 +256,8 @@ namespace Game.Tests
 			Assert.Equal(1.25f, tile.transform.localScale.x);
 			Assert.False(razzle.enabled);
 			Assert.True(tile.GetComponent<UIButton>().enabled);
-
-			tile.Init("Day 4", false, 5, Color.white, false, true);
-			Assert.Equal("Day 4", white.text);
-			Assert.False(day.gameObject.activeSelf || tick.activeSelf);
-			Assert.Equal(1f, tile.transform.localScale.x);
-			Assert.True(razzle.enabled && razzleObject.GetComponent<TweenScale>().enabled);
-			Assert.False(tile.GetComponent<UIButton>().enabled);
+			EngineHost.RunFrames(30, 0.02f);
+			Assert.Equal(0f, sparkle.alpha);
 		}
 
 		[Fact]

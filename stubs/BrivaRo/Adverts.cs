@@ -86,12 +86,9 @@ namespace BrivaRo.Adverts
 
 		public void handleActiveStateChange(bool paused) { IsActive = !paused; }
 
-		// There is no ad network here, so no ad is ready to show.
+		// There is no ad network here, so no ad is ready to show, and no sector is presented.
 		public void showAd(string sectorName, Action<AdvertDisplayResult> onComplete)
 		{
-			FFAdSector sector = FindSector(sectorName);
-			if (sector != null && OnPresentSector != null)
-				OnPresentSector(sector);
 			onComplete(AdvertDisplayResult.NotReady);
 		}
 	}
