@@ -7,6 +7,7 @@ public class AlignBonesToSpline : MonoBehaviour {
 	public bool Execute = false;
 	public CurvySpline spline;
 	public SkinnedMeshRenderer referenceMesh;
+	private GameObject copy;
 	/// <summary>
 	/// Depth-first pre-order walk: each child is added before its own descendants, and the root
 	/// itself is never added.
@@ -77,8 +78,13 @@ public class AlignBonesToSpline : MonoBehaviour {
 		ownBones[ownBones.Count-1].position = spline.Interpolate(1.0f);
 		ownBones[ownBones.Count-1].rotation = MakeQuatSane(spline.GetOrientationFast(1.0f));
 		
-		// Every Align call creates another "Copy" object, once per frame while Realtime is on.
-		GameObject test = new GameObject("Copy");
+		// Every Align call replaces the last "Copy" object and its mesh, once per frame while
+		// Realtime is on.
+		if(copy != null) {
+			DestroyImmediate(copy.GetComponent<MeshFilter>().sharedMesh);
+			DestroyImmediate(copy);
+		}
+		GameObject test = copy = new GameObject("Copy");
 		MeshFilter meshFilter = (MeshFilter)test.AddComponent(typeof(MeshFilter));
 		MeshRenderer meshRenderer = (MeshRenderer)test.AddComponent(typeof(MeshRenderer));
 		SkinnedMeshRenderer renderer = transform.GetComponent<SkinnedMeshRenderer>();

@@ -73,12 +73,12 @@ public class BlurCounter : MonoBehaviour
             m_BlurLabels[iBlurLabel].gameObject.SetActive(true);
         }
 
-        // Uses at most 50 steps and fewer for small targets, so a target of 0 makes lSteps 0 and
-        // the interval below infinite.
-        int lSteps = Mathf.Min(m_ToValue, 50);
-        // The step size comes from the target alone, not the distance from the start; for example
-        // a target of 120 gives 50 steps of 3.
-        int lInc = Mathf.CeilToInt(Mathf.Max(((float) m_ToValue / (float) lSteps), 1f));
+        // Uses at most 50 steps and fewer for small counts, so counting to the start value makes
+        // lSteps 0 and the interval below infinite.
+        int lSteps = Mathf.Min(m_ToValue - m_FromValue, 50);
+        // The step size comes from the distance from the start; for example counting from 0 to
+        // 120 gives 50 steps of 3.
+        int lInc = Mathf.CeilToInt(Mathf.Max(((float) (m_ToValue - m_FromValue) / (float) lSteps), 1f));
         int lScore = m_FromValue;
         float lTimeIncrement = m_OverTime / lSteps;
 

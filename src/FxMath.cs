@@ -278,6 +278,9 @@ public class FxMath
     /// <param name="F">FX Integer A</param>
     public static int Atan(int F)
     {
+        // Past a ratio of 1 the square below would overflow, so atan(F) = ±PI/2 - atan(1/F) is used.
+        if (Mathf.Abs(F) > One)
+            return (F > 0 ? PI_Half : -PI_Half) - Atan(Div(One, F));
         return Asin(Div(F, Sqrt(One + Mul(F, F))));
     }
     public static int Atan2(int F1, int F2)

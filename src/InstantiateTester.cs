@@ -36,7 +36,7 @@ public class InstantiateTester : MonoBehaviour {
 			this.lastSpawnTime+=1.0f/(float)spawnRate;
 			lastSpawnedIndex+=1;
 			if(lastSpawnedIndex>=objects.Count) {lastSpawnedIndex = 0;}
-			GameObject tile = GameObject.Instantiate(objects[lastSpawnedIndex]) as GameObject;
+			GameObject tile = GameObject.Instantiate(objects[specificObjectIndex == -1 ? lastSpawnedIndex : specificObjectIndex]) as GameObject;
 			generated.Enqueue(tile);
 			tile.transform.parent = transform;
 			// Clones stay inactive, so only instantiation cost is exercised.

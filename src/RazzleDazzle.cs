@@ -57,9 +57,7 @@ public class RazzleDazzle : MonoBehaviour
 
     private void Update()
     {
-        // Counts down by the fixed step, not the frame time, so real durations follow the frame
-        // rate.
-        _stateTimeRemain -= Time.fixedDeltaTime;
+        _stateTimeRemain -= Time.deltaTime;
 
         if (_stateTimeRemain <= 0f)
         {

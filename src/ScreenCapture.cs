@@ -68,7 +68,7 @@ public class ScreenCapture : SingletonMonoBehaviour< ScreenCapture >
             lWidth = lTexture.width;
             lHeight = lTexture.height;
         }
-        RenderTexture lRT = RenderTexture.GetTemporary(lWidth, lHeight);
+        RenderTexture lRT = RenderTexture.GetTemporary(lWidth, lHeight, 24);
         lRT.DiscardContents(true, true);
         RenderTexture lOld = RenderTexture.active;
 

@@ -21,7 +21,7 @@ public class Spline : MonoBehaviour {
 		{
 			get {
 				if(parentTransform == null)
-					return Vector3.zero;
+					return positionLocal;
 				return parentTransform.TransformPoint(positionLocal);
 			}
 			set {

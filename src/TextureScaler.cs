@@ -14,6 +14,9 @@ public class TextureScaler
 		Texture2D result = new Texture2D( width, height, TextureFormat.ARGB32, true );
 		result.Resize( width, height );
 		result.ReadPixels( r, 0, 0, true );
+		result.Apply( true );
+		Object.Destroy( RenderTexture.active );
+		RenderTexture.active = null;
 		return result;
 	}
 
@@ -26,11 +29,13 @@ public class TextureScaler
 		tex.Resize( width, height );
 		tex.ReadPixels( r, 0, 0, true );
 		tex.Apply( true );
+		Object.Destroy( RenderTexture.active );
+		RenderTexture.active = null;
 	}
 
 	/// <summary>
 	/// Draws src stretched over a new width x height render target in a 0..1 pixel matrix; the
-	/// result is read back by the caller.
+	/// result is read back by the caller, which then destroys the target and unbinds it.
 	/// </summary>
 	private static void _gpu_scale( Texture2D src, int width, int height, FilterMode fmode )
 	{

@@ -147,7 +147,7 @@ public static class UIUtil
 			return false;
 
 		// We don't need to scroll if the bottom of the last child is higher than the panel top
-		if (lowest + highest + mScrollView.panel.cachedTransform.localPosition.y > 0)
+		if (lowest > corners[1].y)
 			return false;
 
 		// Scroll the panel

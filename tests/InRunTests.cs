@@ -228,11 +228,13 @@ namespace Game.Tests
 		{
 			Hugo();
 			InstantiateTester tester = new GameObject("Tester").AddComponent<InstantiateTester>();
-			tester.objects = new List<GameObject> { new GameObject("Tile") };
+			tester.objects = new List<GameObject> { new GameObject("Tile"), new GameObject("Other") };
+			tester.specificObjectIndex = 1;
 			tester.spawnRate = 10;
 			EngineHost.RunFrame(0.01f);
 			EngineHost.RunFrame(0.35f);
 			Assert.Equal(3, tester.transform.childCount);
+			Assert.All(tester.GetComponentsInChildren<Transform>(true).Skip(1), copy => Assert.StartsWith("Other", copy.name));
 			Assert.False(tester.transform.GetChild(0).gameObject.activeSelf);
 			EngineHost.RunFrames(10, 1f);
 			Assert.Equal(29, tester.transform.childCount);

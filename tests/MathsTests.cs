@@ -47,6 +47,7 @@ namespace Game.Tests
 			Assert.Equal(0, FxMath.Atan2(0, 0));
 			Assert.InRange(FxMath.Atan2(FxMath.One, -FxMath.One), 9651 - 8, 9651 + 8);
 			Assert.InRange(FxMath.Atan2(-FxMath.One, -FxMath.One), -9651 - 8, -9651 + 8);
+			Assert.InRange(FxMath.Atan2(FxMath.ToFixed(1000f), FxMath.One), 6430 - 8, 6430 + 8);
 		}
 
 		[Fact]

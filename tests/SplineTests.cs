@@ -19,7 +19,7 @@ namespace Game.Tests
 		{
 			Spline spline = MakeSpline(Spline.Mode.Single, new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(2, 0, 0), new Vector3(3, 0, 0));
 			spline.transform.position = new Vector3(10f, 0f, 0f);
-			Assert.Equal(Vector3.zero, spline.GetPositionWorld(1.5f));
+			Assert.Equal(new Vector3(1.5f, 0f, 0f), spline.GetPositionWorld(1.5f));
 			EngineHost.RunFrame();
 			Assert.Equal(new Vector3(11.5f, 0f, 0f), spline.GetPositionWorld(1.5f));
 			Assert.Equal(15f, spline.GetRoll(1.5f), 3);

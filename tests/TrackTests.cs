@@ -302,6 +302,10 @@ namespace Game.Tests
 			Assert.Equal(3, copy.GetComponent<MeshFilter>().sharedMesh.vertexCount);
 			EngineHost.RunFrame();
 			Assert.Single(Object.FindObjectsOfType<MeshFilter>());
+			aligner.Realtime = true;
+			EngineHost.RunFrames(3);
+			Assert.Single(Object.FindObjectsOfType<MeshFilter>());
+			Assert.True(copy == null);
 		}
 
 		// A skinned mesh whose bones hang one inside the other, each 1 along z from its parent.

@@ -108,6 +108,9 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(0, 100, 0), panel.transform.localPosition);
 			Assert.Equal(new Vector2(0, -100), panel.clipOffset);
 			Assert.Equal(-150f, panel.localCorners[0].y);
+			// Paged on until the content is all above the panel.
+			item.transform.localPosition = new Vector3(0, -300, 0);
+			Assert.Equal(5, Enumerable.Range(0, 9).Count(i => UIUtil.PageUpDownScrollView(UIUtil.EPageDirection.PageDown, view)));
 		}
 
 		[Fact]
@@ -207,11 +210,19 @@ namespace Game.Tests
 			Assert.Equal(1, done);
 			Assert.False(blur.gameObject.activeSelf || loop.gameObject.activeSelf);
 
+			// A bonus on a high score counts one by one over the whole time.
+			counter.CountUp(1000, 1020, 1f, () => done++);
+			Assert.Equal("1001", primary.text);
+			EngineHost.RunFrames(10, 0.02f);
+			Assert.Equal("1004", primary.text);
+			EngineHost.RunFrames(50, 0.02f);
+			Assert.Equal(2, done);
+
 			counter.CountUp(0, 40, 1f, () => done++);
 			counter.CompleteCountInstant(false);
 			Assert.Equal("40", primary.text);
 			EngineHost.RunFrames(60, 0.02f);
-			Assert.Equal(1, done);
+			Assert.Equal(2, done);
 			counter.ShowValue(7);
 			Assert.Equal("7", primary.text);
 		}

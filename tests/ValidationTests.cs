@@ -55,11 +55,13 @@ namespace Game.Tests
 			Assert.Equal(2, scaled.height);
 			Assert.Equal(FilterMode.Point, source.filterMode);
 			Assert.Equal(4, source.width);
+			Assert.True(RenderTexture.active == null);
 
 			TextureScaler.scale(source, 3, 5);
 			Assert.Equal(3, source.width);
 			Assert.Equal(5, source.height);
 			Assert.Equal(FilterMode.Bilinear, source.filterMode);
+			Assert.True(RenderTexture.active == null);
 		}
 	}
 }

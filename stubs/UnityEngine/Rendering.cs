@@ -68,7 +68,7 @@ namespace UnityEngine
 			this.height = height;
 		}
 
-		public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
 
 		public static void ReleaseTemporary(RenderTexture temp) { }
 
