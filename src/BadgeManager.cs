@@ -145,8 +145,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
             }
 
             /// <summary>
-            /// Counts paths that still reference this button, minus at most one inactive path,
-            /// because the loop stops at the first inactive one it finds.
+            /// Counts paths that still reference this button, minus each inactive path.
             /// </summary>
             public int RefCount
             {
@@ -159,7 +158,6 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
                         if (!_refCountList[i].IsActive(this))
                         {
                             lCount--;
-                            break;
                         }
                     }
 

@@ -115,9 +115,8 @@ public class FFAchievementManager : SingletonMonoBehaviour<FFAchievementManager>
 			m_ScoreList = new Dictionary<String,IScore[]>();
 		}
 		
-		// Every list is stored under the first leaderboard's name, and Dictionary.Add throws if
-		// that key is already present, so a second load fails.
-		m_ScoreList.Add( m_Leaderboards[0].m_Name, lScoreList );
+		// Every list is stored under the first leaderboard's name; a later load replaces it.
+		m_ScoreList[ m_Leaderboards[0].m_Name ] = lScoreList;
 	}
 
     public void CompleteChallenge(String lChallenge)

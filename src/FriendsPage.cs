@@ -156,6 +156,7 @@ public class FriendsPage : SocialPageBase
 				if( lReq.fuzznetError != null )
 				{
 					MoonBug.LogWarning( "[Leaderboards]Error collecting from friend: " + lReq.fuzznetError.message );
+					return;
 				}
 
 				int coinsCollected = (int)(250);

@@ -263,6 +263,13 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
                 }
             }
 
+            // A gift type this game does not know is left unread and the page closes.
+            if (mysteryBoxReward == null)
+            {
+                MysteryBoxExitCallback();
+                return;
+            }
+
             MarkBulletinsAsRead request = new MarkBulletinsAsRead()
             {
                 Identifiers = new string[] { m_RecievingData.Identifier }
@@ -327,7 +334,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
             {
                 SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected--;
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
-                parameters.Add("status", "gifted");
+                parameters.Add("status", "skipped");
                 parameters.Add("gift", "Unknown");
                 parameters.Add("quantity", "Unknown");
                 MetricsManager.LogEventWithParameters("Gifting", parameters);

@@ -246,6 +246,10 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
                                     // Create and save the trigger time for the message type.
                                     SingletonMonoBehaviour<User>.Instance.SetSetting("MM_"+msg.messageTypeName,(long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
                                     m_CurrentTriggerCount++;
+                                    if (OnMessageDisplayed != null)
+                                    {
+                                        OnMessageDisplayed(msg);
+                                    }
                                 }
                                 // Must equal the panel's GameObject name, because UIPanelDisabled
                                 // compares against pPanel.name to free the slot.

@@ -60,7 +60,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 	}
 
 	// Callback for when the gameobject is destroyed, where I try and dispose things...?
-	void OnDispose()
+	void OnDestroy()
 	{
 		if(null != m_GoogleAnalytics)
 		{
@@ -454,9 +454,8 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 	{
 		if(null!=m_GoogleAnalytics)
 		{
-			// Destroy removes only the component, so each re-init leaves an empty GameObject
-			// behind.
-			Object.Destroy(m_GoogleAnalytics);
+			// The tracker's whole GameObject goes, so a re-init leaves nothing behind.
+			Object.Destroy(m_GoogleAnalytics.gameObject);
 			m_GoogleAnalytics = null;
 		}
 		

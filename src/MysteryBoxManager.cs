@@ -134,14 +134,14 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>
         {
             if(rand <= current + prizes.m_rarities[category].prizes[i].probability)
             {
-            	// Generate the quantity between the prize's minimum and maximum
-                prizes.m_rarities[category].prizes[i].quantityAwarded = UnityEngine.Random.Range(prizes.m_rarities[category].prizes[i].quantityMin, prizes.m_rarities[category].prizes[i].quantityMax); 
+            	// Generate the quantity between the prize's minimum and maximum, both included
+                prizes.m_rarities[category].prizes[i].quantityAwarded = UnityEngine.Random.Range(prizes.m_rarities[category].prizes[i].quantityMin, prizes.m_rarities[category].prizes[i].quantityMax + 1); 
 
                 // Compare the tokenName with the one that was selected based on the generator so that it can be ignored
                 if(prizes.m_rarities[category].prizes[i].m_Id == "MysteryBox_Token" && tokensOwnedForCharacter >= CharacterManager.Instance.MaxTokens)
                 {
                 	// Generate another reward, we haven't actually took anything away as we have had an RNG, we've just thrown the result away
-                    return GenerateRandomPrize(EMysteryBoxType.Standard);
+                    return GenerateRandomPrize(type);
                 }
 
                 string eventName = "MysteryBoxPrize";

@@ -177,8 +177,8 @@ public static class StoreItemExtensions
 			{
 				continue;
 			}
-			// When pIncludeLocked is true, characters that are not unlocked are skipped.
-			if (pIncludeLocked && !SingletonMonoBehaviour<CharacterManager>.Instance.IsCharacterUnlocked((int)list[i]))
+			// When pIncludeLocked is false, characters that are not unlocked are skipped.
+			if (!pIncludeLocked && !SingletonMonoBehaviour<CharacterManager>.Instance.IsCharacterUnlocked((int)list[i]))
 			{
 				continue;
 			}

@@ -71,6 +71,8 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
     {
         get { 
             bool _hasGrandPrize = false;
+            // Without a reward product there is no grand prize to award.
+            if(RewardProduct == null) return false;
             // A product holding exactly one item reference counts as owned when that referenced
             // item is owned, otherwise the product itself must be owned.
             if(RewardProduct.Rewards != null && RewardProduct.Rewards.Length == 1 && RewardProduct.Rewards[0] is ItemReferenceReward)
@@ -133,6 +135,7 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
 
     private void DebugCompleteWeeklyHunt()
     {
+        if (AreAllWeeksDone()) return;
         _counter[_week - 1] = GetTarget(_week);
 
         if (_hudCounterLabel != null)
@@ -331,7 +334,7 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
         }
 
         var hasItemFromRewards = false;
-        for (int i = 0; i < RewardProduct.Rewards.Length; i++)
+        for (int i = 0; RewardProduct.Rewards != null && i < RewardProduct.Rewards.Length; i++)
         {            
             var item = StoreManager.Instance.FindItemFromReference(RewardProduct.Rewards[i] as ItemReferenceReward);
             if (item != null && !User.Instance.CheckPurchase(item.ItemId))
@@ -356,11 +359,10 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
 	    string output;
 	    TimeSpan timeLeft;
 		DateTime dt;
-		// A week of -1 asks for time left in the whole hunt, i.e. duration times the number of
-		// hunt entries.
+		// A week of -1 asks for time left in the whole hunt, i.e. duration times kMaxWeeks.
 		if (week == -1)
 		{
-			timeLeft = HuntStartDate.Time.AddDays(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WeeklyHuntDurationDays*m_huntData.Length) - DateTime.Now;
+			timeLeft = HuntStartDate.Time.AddDays(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WeeklyHuntDurationDays*kMaxWeeks) - DateTime.Now;
 			if (timeLeft.TotalSeconds <= 0)
 				timeLeft = new TimeSpan(0);
 
@@ -414,7 +416,7 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
                 sf = StoreManager.Instance.FindStoreFront(reward.StoreRef);
                 si = StoreManager.Instance.FindItemFromReference(item.Rewards[i] as ItemReferenceReward);
 
-                if (sf != null)
+                if (sf != null && si != null)
                 {               
                     var chars = si.GetCharacters();
 

@@ -227,6 +227,7 @@ public class WeeklyHuntPage : UIScreen
 		else
 		{
 			// watchOut for pressing BACK
+			SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
 			SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed += cancelButtonCallback;
 			// Removing before adding keeps a single subscription when the button is pressed more
 			// than once.

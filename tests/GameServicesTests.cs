@@ -61,7 +61,7 @@ namespace Game.Tests
 			Assert.False(UI.Instance.GetPanel("Later").gameObject.activeSelf);
 			EngineHost.RunFrames(70);
 			Assert.True(UI.Instance.GetPanel("Later").gameObject.activeSelf);
-			Assert.Equal(new[] { "Later" }, displayed);
+			Assert.Equal(new[] { "Sale", "Promo", "Later" }, displayed);
 
 			UI.Instance.DisplayPanel("Later", false);
 			game.tutorialComplete = true;
@@ -144,7 +144,7 @@ namespace Game.Tests
 			for (int i = 0; i < 20; i++)
 			{
 				MysteryBoxPrizeDistribution.MysteryBoxPrize prize = boxes.GenerateRandomPrize();
-				Assert.InRange(prize.quantityAwarded, prize.quantityMin, prize.quantityMax - 1);
+				Assert.InRange(prize.quantityAwarded, prize.quantityMin, prize.quantityMax);
 				int before, after;
 				string setting = prize.m_Id == "MysteryBox_Coin" ? "Currency_Coins" : "Currency_Gems";
 				User.Instance.GetSetting(setting, out before);
@@ -158,6 +158,10 @@ namespace Game.Tests
 			int tokens;
 			User.Instance.GetSetting("Tokens_Hugo", out tokens);
 			Assert.Equal(10, tokens);
+			// A token for a character that has them all is rolled again from the same box.
+			boxes.superMysteryBox.m_rarities[0].prizes.Insert(0, new MysteryBoxPrizeDistribution.MysteryBoxPrize { m_Id = "MysteryBox_Token", probability = 0.5f, quantityMin = 1, quantityMax = 1 });
+			for (int i = 0; i < 10; i++)
+				Assert.Equal("MysteryBox_Jackpot", boxes.GenerateRandomPrize(MysteryBoxManager.EMysteryBoxType.Super).m_Id);
 
 			int gems, afterVideo;
 			User.Instance.GetSetting("Currency_Gems", out gems);

@@ -50,7 +50,6 @@ namespace Game.Tests
 			FuzzNetServer.Handle<GetFriendRaceCounts>(r => new GetFriendRaceCountsResponse { FriendCounters = new[] { new FriendRunCounter { User = new ServerUser { Identifier = "ann" }, Count = 3 } } });
 			List<string> sent = new List<string>();
 			FuzzNetServer.Handle<PokeFriend>(r => { sent.Add("poke " + r.FriendIdentifier); return new EmptyResponse(); });
-			FuzzNetServer.Handle<CollectFriendRaceCount>(r => { sent.Add("collect " + r.Identifiers[0]); return new EmptyResponse(); });
 			page.SendMessage("OnConnected");
 			EngineHost.RunFrames(4);
 			RunCountLeaderboardTile me = page.m_FFGrid.transform.Find("LBEntry_0").GetComponent<RunCountLeaderboardTile>();
@@ -63,9 +62,16 @@ namespace Game.Tests
 			Assert.False(ann.m_PokeButton.gameObject.activeSelf);
 			long poked;
 			Assert.True(User.Instance.GetSetting("LastPoke-ann", out poked) && poked > 0);
+			// A collect the server fails gives nothing; the next one gives the coins.
+			int coins;
 			ann.m_CollectButton.SendMessage("OnClick");
 			EngineHost.RunFrames(2);
-			int coins;
+			User.Instance.GetSetting("Currency_Coins", out coins);
+			Assert.Equal(0, coins);
+			Assert.Equal("3", ann.m_RunCountLabel.text);
+			FuzzNetServer.Handle<CollectFriendRaceCount>(r => { sent.Add("collect " + r.Identifiers[0]); return new EmptyResponse(); });
+			ann.m_CollectButton.SendMessage("OnClick");
+			EngineHost.RunFrames(2);
 			User.Instance.GetSetting("Currency_Coins", out coins);
 			Assert.Equal(250, coins);
 			Assert.Equal("0", ann.m_RunCountLabel.text);
@@ -145,7 +151,7 @@ namespace Game.Tests
 			FuzzNetServer.Handle<MarkBulletinsAsRead>(r => { read.Add(r.Identifiers[0]); return new EmptyResponse(); });
 			// Gifts received from friends once the game is online, one after the other, with boxes of the player's own waiting.
 			hugo.GiftBoxesCollected = 2;
-			FuzzNetServer.Handle<GetBulletins>(r => new GetBulletinsResponse { Bulletins = new Bulletin[] { Gift("g1", 4), Gift("g2", 1), Gift("g3", 2) } });
+			FuzzNetServer.Handle<GetBulletins>(r => new GetBulletinsResponse { Bulletins = new Bulletin[] { Gift("g1", 4), Gift("g2", 1), Gift("g3", 2), Gift("g4", 1, "MysteryBox_Hat") } });
 			FuzzNetServer.Handle<FuzzNetClient.Serviceside.Ping>(r => new EmptyResponse());
 			EngineHost.RunFrames(400);
 			// Back leaves the first unopened, and the next follows.
@@ -163,15 +169,17 @@ namespace Game.Tests
 				Assert.Equal(total, gems);
 				page.RewardContinuePressed();
 			}
+			// A gift of a type this game does not know closes the page and stays unread.
+			page.OpenPressed();
 			EngineHost.RunFrames(2);
 			Assert.Equal(new[] { "g2", "g3" }, read);
 			Assert.Equal(2, hugo.GiftBoxesCollected);
 			Assert.False(page.IsScreenActive);
 		}
 
-		static GiftBulletin Gift(string id, int gems)
+		static GiftBulletin Gift(string id, int gems, string type = "MysteryBox_Gem")
 		{
-			return new GiftBulletin { Identifier = id, GiftType = "MysteryBox_Gem", Quantity = gems, Sender = new ServerUser { DisplayName = "Ann" } };
+			return new GiftBulletin { Identifier = id, GiftType = type, Quantity = gems, Sender = new ServerUser { DisplayName = "Ann" } };
 		}
 
 		static WeeklyHuntManager Hunt(int daysAgo)
@@ -238,6 +246,16 @@ namespace Game.Tests
 			string outfit;
 			Assert.True(User.Instance.GetSetting("Outfit_Hugo_Gear", out outfit) && outfit == "Jacket_1");
 			Assert.False(hunt.CanUpsellReward());
+			Assert.False(hunt.WaitingToAwardOverallPrize);
+			// A reward whose referenced item is gone is still bought; one with no rewards is not upsold; no reward product awaits nothing.
+			StoreItem gone = new StoreItem { ItemId = 32, Name = "Gone", Rewards = new Package[] { new ItemReferenceReward { ItemId = 99, StoreRef = "Gear" } } };
+			hunt.EquipReward(gone);
+			Assert.True(User.Instance.CheckPurchase(32));
+			SetField(hunt, "_rewardProduct", new StoreItem { ItemId = 33, Name = "Empty", Rewards = null });
+			Assert.False(hunt.CanUpsellReward());
+			hunt.CelebrityScoopRewardProductName = "Missing";
+			SetField(hunt, "_rewardProduct", null);
+			User.Instance.SetSetting("HuntOverall", 4);
 			Assert.False(hunt.WaitingToAwardOverallPrize);
 		}
 

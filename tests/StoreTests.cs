@@ -101,7 +101,8 @@ namespace Game.Tests
 
 			Assert.Equal((eAvatar)1, outfit.GetRandomCharacter(true));
 			Assert.Null(Tagged(4, "Cap_1", new ObjectTagRewardPackage { Tag = "Rat" }).GetRandomCharacter(false));
-			Assert.Contains(bundle.GetRandomCharacter(false).Value, new[] { eAvatar.Hugo, (eAvatar)1 });
+			Assert.Equal((eAvatar)1, bundle.GetRandomCharacter(false));
+			Assert.Equal(eAvatar.Hugo, Tagged(5, "Hat_1", new ObjectTagRewardPackage { Tag = "Hugo" }).GetRandomCharacter(true));
 		}
 
 		[Fact]
