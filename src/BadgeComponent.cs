@@ -106,7 +106,7 @@ public class BadgeComponent : MonoBehaviour
 
 		this._badgeRef = badgeRef;
 		this._isActive = isActive;
-		this.m_badgeInstance = UnityEngine.Object.Instantiate<GameObject>(SingletonMonoBehaviour<BadgeManager>.Instance.basicBadge);
+		this.m_badgeInstance = UnityEngine.Object.Instantiate<GameObject>(BadgeManager.Instance.basicBadge);
 		UIUtil.SetLayerRecursive(this.m_badgeInstance, parent.gameObject.layer);
 		Generic.ObjectAttach(this.m_badgeInstance.transform, parent.transform);
 		this.UpdateBadgeAttachmentPosition();
@@ -122,7 +122,7 @@ public class BadgeComponent : MonoBehaviour
 	{
 		if (this.m_badgeInstance != null)
 		{
-			SingletonMonoBehaviour<UI>.Instance.DestroyItemNGUI(this.m_badgeInstance);
+			UI.Instance.DestroyItemNGUI(this.m_badgeInstance);
 			this.UpdateTweenState();
 		}
 	}

@@ -131,7 +131,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
                 get
                 {
                     // Assumes the panel exists; a null panel would throw here.
-                    UIPanel lScreen = SingletonMonoBehaviour<UI>.Instance.GetPanel(ScreenName);
+                    UIPanel lScreen = UI.Instance.GetPanel(ScreenName);
                     _badgeComponent =  lScreen.GetComponentsInChildren<BadgeComponent>(true).Where(c => c.BadgeIdentifier == ButtonName).ToArray();
 
                     for (int i = 0; i < _badgeComponent.Length; i++)
@@ -319,7 +319,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
             if (lInd != -1)
             {
                 // Removal leaves _endOfPath null, so it must come after the match check.
-                SingletonMonoBehaviour<BadgeManager>.Instance.RemoveBadgePath(this);
+                BadgeManager.Instance.RemoveBadgePath(this);
                 _endOfPath = null;
             }
         }
@@ -378,7 +378,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
         {
             // A duplicate path is dropped before merging, so it never adds a second ref to the
             // shared buttons.
-            if (SingletonMonoBehaviour<BadgeManager>.Instance.HasMatchingPath(this))
+            if (BadgeManager.Instance.HasMatchingPath(this))
                 return;
 
             for (int i = 0; i < Path.Count; i++)
@@ -386,7 +386,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
                 Path[i].MergeScreenReference(this);
             }
 
-            SingletonMonoBehaviour<BadgeManager>.Instance.StorePath(this);
+            BadgeManager.Instance.StorePath(this);
         }
 
         internal bool IsActive(ScreenButtonReferenceWithCallback.ScreenButtonReference screenButtonReference)

@@ -60,7 +60,7 @@ public abstract class CurrencyContainerBase : MonoBehaviour
     private void UpdateValues()
     {
         int lCurrency;
-        SingletonMonoBehaviour<User>.Instance.GetSetting(m_CurrencyName, out lCurrency);
+        User.Instance.GetSetting(m_CurrencyName, out lCurrency);
 
         _currentCoins = lCurrency;
         _coinsTarget = lCurrency;

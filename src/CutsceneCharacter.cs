@@ -16,7 +16,7 @@ public class CutsceneCharacter : MonoBehaviour
 	void Update()
 	{
 		// Match position/Rotation
-		SingletonMonoBehaviour<HugoController>.Instance.m_HugoTransform.position = m_Transform.position;
-		SingletonMonoBehaviour<HugoController>.Instance.m_HugoTransform.rotation = m_Transform.rotation;
+		HugoController.Instance.m_HugoTransform.position = m_Transform.position;
+		HugoController.Instance.m_HugoTransform.rotation = m_Transform.rotation;
 	}
 }

@@ -80,7 +80,7 @@ public class FFAchievementManager : SingletonMonoBehaviour<FFAchievementManager>
 		m_LoggingIn = false;
 		
 		// The sign-in result is stored as a user setting named "GameCenter".
-		SingletonMonoBehaviour<User>.Instance.SetSetting( "GameCenter", lResult );
+		User.Instance.SetSetting( "GameCenter", lResult );
 		
         m_Loggedin = lResult;
 

@@ -33,7 +33,7 @@ public class FriendsPage : SocialPageBase
 			{
 				if (lScores == null)
 				{
-					_DisplayError( SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation( LocalisationEnum.Error_LeaderboardRefreshing));
+					_DisplayError( LocalisationManager.Instance.GetLocalisation( LocalisationEnum.Error_LeaderboardRefreshing));
 					return;
 				}
 
@@ -41,7 +41,7 @@ public class FriendsPage : SocialPageBase
 					{
 						if (lRuns == null)
 						{
-							_DisplayError( SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation( LocalisationEnum.Error_LeaderboardRefreshing));
+							_DisplayError( LocalisationManager.Instance.GetLocalisation( LocalisationEnum.Error_LeaderboardRefreshing));
 							return;
 						}
 
@@ -106,7 +106,7 @@ public class FriendsPage : SocialPageBase
 
 		string playerName;
 		User.Instance.GetSetting( "FacebookName", out playerName );
-		string message = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("PokeMessage"), playerName);
+		string message = string.Format(LocalisationManager.Instance.GetLocalisation("PokeMessage"), playerName);
 
 		PokeFriend pokeFriendRequest = new PokeFriend( facebookId )
 		{

@@ -109,8 +109,8 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
             m_OpenButton = m_ReceiveOpenButton;
         }
 
-        SingletonMonoBehaviour<HugoController>.Instance.m_HugoTransform.position = CharacterHackTransform.position;
-        SingletonMonoBehaviour<HugoController>.Instance.m_HugoTransform.rotation = CharacterHackTransform.rotation;
+        HugoController.Instance.m_HugoTransform.position = CharacterHackTransform.position;
+        HugoController.Instance.m_HugoTransform.rotation = CharacterHackTransform.rotation;
 
         SetupGifting();
     }
@@ -171,7 +171,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
         GameController.Instance.fuzzNetter.Send( sendGiftRequest, new BasicFuzzNetter.Options() { networkErrorAsFuzzNetError = true } );
 
-        UISingletonScreen<Message>.Instance.DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.GiftSent.ToString()), string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.GiftSentMessage.ToString()), entry.User.DisplayName), MysteryBoxExitCallback);
+        Message.Instance.DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.GiftSent.ToString()), string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.GiftSentMessage.ToString()), entry.User.DisplayName), MysteryBoxExitCallback);
     }
 
     public void SetupGifting() {
@@ -181,12 +181,12 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
         if (m_Mode == GiftingMode.Give ) 
         {
-            m_HeaderLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("LuckyGiftDesc");
+            m_HeaderLabel.text = LocalisationManager.Instance.GetLocalisation("LuckyGiftDesc");
             m_ContinueButton.SetActive(false);
         }
         else
         {
-            m_HeaderLabel.text = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("GiftReceivedMessage");
+            m_HeaderLabel.text = LocalisationManager.Instance.GetLocalisation("GiftReceivedMessage");
 
             m_ContinueButton.SetActive(false);
             m_SkipButton.SetActive( false );
@@ -194,17 +194,17 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
         UiInstance.m_MainCameraGO.SetActive(false);
 
-        SingletonMonoBehaviour<CutsceneManager>.Instance.StopCutscene();
-        SingletonMonoBehaviour<CutsceneManager>.Instance.CutsceneCameraGameObject = true;
-        SingletonMonoBehaviour<CutsceneManager>.Instance.CutsceneCamera.depth = 15;
-        SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.SetActive(true);
+        CutsceneManager.Instance.StopCutscene();
+        CutsceneManager.Instance.CutsceneCameraGameObject = true;
+        CutsceneManager.Instance.CutsceneCamera.depth = 15;
+        HugoController.Instance.m_CutsceneMysteryBox.SetActive(true);
         
-        for( int i = 0; i < SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.transform.childCount; ++i )
+        for( int i = 0; i < HugoController.Instance.m_CutsceneMysteryBox.transform.childCount; ++i )
         {
-            SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.transform.GetChild(i).gameObject.SetActive( false );
+            HugoController.Instance.m_CutsceneMysteryBox.transform.GetChild(i).gameObject.SetActive( false );
         }
             
-        Transform giftBox = SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.transform.FindChild( "GiftBox" );
+        Transform giftBox = HugoController.Instance.m_CutsceneMysteryBox.transform.FindChild( "GiftBox" );
         giftBox.gameObject.SetActive( true );
         CameraController.Instance.CurveWorld = true;
     }
@@ -245,13 +245,13 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
         if (m_Mode == GiftingMode.Give)
         {
-            SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected--;
-            mysteryBoxReward = SingletonMonoBehaviour<MysteryBoxManager>.Instance.GenerateRandomPrize(MysteryBoxManager.EMysteryBoxType.Gift);
+            HugoController.Instance.GiftBoxesCollected--;
+            mysteryBoxReward = MysteryBoxManager.Instance.GenerateRandomPrize(MysteryBoxManager.EMysteryBoxType.Gift);
         }
         else
         {
             mysteryBoxReward = null;
-            List<MysteryBoxPrizeDistribution.MysteryBoxPrize> lPrizesList = SingletonMonoBehaviour<MysteryBoxManager>.Instance.giftMysteryBox.m_rarities[0].prizes;
+            List<MysteryBoxPrizeDistribution.MysteryBoxPrize> lPrizesList = MysteryBoxManager.Instance.giftMysteryBox.m_rarities[0].prizes;
 
             for( int i = 0; i < lPrizesList.Count; ++i )
             {
@@ -277,23 +277,23 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
             GameController.Instance.fuzzNetter.Send( request );
 
-            SingletonMonoBehaviour<MysteryBoxManager>.Instance.RewardPlayerForPrize(mysteryBoxReward);
+            MysteryBoxManager.Instance.RewardPlayerForPrize(mysteryBoxReward);
 
             m_RecievingData = null;
         }
 
-        Transform giftBox = SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.transform.FindChild("GiftBox");
+        Transform giftBox = HugoController.Instance.m_CutsceneMysteryBox.transform.FindChild("GiftBox");
         GameObject go = Instantiate( mysteryBoxReward.m_rewardModel ) as GameObject;
         mysteryBoxPrize = go.transform;
-        Generic.ObjectAttach( mysteryBoxPrize, SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.transform );
+        Generic.ObjectAttach( mysteryBoxPrize, HugoController.Instance.m_CutsceneMysteryBox.transform );
         giftBox.gameObject.SetActive( false );
         mysteryBoxPrize.gameObject.SetActive( true );
 
         mysteryBoxTarget = mysteryBoxReward.quantityAwarded;
-        mysteryBoxType = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation( "MysteryBox_Prize" );
+        mysteryBoxType = LocalisationManager.Instance.GetLocalisation( "MysteryBox_Prize" );
         mysteryBoxAnimRemain = kMysteryBoxAnimDuration;
 
-        Transform effect = SingletonMonoBehaviour<HugoController>.Instance.m_CutsceneMysteryBox.transform.FindChild("OpenEffect");
+        Transform effect = HugoController.Instance.m_CutsceneMysteryBox.transform.FindChild("OpenEffect");
         effect.gameObject.SetActive(true);
         ParticleSystem particleSystem = effect.GetComponent<ParticleSystem>();
         particleSystem.Play();
@@ -301,8 +301,8 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
     public void GiftPressed()
     {
-        UISingletonScreen<GiftBoxGive>.Instance.SetGiftingCallback( _GiftSendCallback);
-        UISingletonScreen<GiftBoxGive>.Instance.Display(mysteryBoxReward);
+        GiftBoxGive.Instance.SetGiftingCallback( _GiftSendCallback);
+        GiftBoxGive.Instance.Display(mysteryBoxReward);
     }
 
     void _GiftSendCallback( bool lDidSend )
@@ -332,7 +332,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
             }
             else
             {
-                SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected--;
+                HugoController.Instance.GiftBoxesCollected--;
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("status", "skipped");
                 parameters.Add("gift", "Unknown");
@@ -358,7 +358,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
         mysteryBoxTarget = 0;
 
-        if( m_Mode == GiftingMode.Give && SingletonMonoBehaviour<HugoController>.Instance.GiftBoxesCollected > 0 )
+        if( m_Mode == GiftingMode.Give && HugoController.Instance.GiftBoxesCollected > 0 )
         {
             SetupGifting();    
         }
@@ -372,7 +372,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
     {
         CancelInvoke();
 
-        SingletonMonoBehaviour<CutsceneManager>.Instance.StopCutscene();
+        CutsceneManager.Instance.StopCutscene();
         UiInstance.m_MainCameraGO.SetActive(true);
         Resources.UnloadUnusedAssets();
         CameraController.Instance.CurveWorld = false;
@@ -391,7 +391,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
                 if (mysteryBoxAnimRemain <= 0)
                 {
                     mysteryBoxAnimRemain = 0f;
-                    m_HeaderLabel.text = string.Format(mysteryBoxType, mysteryBoxTarget, SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, mysteryBoxTarget));
+                    m_HeaderLabel.text = string.Format(mysteryBoxType, mysteryBoxTarget, LocalisationManager.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, mysteryBoxTarget));
 
                     mysteryBoxTarget = 0;
 
@@ -411,7 +411,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
                         val = (int)Mathf.Lerp(0, (float)mysteryBoxTarget, 1f - (mysteryBoxAnimRemain / kMysteryBoxAnimDuration));
                     }
 
-                    m_HeaderLabel.text = string.Format(mysteryBoxType, val, SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, val));
+                    m_HeaderLabel.text = string.Format(mysteryBoxType, val, LocalisationManager.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, val));
                 }
             }
         }

@@ -93,7 +93,7 @@ public class GooglePlayInAppPurchasePlatform : GenericInAppPurchasePlatform
 							}
 						}
 					};
-					SingletonMonoBehaviour<GameController>.Instance.fuzzNetter.Send(verifyRequest, new BasicFuzzNetter.Options()
+					GameController.Instance.fuzzNetter.Send(verifyRequest, new BasicFuzzNetter.Options()
 					{
 						networkErrorAsFuzzNetError = true,
 					});

@@ -41,14 +41,14 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 
 		StartCoroutine( _DelayedInit() );
 		
-		SingletonMonoBehaviour<GameController>.Instance.PauseCallback += ApplicationPause;
+		GameController.Instance.PauseCallback += ApplicationPause;
 	} // Start
 
 	private IEnumerator _DelayedInit()
 	{
 		// Ad init needs both the network client and the performance tier, which may be created
 		// after this object.
-		while( SingletonMonoBehaviour<GameController>.Instance.fuzzNetter == null ||  SingletonMonoBehaviour<PerformanceDetector>.Instance == null )
+		while( GameController.Instance.fuzzNetter == null ||  PerformanceDetector.Instance == null )
 		{
 			yield return null;
 		}
@@ -57,7 +57,7 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 		{
 			int tierSetting = 0;
 			// UNKNOWN is treated as HIGH, so an undetected device gets the top tier 3.
-			switch( SingletonMonoBehaviour<PerformanceDetector>.Instance.performanceLevel )
+			switch( PerformanceDetector.Instance.performanceLevel )
 			{
 				case PerformanceDetector.PerformanceLevel.UNKNOWN:
 				case PerformanceDetector.PerformanceLevel.HIGH:
@@ -71,10 +71,10 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 					break;
 			}
 			
-			( FuzzNetAdManager.Instance).Init( SingletonMonoBehaviour<GameController>.Instance.fuzzNetter, "1.02.1.4639", tierSetting );
+			( FuzzNetAdManager.Instance).Init( GameController.Instance.fuzzNetter, "1.02.1.4639", tierSetting );
 		}
 
-		while( SingletonMonoBehaviour<MessageManager>.Instance == null )
+		while( MessageManager.Instance == null )
 		{
 			yield return null;
 		}
@@ -82,7 +82,7 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 
 	private void Update()
 	{
-		if(SingletonMonoBehaviour<GameController>.Instance != null )
+		if(GameController.Instance != null )
 		{
 		}
 	} // Update
@@ -116,15 +116,15 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 				string lValueStr = lFlags[i].Split( '=' )[1];
 				int lValueFromServer = Convert.ToInt32( lValueStr );
 				int currentValue = -1;
-				SingletonMonoBehaviour<User>.Instance.GetSetting( "ReducedAnalyticsIdx", out currentValue );
+				User.Instance.GetSetting( "ReducedAnalyticsIdx", out currentValue );
 
 				// A higher index from the server, or any negative one, overwrites the stored index
 				// and clears ReducedAnalytics.
 				if( currentValue < lValueFromServer ||
 					lValueFromServer < 0 )
 				{
-					SingletonMonoBehaviour<User>.Instance.SetSetting( "ReducedAnalyticsIdx", lValueFromServer );
-					SingletonMonoBehaviour<User>.Instance.SetSetting( "ReducedAnalytics", false );
+					User.Instance.SetSetting( "ReducedAnalyticsIdx", lValueFromServer );
+					User.Instance.SetSetting( "ReducedAnalytics", false );
 				}
 			}
 		}
@@ -164,8 +164,8 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 				//resume game after advert closed  - get music playing again
 				if( m_LastSector != AdSector.INTERSTITIAL )
 				{
-	                if (SingletonMonoBehaviour<MusicBehaviour>.Instance != null)
-	                    SingletonMonoBehaviour<MusicBehaviour>.Instance.PauseMusic(false);
+	                if (MusicBehaviour.Instance != null)
+	                    MusicBehaviour.Instance.PauseMusic(false);
 				}
 			});
 		}
@@ -212,8 +212,8 @@ public class HugoAdverts : SingletonMonoBehaviour<HugoAdverts>
 	{
 		if( lSector.sectorType != FFAdSector.AdType.Interstitial )
 		{
-				if (SingletonMonoBehaviour<MusicBehaviour>.Instance != null)
-					SingletonMonoBehaviour<MusicBehaviour>.Instance.PauseMusic(true);
+				if (MusicBehaviour.Instance != null)
+					MusicBehaviour.Instance.PauseMusic(true);
 		}
 	}
 

@@ -160,7 +160,7 @@ public class HugoVideoRecorder
 	{
         // The metrics manager may not exist yet, so the event is only logged when an instance is
         // present.
-        if (SingletonMonoBehaviour<MetricsManager>.Instance != null)
+        if (MetricsManager.Instance != null)
         {
             MetricsManager.LogEvent("EveryplayVideoUploaded");
         }

@@ -58,7 +58,7 @@ public class InstantiateTester : MonoBehaviour {
 	private bool showWindow = false;
 	static Rect debugWindow = new Rect(0,400,400,200);
 	void DrawWindow(int windowId) {
-		GUILayout.Label("Distance Traveled: " + SingletonMonoBehaviour<HugoController>.Instance.Distance);
+		GUILayout.Label("Distance Traveled: " + HugoController.Instance.Distance);
 		GUILayout.Label("Spawn Rate Per Second:");
 		spawnRate = (int)GUILayout.HorizontalSlider((float)spawnRate,0,1000);
 		string rateText = GUILayout.TextField(string.Empty+spawnRate);

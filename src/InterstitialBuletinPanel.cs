@@ -4,7 +4,7 @@ public class InterstitialBuletinPanel : UISingletonScreen<InterstitialBuletinPan
 {
 	public static void CreateMessage()
 	{
-		SingletonMonoBehaviour<MessageManager>.Instance.CreateMessage( "Interstitial" );
+		MessageManager.Instance.CreateMessage( "Interstitial" );
 	} // CreateMessage
 	
 	protected override string m_ScreenName { get { return "MenuInterstitial"; } } 
@@ -15,9 +15,9 @@ public class InterstitialBuletinPanel : UISingletonScreen<InterstitialBuletinPan
 
 		MoonBug.Log( "[Adverts] Interstitial  display message activated. triggering interstitial if we have one!", false );
 		// The menu is hidden right after, whether or not an advert was shown.
-		if( SingletonMonoBehaviour<HugoAdverts>.Instance.IsAdSectorAvailable( HugoAdverts.AdSector.INTERSTITIAL ) )
+		if( HugoAdverts.Instance.IsAdSectorAvailable( HugoAdverts.AdSector.INTERSTITIAL ) )
 		{
-			SingletonMonoBehaviour<HugoAdverts>.Instance.DisplayAdvert( HugoAdverts.AdSector.INTERSTITIAL, null );
+			HugoAdverts.Instance.DisplayAdvert( HugoAdverts.AdSector.INTERSTITIAL, null );
 		}
 
 		HideMenu();
@@ -28,12 +28,12 @@ public class InterstitialBuletinPanel : UISingletonScreen<InterstitialBuletinPan
 	public bool ReadyToDisplayMessage()
 	{
 		//On bad init scenario, never show
-		bool lIsTutorialComplete = UISingletonScreen<PurchaseTutorial>.Instance != null && UISingletonScreen<PurchaseTutorial>.Instance.IsTutorialComplete();		
+		bool lIsTutorialComplete = PurchaseTutorial.Instance != null && PurchaseTutorial.Instance.IsTutorialComplete();		
 		int lRunCount = PlayerPrefs.GetInt( "APP_RUN_COUNT" );
 		
 		// Shows only if an interstitial is available and either the tutorial is done or this is
 		// the first run.
-		return SingletonMonoBehaviour<HugoAdverts>.Instance.IsAdSectorAvailable( HugoAdverts.AdSector.INTERSTITIAL ) && ( lIsTutorialComplete || lRunCount <= 1 ) ;
+		return HugoAdverts.Instance.IsAdSectorAvailable( HugoAdverts.AdSector.INTERSTITIAL ) && ( lIsTutorialComplete || lRunCount <= 1 ) ;
 	}
 	public void OnMessageManagerWillShow( ){}
 

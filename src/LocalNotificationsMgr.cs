@@ -56,7 +56,7 @@ public class LocalNotificationsMgr : SingletonMonoBehaviour<LocalNotificationsMg
 		// from zero.
 		ClearLocalNotifications();
 		
-		SingletonMonoBehaviour<GameController>.Instance.PauseCallback += ApplicationPause;
+		GameController.Instance.PauseCallback += ApplicationPause;
 		
 		// Create the custom randomised list of messages to show
 		notificationTextIds.Shuffle();
@@ -130,7 +130,7 @@ public class LocalNotificationsMgr : SingletonMonoBehaviour<LocalNotificationsMg
 	/// empty notificationTextIds throws here.
 	/// </summary>
 	string GetRandomMessage () {
-		string notificationText = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(notificationTextIds[randNotificationIndex]);
+		string notificationText = LocalisationManager.Instance.GetLocalisation(notificationTextIds[randNotificationIndex]);
 		randNotificationIndex++;
 		
 		if (randNotificationIndex >= notificationTextIds.Length)
@@ -148,7 +148,7 @@ public class LocalNotificationsMgr : SingletonMonoBehaviour<LocalNotificationsMg
 
         System.DateTime now = DateTime.Now;
 
-        var challengeMessage = SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(dailyChallengeTextId);
+        var challengeMessage = LocalisationManager.Instance.GetLocalisation(dailyChallengeTextId);
         
         if (debugNotification) {
             // When the seconds are past 45, the target moves a minute further so it is not dropped
@@ -158,21 +158,21 @@ public class LocalNotificationsMgr : SingletonMonoBehaviour<LocalNotificationsMg
         }
 
 		// If the user had TODAY's daily puzzle incomplete then schedule a notification for this evening.
-		if(!SingletonMonoBehaviour<LetterPickupManager>.Instance.TodayComplete)
+		if(!LetterPickupManager.Instance.TodayComplete)
 			CreateNotification(challengeMessage, 0, 20, 00);
 		
 		// -- Schedule the day 1 notification,since in this scenario they have finished the daily puzzle but not the other levels ---
 		// Special case for when the user gets a notification that is not the same one as everyone else
 		bool day1UniqueNotificationEnabled = false; // For A/B tests of a unique day 1 notification. Currently DISABLED.
 		long firstPlayedDate = 0;
-		SingletonMonoBehaviour<User>.Instance.GetSetting("FirstPlayedDate", out firstPlayedDate);
+		User.Instance.GetSetting("FirstPlayedDate", out firstPlayedDate);
 		System.DateTime firstPlayedTime = FuzzNetTime.EpochToDateTime(firstPlayedDate, false);
         System.DateTime firstPlayedTimeEndOfDay = new System.DateTime(firstPlayedTime.Year, firstPlayedTime.Month, firstPlayedTime.Day, 23, 59, 59); // Used to get the end of the day
 		
 		// If the user first played today then schedule the unique day 1 notification.
 		if(day1UniqueNotificationEnabled && System.DateTime.Now >= firstPlayedTime && System.DateTime.Now <= firstPlayedTimeEndOfDay)
 		{
-			CreateNotification(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("Day1IncentiveNotification"), 1, 20, 00);
+			CreateNotification(LocalisationManager.Instance.GetLocalisation("Day1IncentiveNotification"), 1, 20, 00);
 		}
 		else
 		{

@@ -74,7 +74,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
             get
             {
                 if(_messagePriorityRef==null){
-                    _messagePriorityRef=SingletonMonoBehaviour<MessageManager>.Instance.LookupMessagePriority(messageTypeName);
+                    _messagePriorityRef=MessageManager.Instance.LookupMessagePriority(messageTypeName);
                 }
                 return _messagePriorityRef;
             }
@@ -178,7 +178,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
         if (UIScreen.TopScreen == null)
             return;
 
-        bool tutorialComplete = UISingletonScreen<PurchaseTutorial>.Instance.IsTutorialComplete();
+        bool tutorialComplete = PurchaseTutorial.Instance.IsTutorialComplete();
         
         // Process the message queue for if we should be showing anything right now.
         if (_messageQueue.Count > 0 && _activeMessage == null && m_CurrentTriggerCount < m_MaxTriggersPerScreen)
@@ -244,7 +244,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
                                 else{
                                     ShowScreen(msg.messagePriorityRef.panelName, true);
                                     // Create and save the trigger time for the message type.
-                                    SingletonMonoBehaviour<User>.Instance.SetSetting("MM_"+msg.messageTypeName,(long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                                    User.Instance.SetSetting("MM_"+msg.messageTypeName,(long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
                                     m_CurrentTriggerCount++;
                                     if (OnMessageDisplayed != null)
                                     {
@@ -326,7 +326,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
             {
                 ShowScreen(msg.messagePriorityRef.panelName, true);
                 // Create and save the trigger time for the message type.
-                SingletonMonoBehaviour<User>.Instance.SetSetting("MM_" + msg.messageTypeName, (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                User.Instance.SetSetting("MM_" + msg.messageTypeName, (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds);
                 m_CurrentTriggerCount++;
             }
         }
@@ -353,7 +353,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
         if (!IsDebugMessagePending)
         {
             long lastDisplayed = 0;
-            SingletonMonoBehaviour<User>.Instance.GetSetting("MM_"+pMsg.messageTypeName, out lastDisplayed);
+            User.Instance.GetSetting("MM_"+pMsg.messageTypeName, out lastDisplayed);
             long tickTime = new DateTime(1970, 1, 1).Ticks;
             // A type that has never been shown reads 0, which maps to 1970, so the blackout
             // passes. Because the test is <=, a 24-hour blackout still blocks at exactly 24 hours.
@@ -363,9 +363,9 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
                 return false;
             }
             int runs = 0;
-            SingletonMonoBehaviour<User>.Instance.GetSetting("NumberOfRuns", out runs);
+            User.Instance.GetSetting("NumberOfRuns", out runs);
             long firstPlayedDate = 0;
-            SingletonMonoBehaviour<User>.Instance.GetSetting("FirstPlayedDate", out firstPlayedDate);
+            User.Instance.GetSetting("FirstPlayedDate", out firstPlayedDate);
             // Hours become milliseconds, e.g. firstShownHours 1.5 adds 5,400,000 to
             // FirstPlayedDate.
             long mandatoryDate = firstPlayedDate + (long)(pMsgType.firstShownHours * 1000f * 60f * 60f);
@@ -527,7 +527,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
 
     public void OnNewRunStarted(){
         // Runs only count once both tutorial flags report complete.
-        if(GameController.Instance.tutorialComplete && UISingletonScreen<PurchaseTutorial>.Instance.IsTutorialComplete() == true){
+        if(GameController.Instance.tutorialComplete && PurchaseTutorial.Instance.IsTutorialComplete() == true){
             m_MenuHits++;
             User.Instance.IncrementSetting("NumberOfRuns", 1);
         }

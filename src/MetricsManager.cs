@@ -33,7 +33,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 	void Start()
 	{
 		// Allow the user not to send the full analytic data
-		SingletonMonoBehaviour<User>.Instance.GetSetting("ReducedAnalytics", out _useReducedAnalytics);
+		User.Instance.GetSetting("ReducedAnalytics", out _useReducedAnalytics);
 
 		// The setting is read first so that a choice persisted in an earlier run selects the
 		// reduced ID at start.
@@ -41,7 +41,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 
 		// Sessions are stopped on pause and started again on resume so that background time is not
 		// counted.
-		SingletonMonoBehaviour<GameController>.Instance.PauseCallback += ApplicationPause;
+		GameController.Instance.PauseCallback += ApplicationPause;
 	}
 
 	void ApplicationPause(bool paused)
@@ -370,14 +370,14 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 	static bool ValidateCategoryMasks(Dictionary<string, string> lParameters = null)
 	{
 		// Returns true before the User singleton exists, so early events are never blocked.
-		if(null == SingletonMonoBehaviour<User>.Instance)
+		if(null == User.Instance)
 		{
 			return true;
 		}
 
 		// Ignore all this completely if it hasn't been turned on ReducedAnalyticsToggle
 		int reducedAnalyticsToggle = -1;
-		SingletonMonoBehaviour<User>.Instance.GetSetting("ReducedAnalyticsIdx", out reducedAnalyticsToggle);
+		User.Instance.GetSetting("ReducedAnalyticsIdx", out reducedAnalyticsToggle);
 		// A missing setting leaves -1 here. The whole check is off until a non-negative index is
 		// stored.
 		if(reducedAnalyticsToggle < 0)
@@ -432,7 +432,7 @@ public class MetricsManager : SingletonMonoBehaviour<MetricsManager>
 				_useReducedAnalytics = true;
 
 				// Persist this setting so the user won't have to wait for this to be found out the next time.
-				SingletonMonoBehaviour<User>.Instance.SetSetting("ReducedAnalytics", true);
+				User.Instance.SetSetting("ReducedAnalytics", true);
 
 				// Reinit SDK's with new keys etc.
 				InitGoogleAnalytics();

@@ -247,7 +247,7 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>
                 // of 5, 3 owned and 4 awarded, 2 are given.
                 int tokensToReward = Mathf.Min(prize.quantityAwarded, CharacterManager.Instance.MaxTokens - tokensOwnedForCharacter);
 
-                SingletonMonoBehaviour<HugoController>.Instance.AddTokens(tokensToReward, true);
+                HugoController.Instance.AddTokens(tokensToReward, true);
 
             break;
 
@@ -282,12 +282,12 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>
 
             User.Instance.IncrementSetting("Currency_Gems", count);
 
-            UISingletonScreen<Message>.Instance.DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("Congratulations"), string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("VideoRewardComplete"), count));
+            Message.Instance.DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation("Congratulations"), string.Format(LocalisationManager.Instance.GetLocalisation("VideoRewardComplete"), count));
         }
         else 
         {
             MysteryBoxRewardsPage.SetType(EMysteryBoxType.Mini);
-            UISingletonScreen<MysteryBoxRewardsPage>.Instance.ShowMenu();
+            MysteryBoxRewardsPage.Instance.ShowMenu();
             User.Instance.IncrementSetting("LastGemVideoCount", 1);
         }
     }

@@ -52,12 +52,12 @@ public class PickupBase : MonoBehaviour, ValidationUtility.IValidatable
 		m_InternalStatic = m_Static;
 
 		m_Velocity = 0f;
-		SingletonMonoBehaviour< PickupManager >.Instance.CollectionRegisterPickup( this );
+		PickupManager.Instance.CollectionRegisterPickup( this );
 	}
 
 	public virtual void OnDisable()
 	{
-		SingletonMonoBehaviour< PickupManager >.Instance.CollectionReleasePickup( this );
+		PickupManager.Instance.CollectionReleasePickup( this );
 	}
 
 	public virtual void OnPickup()

@@ -28,7 +28,7 @@ public class PickupGlow : MonoBehaviour
 
 		if( m_Camera == null )
 		{
-			m_Camera = SingletonMonoBehaviour< CameraController >.Instance.mainCameraTransform;
+			m_Camera = CameraController.Instance.mainCameraTransform;
 		}
 	}
 

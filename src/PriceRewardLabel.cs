@@ -82,11 +82,11 @@ public class PriceRewardLabel : MonoBehaviour
 					// icon only when none is given.
 					if (lType == PriceRewardType.Other || !String.IsNullOrEmpty(lSpriteValue))
 					{
-						SingletonMonoBehaviour<UI>.Instance.SetSprite(m_Sprite, lSpriteValue);
+						UI.Instance.SetSprite(m_Sprite, lSpriteValue);
 					}
 					else
 					{
-						SingletonMonoBehaviour<UI>.Instance.SetSprite(m_Sprite, lType == PriceRewardType.Gems ? "Icon_Graphic_Gem" : "Icon_Graphic_Coin");
+						UI.Instance.SetSprite(m_Sprite, lType == PriceRewardType.Gems ? "Icon_Graphic_Gem" : "Icon_Graphic_Coin");
 					}
 				}
 				if (m_SoftCurrencyCostLabel != null) 
@@ -128,7 +128,7 @@ public class PriceRewardLabel : MonoBehaviour
 				// button still reads sensibly.
 				if (string.IsNullOrEmpty(lCostString) || lCostString.Equals("ERROR"))
 				{
-					Set(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Buy.ToString()), PriceRewardType.IAP);
+					Set(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Buy.ToString()), PriceRewardType.IAP);
 				}
 				else
 				{
@@ -146,7 +146,7 @@ public class PriceRewardLabel : MonoBehaviour
 		} 
 		else if (lStoreItem.Costs[0] is TokenPackage)
 		{
-			Set((lStoreItem.Costs[0] as TokenPackage).Tokens.ToString(), PriceRewardType.Other, SingletonMonoBehaviour<CharacterManager>.Instance.TokenGraphicName);
+			Set((lStoreItem.Costs[0] as TokenPackage).Tokens.ToString(), PriceRewardType.Other, CharacterManager.Instance.TokenGraphicName);
 		}
 	}
 }

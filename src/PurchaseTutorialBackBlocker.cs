@@ -7,11 +7,11 @@ public class PurchaseTutorialBackBlocker : MonoBehaviour
 {
 	private void OnEnable()
 	{
-		SingletonMonoBehaviour<GameController>.Instance.BackButtonEnabled = false;
+		GameController.Instance.BackButtonEnabled = false;
 	}
 
 	private void OnDisable()
 	{
-		SingletonMonoBehaviour<GameController>.Instance.BackButtonEnabled = true;
+		GameController.Instance.BackButtonEnabled = true;
 	}
 }

@@ -63,16 +63,16 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
             string redeemHistory = null;
             // Codes already used on this device are stored comma-separated and rejected before any
             // request.
-            if (SingletonMonoBehaviour<User>.Instance.GetSetting("RedeemCodes", out redeemHistory))
+            if (User.Instance.GetSetting("RedeemCodes", out redeemHistory))
             {
                 string[] pastCodes = redeemHistory.Split(',');
                 foreach (string pastCode in pastCodes)
                 {
                     if (p_Input.value == pastCode)
                     {
-                        UISingletonScreen<Message>.Instance
-                            .DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
-                                                  SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode_AlreadyRedeemed));
+                        Message.Instance
+                            .DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
+                                                  LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_AlreadyRedeemed));
                         return;
                     }
                 }
@@ -81,8 +81,8 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
             // Cleared by the back button during the wait, so a late reply then skips its message
             // popup.
             p_Active = true;
-            SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanelWithCancelButton(true);
-            SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed += p_WaitBackPressed;
+            UI.Instance.DisplayWaitPanelWithCancelButton(true);
+            UI.Instance.OnWaitBackButtonPressed += p_WaitBackPressed;
             
             var request = new RedeemRewardCode();
             request.RewardCode = p_Input.value;
@@ -96,8 +96,8 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
             
             request.fuzznetRequestCompleteCallback = lResult =>
             {
-                SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanelWithCancelButton(false);
-                SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= p_WaitBackPressed;
+                UI.Instance.DisplayWaitPanelWithCancelButton(false);
+                UI.Instance.OnWaitBackButtonPressed -= p_WaitBackPressed;
                 
                 if (lResult.fuzznetError == null)
                 {
@@ -106,14 +106,14 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
                     
                     // Rewards and history are still applied after a cancel; only the popups
                     // respect p_Active.
-                    if (SingletonMonoBehaviour<User>.Instance.GetSetting("RedeemCodes", out redeemHistory))
+                    if (User.Instance.GetSetting("RedeemCodes", out redeemHistory))
                     {
                         redeemHistory = redeemHistory + "," + goodCode;
-                        SingletonMonoBehaviour<User>.Instance.SetSetting("RedeemCodes", redeemHistory);
+                        User.Instance.SetSetting("RedeemCodes", redeemHistory);
                     }
                     else
                     {
-                        SingletonMonoBehaviour<User>.Instance.SetSetting("RedeemCodes", goodCode);
+                        User.Instance.SetSetting("RedeemCodes", goodCode);
                     }
                     
                     var response = (RedeemRewardCodeResponse)lResult.fuzznetResponse;
@@ -122,15 +122,15 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
                     { 
                         if (item == null) continue;
                         Debug.Log("[Redeem Code] Awarding store item: " + item.Name);
-                        SingletonMonoBehaviour<StoreManager>.Instance.ProcessItemRewards(item);
+                        StoreManager.Instance.ProcessItemRewards(item);
                     }
                      
-                    GetLabel("ManagedLabel MainMenuBoards").text = SingletonMonoBehaviour<UI>.Instance.m_Skateboards.ToString();
+                    GetLabel("ManagedLabel MainMenuBoards").text = UI.Instance.m_Skateboards.ToString();
                     
                     if (!p_Active) return;
 
-                    UISingletonScreen<Message>.Instance.DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
-                                                                             SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode_Accepted));
+                    Message.Instance.DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
+                                                                             LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_Accepted));
                 }
                 else
                 {
@@ -138,30 +138,30 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
                     
                     if (lResult.fuzznetError as NoSuchRewardCode != null)
                     {
-                        UISingletonScreen<Message>.Instance
-                            .DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
-                                                  SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode_DoesNotExist));
+                        Message.Instance
+                            .DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
+                                                  LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_DoesNotExist));
                     }
                     else if (lResult.fuzznetError as global::FuzzNetClient.FuzznetNetworkAccessError != null)
                     {
-                        UISingletonScreen<Message>.Instance.DisplayConnectionRequired();
+                        Message.Instance.DisplayConnectionRequired();
                     }
                     else if (lResult.fuzznetError as global::FuzzNetClient.DownForMaintenanceError != null)
                     {
-                        UISingletonScreen<Message>.Instance
-                            .DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
-                                                  SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode_CannotProcess));
+                        Message.Instance
+                            .DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
+                                                  LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_CannotProcess));
                     }
                     else
                     {
-                        UISingletonScreen<Message>.Instance.DisplaySimpleMessage(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
-                                                                                 SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.RedeemCode_Error));
+                        Message.Instance.DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
+                                                                                 LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_Error));
                         Debug.LogError(string.Format("[Redeem Code] Encountered an unexpected FuzzNetError: {0}", lResult.fuzznetError.message));
                     }
                 }
             };
             
-            SingletonMonoBehaviour<GameController>.Instance.fuzzNetter.Send(request, options);
+            GameController.Instance.fuzzNetter.Send(request, options);
         }
         else
         {
@@ -171,7 +171,7 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
     
     private void p_WaitBackPressed()
     {
-        SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= p_WaitBackPressed;
+        UI.Instance.OnWaitBackButtonPressed -= p_WaitBackPressed;
         p_Active = false;
     }
     

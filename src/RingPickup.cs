@@ -104,9 +104,9 @@ public class RingPickup : PickupBase
 		}
 		// Spin follows driving speed as a fraction of max speed, so the ring stands still when the
 		// player stops.
-		coinRoot.Rotate(0, 0, -rotateFactor * SingletonMonoBehaviour<HugoController>.Instance.DrivingVelocityDelta / SingletonMonoBehaviour<HugoController>.Instance.m_MaxVelocity);
+		coinRoot.Rotate(0, 0, -rotateFactor * HugoController.Instance.DrivingVelocityDelta / HugoController.Instance.m_MaxVelocity);
 		
-		float distance = (SingletonMonoBehaviour<HugoController>.Instance.m_HugoTransform.position - m_Transform.position).magnitude;
+		float distance = (HugoController.Instance.m_HugoTransform.position - m_Transform.position).magnitude;
 		// Factor is 1 within maxScaleDistance + scaleTransitionDistance and falls to 0 one
 		// transition distance further out; e.g. max 10, transition 5: 1 at 15, 0.5 at 17.5, 0 at
 		// 20.
@@ -120,7 +120,7 @@ public class RingPickup : PickupBase
 
 			if ( isPickedUp && coins[i].gameObject.activeSelf )
 			{
-				coins[i].Attract(SingletonMonoBehaviour<HugoController>.Instance.m_HugoTransform.position, pickupMagnetStrength);
+				coins[i].Attract(HugoController.Instance.m_HugoTransform.position, pickupMagnetStrength);
 			}
 			// Keeps every coin facing the same way as the ring even while the root spins.
 			coinTrans[i].rotation = m_Transform.rotation;

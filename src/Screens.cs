@@ -53,7 +53,7 @@ public class MysteryBoxRewardsPage : UISingletonScreen<MysteryBoxRewardsPage>
     public override void ShowMenu()
     {
         base.ShowMenu();
-        MysteryBoxManager boxes = SingletonMonoBehaviour<MysteryBoxManager>.Instance;
+        MysteryBoxManager boxes = MysteryBoxManager.Instance;
         boxes.RewardPlayerForPrize(boxes.GenerateRandomPrize(s_Type));
     }
 }

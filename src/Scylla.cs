@@ -84,7 +84,7 @@ public class Scylla : SingletonMonoBehaviour<Scylla>
     void LateUpdate()
     {
         // Nothing moves or sounds outside the Endless state.
-        GameController.State lState = SingletonMonoBehaviour< GameController >.Instance.state;
+        GameController.State lState = GameController.Instance.state;
         switch ( lState )
         {
         case GameController.State.Endless:
@@ -160,7 +160,7 @@ public class Scylla : SingletonMonoBehaviour<Scylla>
             {
                 ResetScylla();
                 m_ScyllaActive = true;
-                m_Scylla.LookAt(SingletonMonoBehaviour< HugoController >.Instance.m_HugoTransform.position);
+                m_Scylla.LookAt(HugoController.Instance.m_HugoTransform.position);
 
                 m_ScyllaSub.gameObject.SetActive(true);
                 m_Animation.Play("OnFoot_Cycle");
@@ -198,7 +198,7 @@ public class Scylla : SingletonMonoBehaviour<Scylla>
                 m_ScyllaSub.localPosition = finalPos;
             }
             // Update how close she is to our car
-            SingletonMonoBehaviour< FollowManager >.Instance.UpdateDistance(m_ScyllaDistance, m_Scylla);
+            FollowManager.Instance.UpdateDistance(m_ScyllaDistance, m_Scylla);
         }
         else
         {
@@ -208,7 +208,7 @@ public class Scylla : SingletonMonoBehaviour<Scylla>
                 // Retreat runs at one unit per second, so a full chase takes about a second to
                 // drop back.
                 m_Distance -= Time.deltaTime;
-                SingletonMonoBehaviour< FollowManager >.Instance.UpdateDistance(m_ScyllaDistanceCurve.Evaluate(m_Distance), m_Scylla);           
+                FollowManager.Instance.UpdateDistance(m_ScyllaDistanceCurve.Evaluate(m_Distance), m_Scylla);           
                 if(m_Distance <= 0f)
                 {
                     // Reaching zero hides the pursuer and stops its animation and engine.

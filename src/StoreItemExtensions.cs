@@ -141,9 +141,9 @@ public static class StoreItemExtensions
 			{
 				// A tag not in CharacterNames gives -1, and TryConvertToAvatar decides whether
 				// that index is kept.
-				int num = Array.IndexOf(SingletonMonoBehaviour<CharacterManager>.Instance.CharacterNames, objectTagRewardPackage.Tag);
+				int num = Array.IndexOf(CharacterManager.Instance.CharacterNames, objectTagRewardPackage.Tag);
 				eAvatar item;
-				if (SingletonMonoBehaviour<CharacterManager>.Instance.TryConvertToAvatar(num, out item) && !avatars.Contains(item))
+				if (CharacterManager.Instance.TryConvertToAvatar(num, out item) && !avatars.Contains(item))
 				{
 					avatars.Add(item);
 				}
@@ -154,7 +154,7 @@ public static class StoreItemExtensions
 			{
 				// Follows referenced items recursively; an item that references itself, directly
 				// or in a cycle, would never stop recursing.
-				StoreItem storeItem = SingletonMonoBehaviour<StoreManager>.Instance.FindItemFromReference(itemReferenceReward);
+				StoreItem storeItem = StoreManager.Instance.FindItemFromReference(itemReferenceReward);
 				if (storeItem != null)
 				{
 					GetCharacters(storeItem, ref avatars);
@@ -173,12 +173,12 @@ public static class StoreItemExtensions
 		list.Shuffle();
 		for (int i = 0; i < list.Count; i++)
 		{
-			if (!SingletonMonoBehaviour<CharacterManager>.Instance.IsCharacterEnabled((int)list[i]))
+			if (!CharacterManager.Instance.IsCharacterEnabled((int)list[i]))
 			{
 				continue;
 			}
 			// When pIncludeLocked is false, characters that are not unlocked are skipped.
-			if (!pIncludeLocked && !SingletonMonoBehaviour<CharacterManager>.Instance.IsCharacterUnlocked((int)list[i]))
+			if (!pIncludeLocked && !CharacterManager.Instance.IsCharacterUnlocked((int)list[i]))
 			{
 				continue;
 			}
@@ -205,20 +205,20 @@ public static class StoreItemExtensions
 				{
 				// "Low" passes on MEDIUM or above, and fails only on LOW.
 				case "Low":
-					if (SingletonMonoBehaviour<PerformanceDetector>.Instance.performanceLevel >= PerformanceDetector.PerformanceLevel.MEDIUM)
+					if (PerformanceDetector.Instance.performanceLevel >= PerformanceDetector.PerformanceLevel.MEDIUM)
 					{
 						return true;
 					}
 					return false;
 				case "Medium":
 					// "Medium" fails only on the level between LOW and HIGH.
-					if (SingletonMonoBehaviour<PerformanceDetector>.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.LOW || SingletonMonoBehaviour<PerformanceDetector>.Instance.performanceLevel >= PerformanceDetector.PerformanceLevel.HIGH)
+					if (PerformanceDetector.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.LOW || PerformanceDetector.Instance.performanceLevel >= PerformanceDetector.PerformanceLevel.HIGH)
 					{
 						return true;
 					}
 					return false;
 				case "High":
-					if (SingletonMonoBehaviour<PerformanceDetector>.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.HIGH)
+					if (PerformanceDetector.Instance.performanceLevel == PerformanceDetector.PerformanceLevel.HIGH)
 					{
 						return true;
 					}
@@ -239,7 +239,7 @@ public static class StoreItemExtensions
 			ObjectTagRewardPackage objectTagRewardPackage = pStoreItem.Rewards[i] as ObjectTagRewardPackage;
 			if (objectTagRewardPackage != null)
 			{
-				int num = Array.IndexOf(SingletonMonoBehaviour<CharacterManager>.Instance.CharacterNames, objectTagRewardPackage.Tag);
+				int num = Array.IndexOf(CharacterManager.Instance.CharacterNames, objectTagRewardPackage.Tag);
 				if (num != -1)
 				{
 					return true;
@@ -265,7 +265,7 @@ public static class StoreItemExtensions
 		{
 			return "Thumbnails/" + pStoreItem.Name;
 		}
-		return string.Format("Characters/{0}/Thumbnails/{1}", SingletonMonoBehaviour<CharacterManager>.Instance.CharacterNames[pCharacterIndex], pStoreItem.Name);
+		return string.Format("Characters/{0}/Thumbnails/{1}", CharacterManager.Instance.CharacterNames[pCharacterIndex], pStoreItem.Name);
 	}
 
 	public static string GetLocaleId(this StoreItem pStoreItem)

@@ -8,12 +8,12 @@ public class UIDailyEventItemOverlay : MonoBehaviour
     {
         // Subscribing in OnEnable and removing the same handler in OnDisable means an inactive
         // overlay gets no end notifications.
-        SingletonMonoBehaviour<DailyEventManager>.Instance.OnEventEnded += OnEventEnded;
+        DailyEventManager.Instance.OnEventEnded += OnEventEnded;
     }
 
     public void OnDisable()
     {
-        SingletonMonoBehaviour<DailyEventManager>.Instance.OnEventEnded -= OnEventEnded; 
+        DailyEventManager.Instance.OnEventEnded -= OnEventEnded; 
     }
 
     public void OnDailyEventPressed()

@@ -35,13 +35,13 @@ public class UIScreen : MonoBehaviour
 
     private GameController.backButtonDelegate m_ReplacedBackButton;
 
-    protected UI UiInstance { get { return SingletonMonoBehaviour<UI>.Instance; } }
+    protected UI UiInstance { get { return UI.Instance; } }
 
     public bool IsScreenActive
     {
         get
         {
-            UIPanel panel = SingletonMonoBehaviour<UI>.Instance.GetPanel(m_ScreenName);
+            UIPanel panel = UI.Instance.GetPanel(m_ScreenName);
             return panel != null && panel.gameObject.activeInHierarchy;
         }
     }
@@ -56,7 +56,7 @@ public class UIScreen : MonoBehaviour
     /// </summary>
     public virtual void ShowMenu()
     {
-        SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, true);
+        UI.Instance.DisplayPanel(m_ScreenName, true);
         LeaveBackChain();
         s_Shown.Add(this);
         if (GameController.Instance == null) return;
@@ -66,7 +66,7 @@ public class UIScreen : MonoBehaviour
 
     public virtual void HideMenu()
     {
-        SingletonMonoBehaviour<UI>.Instance.DisplayPanel(m_ScreenName, false);
+        UI.Instance.DisplayPanel(m_ScreenName, false);
         LeaveBackChain();
         if (GameController.Instance != null && GameController.Instance.BackButtonFN == BackButton) GameController.Instance.BackButtonFN = m_ReplacedBackButton;
     }
@@ -91,6 +91,6 @@ public class UIScreen : MonoBehaviour
 
     protected UILabel GetLabel(string labelName)
     {
-        return SingletonMonoBehaviour<UI>.Instance.GetLabel(labelName);
+        return UI.Instance.GetLabel(labelName);
     }
 }

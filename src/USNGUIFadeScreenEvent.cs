@@ -58,7 +58,7 @@ public class USNGUIFadeScreenEvent : JaltaVan.USEventBase
 			return;
 
 		//Remove NGUI panel
-		SingletonMonoBehaviour<UI>.Instance.DisplayPanel("CutsceneFlash", false);
+		UI.Instance.DisplayPanel("CutsceneFlash", false);
 		m_FadePanel = null;
 	}
 
@@ -82,7 +82,7 @@ public class USNGUIFadeScreenEvent : JaltaVan.USEventBase
 		m_FadePanel.alpha = 0f;
 
 		//Remove NGUI panel
-		SingletonMonoBehaviour<UI>.Instance.DisplayPanel("CutsceneFlash", false);
+		UI.Instance.DisplayPanel("CutsceneFlash", false);
 		m_FadePanel = null;
 	}
 
@@ -94,9 +94,9 @@ public class USNGUIFadeScreenEvent : JaltaVan.USEventBase
     {
 		// Create panel if it doesn't exist
 		if(m_FadePanel == null) {
-			m_FadePanel = SingletonMonoBehaviour<UI>.Instance.DisplayPanel("CutsceneFlash", true);
+			m_FadePanel = UI.Instance.DisplayPanel("CutsceneFlash", true);
 			
-			UISprite sprite = SingletonMonoBehaviour<UI>.Instance.GetSprite("ManagedSprite CutsceneFlash");
+			UISprite sprite = UI.Instance.GetSprite("ManagedSprite CutsceneFlash");
 			sprite.color = fadeColour;
 		}
     }

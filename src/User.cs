@@ -17,7 +17,7 @@ public class User : UserBase<User>
 		get
 		{
 			int setting = 0;
-			SingletonMonoBehaviour<User>.Instance.GetSetting("BestScore", out setting);
+			User.Instance.GetSetting("BestScore", out setting);
 			return setting;
 		}
 	}
@@ -44,7 +44,7 @@ public class User : UserBase<User>
 	public bool CheckPurchase(string lName)
 	{
 		GetPurchases();
-		StoreItem lItem = SingletonMonoBehaviour<StoreManager>.Instance.FindItemName(lName);
+		StoreItem lItem = StoreManager.Instance.FindItemName(lName);
 		if ((lItem != null) && (m_PurchaseList.Count > 0) && m_PurchaseList.Find((int item) => { return item == lItem.ItemId; }) != 0)
 		{
 			return true;
@@ -101,7 +101,7 @@ public class User : UserBase<User>
 	/// </summary>
 	public override void TryCommitChanges()
 	{
-		if (SingletonMonoBehaviour<GameController>.Instance.state != GameController.State.Endless)
+		if (GameController.Instance.state != GameController.State.Endless)
 		{
 			base.TryCommitChanges();
 		}

@@ -114,13 +114,13 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
 
         _week = GetCurrentWeek();
 
-        var HUDEndless = SingletonMonoBehaviour<UI>.Instance.GetHUDEndlessPage;
+        var HUDEndless = UI.Instance.GetHUDEndlessPage;
 
         // The token HUD shows only while a week is running and its target is not reached yet.
         if (_week <= kMaxWeeks && !IsComplete())
         {
             HUDEndless.m_tokenHUDRef.SetActive(true);
-            _hudCounterLabel = SingletonMonoBehaviour<UI>.Instance.GetLabel("ManagedLabel Tokens");
+            _hudCounterLabel = UI.Instance.GetLabel("ManagedLabel Tokens");
             _hudCounterLabel.text = string.Format("{0} / {1}", _counter[_week-1], GetTarget(_week));
         }
         else
@@ -165,7 +165,7 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
 	{
 		return string.Format("{0} x {1}",
 			m_huntData[i-1].m_rewardQuantity,
-			SingletonMonoBehaviour< LocalisationManager >.Instance.GetLocalisationPlural(m_huntData[i-1].m_Id, m_huntData[i-1].m_rewardQuantity));
+			LocalisationManager.Instance.GetLocalisationPlural(m_huntData[i-1].m_Id, m_huntData[i-1].m_rewardQuantity));
 	}
 
 	public int GetPrizeQuantity(int lWeek)
@@ -362,7 +362,7 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
 		// A week of -1 asks for time left in the whole hunt, i.e. duration times kMaxWeeks.
 		if (week == -1)
 		{
-			timeLeft = HuntStartDate.Time.AddDays(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WeeklyHuntDurationDays*kMaxWeeks) - DateTime.Now;
+			timeLeft = HuntStartDate.Time.AddDays(WeeklyHuntManager.Instance.WeeklyHuntDurationDays*kMaxWeeks) - DateTime.Now;
 			if (timeLeft.TotalSeconds <= 0)
 				timeLeft = new TimeSpan(0);
 
@@ -375,20 +375,20 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
 			if (timeLeft > TimeSpan.FromDays(1))
 			{
 				// Day counts round up, e.g. 2 days 3 hours left shows as 3 days.
-				return (string.Format(timeLeft.TotalSeconds > (24*60*60) ? SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation ("Days") : SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation ("Day"), timeLeft.Days+1));
+				return (string.Format(timeLeft.TotalSeconds > (24*60*60) ? LocalisationManager.Instance.GetLocalisation ("Days") : LocalisationManager.Instance.GetLocalisation ("Day"), timeLeft.Days+1));
 			}
-			return string.Format (SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("DailyChallenge_TimeVar"), dt.ToString("HH\\:mm\\:ss"));
+			return string.Format (LocalisationManager.Instance.GetLocalisation("DailyChallenge_TimeVar"), dt.ToString("HH\\:mm\\:ss"));
 		}
 		else
 		{
-			DateTime lEndTime = HuntStartDate.Time.AddDays(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WeeklyHuntDurationDays*week);
+			DateTime lEndTime = HuntStartDate.Time.AddDays(WeeklyHuntManager.Instance.WeeklyHuntDurationDays*week);
 			timeLeft = lEndTime - DateTime.Now;
 			
 			if (timeLeft.TotalSeconds > 0)
 			{
 				if (timeLeft > TimeSpan.FromDays (1)) 
 				{
-						output = timeLeft.TotalSeconds > (24*60*60) ? SingletonMonoBehaviour< LocalisationManager>.Instance.GetLocalisation("Days") : SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation("Day");
+						output = timeLeft.TotalSeconds > (24*60*60) ? LocalisationManager.Instance.GetLocalisation("Days") : LocalisationManager.Instance.GetLocalisation("Day");
 						return string.Format(output, timeLeft.Days+1);
 				}
 
@@ -430,7 +430,7 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
                             User.Instance.SetSetting(string.Format("Outfit_{0}_{1}", chars[j].ToString(), sf.Name), si.Name);
                             // Reset of the shown character is deferred while the end-flow screen
                             // is up.
-                            if (!UISingletonScreen<CelebrityScoopEndFlow>.Instance.IsScreenActive)
+                            if (!CelebrityScoopEndFlow.Instance.IsScreenActive)
                                 CharacterManager.Instance.ResetCharacter();
                         }
                     }

@@ -58,21 +58,21 @@ public class WeeklyHuntPage : UIScreen
 
 	private void OnDisable()
 	{
-	    SingletonMonoBehaviour<WeeklyHuntManager>.Instance.MenuActive = false;
+	    WeeklyHuntManager.Instance.MenuActive = false;
     }
 
 	public void HideMenu()
 	{
-		SingletonMonoBehaviour<UI>.Instance.DisplayPanel("WeeklyHunt", false);
-		SingletonMonoBehaviour<GameController>.Instance.BackButtonFN = SingletonMonoBehaviour<UI>.Instance.ExitApplicationCallback;
+		UI.Instance.DisplayPanel("WeeklyHunt", false);
+		GameController.Instance.BackButtonFN = UI.Instance.ExitApplicationCallback;
 	}
 
 	internal void SetupMenu()
 	{
-		_week = SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetCurrentWeek();
+		_week = WeeklyHuntManager.Instance.GetCurrentWeek();
 
-		m_TitleLabel.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.WeeklyHuntTitle_City.ToString()), 
-			SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.CurrentCity.ToString()));
+		m_TitleLabel.text = string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.WeeklyHuntTitle_City.ToString()), 
+			LocalisationManager.Instance.GetLocalisation(LocalisationEnum.CurrentCity.ToString()));
 
 		// Weeks are 1-based here; GetCounter takes a 0-based index while GetTarget and the prize
 		// getters take the week number.
@@ -81,11 +81,11 @@ public class WeeklyHuntPage : UIScreen
 			Transform child = Transform_FindInChildren.FindInChildren(transform, "Week_" + i);
 			WeeklyHuntTile tile = child.GetComponent<WeeklyHuntTile>();
 
-			int hauntCount = SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetCounter(i-1);
-			int target = SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetTarget(i);
+			int hauntCount = WeeklyHuntManager.Instance.GetCounter(i-1);
+			int target = WeeklyHuntManager.Instance.GetTarget(i);
 			bool isgoalComplete = (hauntCount >= target);
-			string prizeImage = SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetPrizeImage(i);
-			int prizeQty	= SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetPrizeQuantity(i);
+			string prizeImage = WeeklyHuntManager.Instance.GetPrizeImage(i);
+			int prizeQty	= WeeklyHuntManager.Instance.GetPrizeQuantity(i);
 
 			// Weeks before the current one show pass/fail, the current week shows live progress
 			// and remaining time, later weeks show only their target.
@@ -105,15 +105,15 @@ public class WeeklyHuntPage : UIScreen
 			}
 		}
 
-		m_AvailableLabel.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.CollectMore_Board), 
-		                                      SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Skateboard10));
-		m_CompleteLabel.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Generic_Unlock), 
-		                                     SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Skateboard10));
+		m_AvailableLabel.text = string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.CollectMore_Board), 
+		                                      LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Skateboard10));
+		m_CompleteLabel.text = string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Generic_Unlock), 
+		                                     LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Skateboard10));
 
-		_storeItem = SingletonMonoBehaviour<StoreManager>.Instance.FindItemName(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.CelebrityScoopRewardProductCategory, SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetCurrentRewardProductName());
+		_storeItem = StoreManager.Instance.FindItemName(WeeklyHuntManager.Instance.CelebrityScoopRewardProductCategory, WeeklyHuntManager.Instance.GetCurrentRewardProductName());
 
 		// An already-bought reward always wins, whatever week it is.
-		if (SingletonMonoBehaviour<User>.Instance.CheckPurchase(_storeItem.ItemId))
+		if (User.Instance.CheckPurchase(_storeItem.ItemId))
 		{
 			_ShowOutfitAvailable();
 		}
@@ -125,17 +125,17 @@ public class WeeklyHuntPage : UIScreen
 			huntInProgress.SetActive(false);
 			outiftAvailable.SetActive(false);
 		}
-		else if (!SingletonMonoBehaviour<WeeklyHuntManager>.Instance.IsOverallComplete() && SingletonMonoBehaviour<WeeklyHuntManager>.Instance.CanUpsellReward())
+		else if (!WeeklyHuntManager.Instance.IsOverallComplete() && WeeklyHuntManager.Instance.CanUpsellReward())
 		{
 			int value = 0;
 
-			SingletonMonoBehaviour<User>.Instance.GetSetting("HuntOverall", out value);
+			User.Instance.GetSetting("HuntOverall", out value);
 			
 			// Snapping to zero first makes the bar animate up from empty over 1.5 seconds on every
 			// open, e.g. 30 of 50 tokens fills to 0.6.
 			m_overallProgressBar.SetValue(0f, 0f);
-			m_overallProgressBar.SetValue(value / (float)SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WeeklyHuntGrandPrizeTokenQuantity, 1.5f);
-			m_overallProgressText.text = string.Format("{0}/{1}", value, SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WeeklyHuntGrandPrizeTokenQuantity);
+			m_overallProgressBar.SetValue(value / (float)WeeklyHuntManager.Instance.WeeklyHuntGrandPrizeTokenQuantity, 1.5f);
+			m_overallProgressText.text = string.Format("{0}/{1}", value, WeeklyHuntManager.Instance.WeeklyHuntGrandPrizeTokenQuantity);
 			
 			SetPriceOnStar();
 			
@@ -166,7 +166,7 @@ public class WeeklyHuntPage : UIScreen
 
 		if (m_OutfitWonCollect != null && m_OutfitWonPrizes != null)
 		{
-			if (SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WaitingToAwardOverallPrize)
+			if (WeeklyHuntManager.Instance.WaitingToAwardOverallPrize)
 			{
 				m_OutfitWonCollect.SetActive(true);
 				m_OutfitWonPrizes.SetActive(false);
@@ -201,8 +201,8 @@ public class WeeklyHuntPage : UIScreen
 
 		if (_timeRemainingLabel != null)
 		{
-			_timeRemainingLabel.text = string.Format(SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Missions_Left.ToString()), 
-				                                   SingletonMonoBehaviour<WeeklyHuntManager>.Instance.GetTimeLeftAsString(_week));
+			_timeRemainingLabel.text = string.Format(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Missions_Left.ToString()), 
+				                                   WeeklyHuntManager.Instance.GetTimeLeftAsString(_week));
 		}
 	}
 
@@ -213,32 +213,32 @@ public class WeeklyHuntPage : UIScreen
 	{
 		Debug.Log("PurchaseProduct");
 
-		if (SingletonMonoBehaviour<WeeklyHuntManager>.Instance.IsOverallComplete())
+		if (WeeklyHuntManager.Instance.IsOverallComplete())
 		{
-			SingletonMonoBehaviour<WeeklyHuntManager>.Instance.EquipReward(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.RewardProduct);
+			WeeklyHuntManager.Instance.EquipReward(WeeklyHuntManager.Instance.RewardProduct);
 
 			MetricsManager.LogEventWithParameters("CelebrityScoopUpsellUnlocked",
 			                                      new Dictionary<string,string>
 			                                      {
-				                                      { "ProductName", SingletonMonoBehaviour<WeeklyHuntManager>.Instance.RewardProduct.Name },
+				                                      { "ProductName", WeeklyHuntManager.Instance.RewardProduct.Name },
 				                                      { "Type", "Unlocked" }
 			                                      }, false);
 		}
 		else
 		{
 			// watchOut for pressing BACK
-			SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
-			SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed += cancelButtonCallback;
+			UI.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
+			UI.Instance.OnWaitBackButtonPressed += cancelButtonCallback;
 			// Removing before adding keeps a single subscription when the button is pressed more
 			// than once.
-			SingletonMonoBehaviour<StoreManager>.Instance.PurchaseComplete -= Instance_PurchaseComplete;
-			SingletonMonoBehaviour<StoreManager>.Instance.PurchaseComplete += Instance_PurchaseComplete;
+			StoreManager.Instance.PurchaseComplete -= Instance_PurchaseComplete;
+			StoreManager.Instance.PurchaseComplete += Instance_PurchaseComplete;
 			
 			// A true result means the purchase finished at once, so the completion path runs here
 			// instead of waiting for the event.
-			if (SingletonMonoBehaviour<StoreManager>.Instance.Purchase(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.RewardProduct, PurchaseProduct))
+			if (StoreManager.Instance.Purchase(WeeklyHuntManager.Instance.RewardProduct, PurchaseProduct))
 			{
-				ActOnPurchaseComplete(SingletonMonoBehaviour<WeeklyHuntManager>.Instance.RewardProduct);
+				ActOnPurchaseComplete(WeeklyHuntManager.Instance.RewardProduct);
 			}
 		}
 	}
@@ -251,18 +251,18 @@ public class WeeklyHuntPage : UIScreen
 	void ActOnPurchaseComplete(StoreItem lItem)
 	{
 		// PurchaseComplete fires for any store item; only the hunt reward is handled.
-		if (SingletonMonoBehaviour<WeeklyHuntManager>.Instance.RewardProduct.ItemId != lItem.ItemId)
+		if (WeeklyHuntManager.Instance.RewardProduct.ItemId != lItem.ItemId)
 		{
 			return;
 		}
 
-		SingletonMonoBehaviour<WeeklyHuntManager>.Instance.EquipReward(lItem);
-		SingletonMonoBehaviour<UI>.Instance.FrontendCharacterUpdate();
+		WeeklyHuntManager.Instance.EquipReward(lItem);
+		UI.Instance.FrontendCharacterUpdate();
 		
 		MetricsManager.LogEventWithParameters("CelebrityScoopUpsellUnlocked",
 		                                      new Dictionary<string,string>
 		                                      {
-				                                      { "ProductName", SingletonMonoBehaviour<WeeklyHuntManager>.Instance.RewardProduct.Name },
+				                                      { "ProductName", WeeklyHuntManager.Instance.RewardProduct.Name },
 				                                      { "Type", "Purchased" }
 		                                      }, false);
 		
@@ -271,12 +271,12 @@ public class WeeklyHuntPage : UIScreen
 		// removed.
 		SetupMenu();
 
-		SingletonMonoBehaviour<StoreManager>.Instance.PurchaseComplete -= Instance_PurchaseComplete;
-		SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed    -= cancelButtonCallback;
+		StoreManager.Instance.PurchaseComplete -= Instance_PurchaseComplete;
+		UI.Instance.OnWaitBackButtonPressed    -= cancelButtonCallback;
 
 		if (m_OutfitWonCollect != null && m_OutfitWonPrizes != null)
 		{
-			if (SingletonMonoBehaviour<WeeklyHuntManager>.Instance.WaitingToAwardOverallPrize)
+			if (WeeklyHuntManager.Instance.WaitingToAwardOverallPrize)
 			{
 				m_OutfitWonCollect.SetActive(true);
 				m_OutfitWonPrizes.SetActive(false);
@@ -293,12 +293,12 @@ public class WeeklyHuntPage : UIScreen
 	{
 		Debug.Log("cancelButtonCallback");
 		
-		SingletonMonoBehaviour<UI>.Instance.DisplayWaitPanelWithCancelButton(false);
-		SingletonMonoBehaviour<UI>.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
+		UI.Instance.DisplayWaitPanelWithCancelButton(false);
+		UI.Instance.OnWaitBackButtonPressed -= cancelButtonCallback;
 	}
 
 	public void OpenPrizes()
 	{
-		UISingletonScreen<CelebrityScoopUpsellPopup>.Instance.ShowMenu();
+		CelebrityScoopUpsellPopup.Instance.ShowMenu();
 	}
 }

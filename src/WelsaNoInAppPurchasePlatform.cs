@@ -94,7 +94,7 @@ public class WelsaNoInAppPurchasePlatform : GenericInAppPurchasePlatform
 		}
 		else
 		{
-			return SingletonMonoBehaviour<LocalisationManager>.Instance.GetLocalisation(LocalisationEnum.Buy.ToString());
+			return LocalisationManager.Instance.GetLocalisation(LocalisationEnum.Buy.ToString());
 		}
 	}
 

@@ -28,13 +28,13 @@ namespace JaltaVan
 		{
 			// Get the animation clip, don't store a copy on load
 			// as the model may change after saving (eg characters that are actually levers)
-			animationClip = SingletonMonoBehaviour<HugoController>.Instance.m_HugoAnimationManager.FindAnimationClip(animationName);
+			animationClip = HugoController.Instance.m_HugoAnimationManager.FindAnimationClip(animationName);
 
 			if(!animationClip) {
 				return;
 			}
 
-			Animation animationComponent = SingletonMonoBehaviour<HugoController>.Instance.m_HugoAnimationManager.m_Animation;
+			Animation animationComponent = HugoController.Instance.m_HugoAnimationManager.m_Animation;
 			
 			if(!animationComponent)
 			{
@@ -59,8 +59,8 @@ namespace JaltaVan
 		public override void ProcessEvent(float deltaTime)
 		{
 			Animation cachedAnimation = null;
-			if(SingletonMonoBehaviour<HugoController>.Instance != null && SingletonMonoBehaviour<HugoController>.Instance.m_HugoAnimationManager != null)
-				cachedAnimation = SingletonMonoBehaviour<HugoController>.Instance.m_HugoAnimationManager.m_Animation;
+			if(HugoController.Instance != null && HugoController.Instance.m_HugoAnimationManager != null)
+				cachedAnimation = HugoController.Instance.m_HugoAnimationManager.m_Animation;
 			// Nothing plays until FireEvent has found the clip.
 			if(!animationClip) {
 				return;
@@ -104,9 +104,9 @@ namespace JaltaVan
 			if(!AffectedObject)
 				return;
 
-			if(SingletonMonoBehaviour<HugoController>.Instance != null && SingletonMonoBehaviour<HugoController>.Instance.m_HugoAnimationManager != null)
+			if(HugoController.Instance != null && HugoController.Instance.m_HugoAnimationManager != null)
 			{
-				Animation cachedAnimation = SingletonMonoBehaviour<HugoController>.Instance.m_HugoAnimationManager.m_Animation;
+				Animation cachedAnimation = HugoController.Instance.m_HugoAnimationManager.m_Animation;
 				if(cachedAnimation)
 					cachedAnimation.Stop();
 			}
