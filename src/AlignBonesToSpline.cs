@@ -68,11 +68,11 @@ public class AlignBonesToSpline : MonoBehaviour {
 		float cumDistance = 0;
 		for(int i=0;i<distances.Count;++i) {
 			// The curve parameter is taken before adding, so the first bone sits at distance 0.
-			float temp = spline.DistanceToTF(cumDistance);
+			float tf = spline.DistanceToTF(cumDistance);
 			cumDistance+=scaleadjust*distances[i];
-			Vector3 p = spline.Interpolate(temp);
+			Vector3 p = spline.Interpolate(tf);
 			ownBones[i].transform.position = p;
-			ownBones[i].transform.rotation = MakeQuatSane(spline.GetOrientationFast(temp));
+			ownBones[i].transform.rotation = MakeQuatSane(spline.GetOrientationFast(tf));
 		}
 		// The last own bone is pinned to the spline end.
 		ownBones[ownBones.Count-1].position = spline.Interpolate(1.0f);
@@ -84,9 +84,9 @@ public class AlignBonesToSpline : MonoBehaviour {
 			DestroyImmediate(copy.GetComponent<MeshFilter>().sharedMesh);
 			DestroyImmediate(copy);
 		}
-		GameObject test = copy = new GameObject("Copy");
-		MeshFilter meshFilter = (MeshFilter)test.AddComponent(typeof(MeshFilter));
-		MeshRenderer meshRenderer = (MeshRenderer)test.AddComponent(typeof(MeshRenderer));
+		copy = new GameObject("Copy");
+		MeshFilter meshFilter = (MeshFilter)copy.AddComponent(typeof(MeshFilter));
+		MeshRenderer meshRenderer = (MeshRenderer)copy.AddComponent(typeof(MeshRenderer));
 		SkinnedMeshRenderer renderer = transform.GetComponent<SkinnedMeshRenderer>();
 		Mesh mesh = new Mesh();
 		renderer.BakeMesh(mesh);

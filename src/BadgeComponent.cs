@@ -59,7 +59,7 @@ public class BadgeComponent : MonoBehaviour
 	{
 		if (string.IsNullOrEmpty(this.BadgeIdentifier))
 		{
-			this.BadgeIdentifier = base.gameObject.name;
+			this.BadgeIdentifier = gameObject.name;
 		}
 	}
 
@@ -78,7 +78,7 @@ public class BadgeComponent : MonoBehaviour
 	{
 		if (this.m_scaleComponent != null)
 		{
-			if (base.gameObject.activeInHierarchy)
+			if (gameObject.activeInHierarchy)
 			{
 				// While active, the tween update waits one frame so it reads the badge state after
 				// this frame's changes.

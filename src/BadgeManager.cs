@@ -55,8 +55,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
         public static ScreenButtonReferenceWithCallback CreateScreenReference(string pScreenName, string pButtonName,
             IsBadgeVisible pIsActive)
         {
-            ScreenButtonReferenceWithCallback lOut = new ScreenButtonReferenceWithCallback(pScreenName, pButtonName, pIsActive);
-            return lOut;
+            return new ScreenButtonReferenceWithCallback(pScreenName, pButtonName, pIsActive);
         }
 
 
@@ -269,7 +268,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
         /// </summary>
         internal void PanelEnabled(UIPanel obj)
         {
-            var lPathActive = false;
+            var lPathHidden = false;
 
             for (int i = 0; i < Path.Count; i++)
             {
@@ -283,7 +282,7 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
                     // Once any step is inactive, this step and all later steps on this panel are
                     // attached hidden.
                     if (!lReference.ScreenRef.IsActive)
-                        lPathActive = true;
+                        lPathHidden = true;
 
                     for (int j = 0; j < comps.Length; j++)
                     {
@@ -292,10 +291,10 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
                         {
                             UIWidget[] lwidget = comps[j].GetComponentsInChildren<UIWidget>();
                             if (lwidget.Length > 0)
-                                widget = comps[j].GetComponentsInChildren<UIWidget>()[0];
+                                widget = lwidget[0];
                         }
                         if (widget != null)
-                            comps[j].AttachBadge(widget, BadgeType, lReference.ScreenRef, lPathActive != true);
+                            comps[j].AttachBadge(widget, BadgeType, lReference.ScreenRef, !lPathHidden);
                     }
 
                     // Only the final step wires OnClear, so using the end button is what clears
@@ -356,19 +355,19 @@ public class BadgeManager : SingletonMonoBehaviour<BadgeManager>
         /// </summary>
         public void RefreshBadgeVisibility()
         {
-            var lPathActive = false;
+            var lPathHidden = false;
             for (int i = 0; i < Path.Count; i++)
             {
                 ScreenButtonReferenceWithCallback lReference = Path[i];
                 if (!lReference.ScreenRef.IsActive)
-                    lPathActive = true;
+                    lPathHidden = true;
 
                 if (lReference.ScreenRef.m_BadgeComponent != null)
                 {
                     for (int j = 0; j < lReference.ScreenRef.m_BadgeComponent.Length; j++)
                     {
                         
-                        lReference.ScreenRef.m_BadgeComponent[j].MakeActive(lPathActive != true && lReference.ScreenRef.IsActive);
+                        lReference.ScreenRef.m_BadgeComponent[j].MakeActive(!lPathHidden && lReference.ScreenRef.IsActive);
                     }
                 }
             }

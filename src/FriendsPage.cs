@@ -159,7 +159,7 @@ public class FriendsPage : SocialPageBase
 					return;
 				}
 
-				int coinsCollected = (int)(250);
+				int coinsCollected = 250;
 
 				// update counter model to take it all
 				lFriendRunCounter.Count = 0;

@@ -403,7 +403,7 @@ using UnityEditor;
             TrackSystemHelper.hideTrackGizmos = hideTrackGizmos;
 
             UnityEngine.Debug.Log("Cheats Inactive");
-			MoonBug mb = base.GetComponent<MoonBug>();
+			MoonBug mb = GetComponent<MoonBug>();
 			mb.m_State = MoonBug.eBehaviors.kBehaviorShow;
 			mb.enabled = false;
 
@@ -596,9 +596,7 @@ using UnityEditor;
 
         public static GameController GetInstanceOrPrefab()
         {
-            GameController sInstance = Instance;
-
-            return sInstance;
+            return Instance;
         }
 
         IEnumerator trackInitialiser = null;
@@ -1353,10 +1351,10 @@ using UnityEditor;
             get {
                 if (_hasFBLoggedInEver == null)
                 {
-                    bool _temp = false;
-                    if (User.Instance.GetSetting("FacebookLoggedIn", out _temp))
+                    bool loggedIn = false;
+                    if (User.Instance.GetSetting("FacebookLoggedIn", out loggedIn))
                     {
-                        _hasFBLoggedInEver = _temp;
+                        _hasFBLoggedInEver = loggedIn;
                     }
                     else
                     {

@@ -66,7 +66,7 @@ public partial class TrackRefBase : MonoBehaviour
     /// Any value other than Input returns outputs, so the returned list is the live one and changes
     /// to it change this piece.
     /// </summary>
-    public List<TrackRefConnectionPoint>  GetConnections(TrackConnectionDirection dir) { return (dir) == TrackConnectionDirection.Input ? (inputs) : (outputs); }
+    public List<TrackRefConnectionPoint>  GetConnections(TrackConnectionDirection dir) { return dir == TrackConnectionDirection.Input ? inputs : outputs; }
 
     
     [HideInInspector]
@@ -94,15 +94,13 @@ public partial class TrackRefBase : MonoBehaviour
         // These reads run only for their side effect of creating the child transforms; the order
         // makes SplineGuides exist before its Lanes and Alignment children.
         var dummy = trackRef.splineGuideGroup;
-              dummy = trackRef.laneSplineGuideGroup;
-              dummy = trackRef.alignmentSplineGuideGroup;
-
-             if (dummy == null) dummy = null;
+        dummy = trackRef.laneSplineGuideGroup;
+        dummy = trackRef.alignmentSplineGuideGroup;
 
         // Connection points must exist before anything looks up inputs[0] or outputs[0].
         trackRef.AddConnectionPoint(TrackConnectionDirection.Input);
         trackRef.AddConnectionPoint(TrackConnectionDirection.Output);
-        var xxx = trackRef.splineGroup;
+        dummy = trackRef.splineGroup;
         return trackRef;
     }
 
@@ -207,10 +205,8 @@ public partial class TrackRefBase : MonoBehaviour
                 {
                     foreach(var otherSplineCP in otherSpline.ControlPoints)
                     {
-                        // This is the plain distance, not its square, so the 0.1 threshold is in
-                        // world units.
-                        var distSqr = Vector3.Distance(cp.Position, otherSplineCP.Position);
-                        if (distSqr < 0.1f)
+                        var distance = Vector3.Distance(cp.Position, otherSplineCP.Position);
+                        if (distance < 0.1f)
 						{
                             cp.ConnectTo(otherSplineCP, CurvyConnection.HeadingMode.Sharp, CurvyConnection.SyncMode.SyncPos);
 						}
@@ -459,7 +455,7 @@ public partial class TrackRefBase : MonoBehaviour
         // here.
         DestroyImmediate(splineGuideGroup.gameObject);
 
-        var allChildren = base.gameObject.GetComponentsInChildren<TrackChildInfo>();
+        var allChildren = gameObject.GetComponentsInChildren<TrackChildInfo>();
 
         for (int i = 0; i < allChildren.Length; i++)
         {
@@ -670,7 +666,7 @@ public partial class TrackRefBase : MonoBehaviour
                 var curConPoint = curConPoints[iConPoint];
                 // Letters past 'Z' continue into punctuation characters once there are more than
                 // 26 connection points.
-                var curConIntStr = "" + (char)('A' + iConPoint);
+                var curConLetter = "" + (char)('A' + iConPoint);
 
                 for (int i = 0; i < splines.Count; i++)
                 {
@@ -680,7 +676,7 @@ public partial class TrackRefBase : MonoBehaviour
                     {
                         // A spline shared by several connection points gets each suffix appended
                         // in turn, e.g. "Align I:A O:A".
-                        curSpline.name = curSpline.name + " " + dirStr + curConIntStr;
+                        curSpline.name = curSpline.name + " " + dirStr + curConLetter;
                         assigned[i] = true;
                     }
 
@@ -688,7 +684,7 @@ public partial class TrackRefBase : MonoBehaviour
                     {
                         if (curConPoint.GetLane(j) == curSpline)
                         {
-                            curSpline.name = curSpline.name + " " + dirStr + curConIntStr + j;
+                            curSpline.name = curSpline.name + " " + dirStr + curConLetter + j;
                             assigned[i] = true;
                         }
                     }

@@ -92,9 +92,9 @@ public class UsernameEntryPage : UISingletonScreen<UsernameEntryPage>
     
     public void Deselected()
     {
-        Debug.Log("Deselected, setting carret location " + ((int)m_InputText.value.Length - 1) );
+        Debug.Log("Deselected, setting carret location " + (m_InputText.value.Length - 1) );
         // Places the caret one before the end; with an empty value this gives -1.
-        m_InputText.cursorPosition =  (int)m_InputText.value.Length - 1;
+        m_InputText.cursorPosition =  m_InputText.value.Length - 1;
     }
 
 	public void EnterPressed()

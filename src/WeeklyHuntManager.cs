@@ -70,24 +70,24 @@ public class WeeklyHuntManager : SingletonMonoBehaviour< WeeklyHuntManager >
     public bool WaitingToAwardOverallPrize
     {
         get { 
-            bool _hasGrandPrize = false;
+            bool hasGrandPrize = false;
             // Without a reward product there is no grand prize to award.
             if(RewardProduct == null) return false;
             // A product holding exactly one item reference counts as owned when that referenced
             // item is owned, otherwise the product itself must be owned.
             if(RewardProduct.Rewards != null && RewardProduct.Rewards.Length == 1 && RewardProduct.Rewards[0] is ItemReferenceReward)
             {
-                StoreItem _grandPrizeItem = StoreManager.Instance.FindItemFromReference(RewardProduct.Rewards[0] as ItemReferenceReward);
-                if(_grandPrizeItem != null)
+                StoreItem grandPrizeItem = StoreManager.Instance.FindItemFromReference(RewardProduct.Rewards[0] as ItemReferenceReward);
+                if(grandPrizeItem != null)
                 {
-                    _hasGrandPrize = User.Instance.CheckPurchase(_grandPrizeItem.ItemId);
+                    hasGrandPrize = User.Instance.CheckPurchase(grandPrizeItem.ItemId);
                 }
             }
             else
             {
-                _hasGrandPrize = User.Instance.CheckPurchase(RewardProduct.ItemId);
+                hasGrandPrize = User.Instance.CheckPurchase(RewardProduct.ItemId);
             }
-            return IsOverallComplete() && !_hasGrandPrize; 
+            return IsOverallComplete() && !hasGrandPrize; 
         }
     }
 
