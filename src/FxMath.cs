@@ -157,12 +157,12 @@ public class FxMath
     {
         byte iters = 8;
 
-        if (a > 100 << 12)
+        if (a > 100 << SHIFT)
         {
             iters = SHIFT;
         }
 
-        if (a > 1000 << 12)
+        if (a > 1000 << SHIFT)
         {
             iters = 16;
         }
@@ -261,10 +261,10 @@ public class FxMath
             throw new ArithmeticException("Bad Asin Input:" + ToFloat(F));
 
         int f1 = 35 * F;
-        f1 = ((f1 - 599880) >> 12) * F;
-        f1 = ((f1 + 1420468) >> 12) * F;
-        f1 = ((f1 - 3592413) >> 12) * F;
-        f1 = (f1 + 26353447) >> 12;
+        f1 = ((f1 - 599880) >> SHIFT) * F;
+        f1 = ((f1 + 1420468) >> SHIFT) * F;
+        f1 = ((f1 - 3592413) >> SHIFT) * F;
+        f1 = (f1 + 26353447) >> SHIFT;
 
 
         int result = PI_Half - FxMath.Mul(Sqrt(One - F), f1);

@@ -59,7 +59,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
     int mysteryBoxTarget = 0;
     float mysteryBoxAnimRemain = 0;
     Transform mysteryBoxPrize;
-    string mysteryBoxType;
+    string mysteryBoxPrizeFormat;
     MysteryBoxPrizeDistribution.MysteryBoxPrize mysteryBoxReward = null;
 
     GiftingMode m_Mode;
@@ -290,7 +290,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
         mysteryBoxPrize.gameObject.SetActive( true );
 
         mysteryBoxTarget = mysteryBoxReward.quantityAwarded;
-        mysteryBoxType = LocalisationManager.Instance.GetLocalisation( "MysteryBox_Prize" );
+        mysteryBoxPrizeFormat = LocalisationManager.Instance.GetLocalisation( "MysteryBox_Prize" );
         mysteryBoxAnimRemain = kMysteryBoxAnimDuration;
 
         Transform effect = HugoController.Instance.m_CutsceneMysteryBox.transform.FindChild("OpenEffect");
@@ -391,7 +391,7 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
                 if (mysteryBoxAnimRemain <= 0)
                 {
                     mysteryBoxAnimRemain = 0f;
-                    m_HeaderLabel.text = string.Format(mysteryBoxType, mysteryBoxTarget, LocalisationManager.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, mysteryBoxTarget));
+                    m_HeaderLabel.text = string.Format(mysteryBoxPrizeFormat, mysteryBoxTarget, LocalisationManager.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, mysteryBoxTarget));
 
                     mysteryBoxTarget = 0;
 
@@ -408,10 +408,10 @@ public class GiftBoxPage : UISingletonScreen<GiftBoxPage>
 
                     if (mysteryBoxTarget > 10)
                     {
-                        val = (int)Mathf.Lerp(0, (float)mysteryBoxTarget, 1f - (mysteryBoxAnimRemain / kMysteryBoxAnimDuration));
+                        val = (int)Mathf.Lerp(0, mysteryBoxTarget, 1f - (mysteryBoxAnimRemain / kMysteryBoxAnimDuration));
                     }
 
-                    m_HeaderLabel.text = string.Format(mysteryBoxType, val, LocalisationManager.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, val));
+                    m_HeaderLabel.text = string.Format(mysteryBoxPrizeFormat, val, LocalisationManager.Instance.GetLocalisationPlural(mysteryBoxReward.m_Id, val));
                 }
             }
         }

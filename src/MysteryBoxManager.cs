@@ -356,7 +356,7 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>
                 {
                     MysteryBoxPrizeDistribution.MysteryBoxPrize prize = new MysteryBoxPrizeDistribution.MysteryBoxPrize();
 
-                    prize.m_Id = resp.PrizeList[i].prizeName; ;
+                    prize.m_Id = resp.PrizeList[i].prizeName;
                     prize.probability = (float)resp.PrizeList[i].probability;
                     prize.quantityMax = resp.PrizeList[i].quantityMax;
                     prize.quantityMin = resp.PrizeList[i].quantityMin;
@@ -374,10 +374,10 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>
     /// <summary>
     /// Unknown ids log an error and then call Resources.Load with null.
     /// </summary>
-    private GameObject ModelFromID(string p)
+    private GameObject ModelFromID(string prizeId)
     {
         string mesh = null;
-        switch (p)
+        switch (prizeId)
         {
             case "MysteryBox_Jackpot":
                 mesh = "MysteryBox/JackPot";
@@ -404,7 +404,7 @@ public class MysteryBoxManager : SingletonMonoBehaviour<MysteryBoxManager>
         }
         if (mesh == null)
         {
-            Debug.LogError(string.Format("Could not find mesh for id {0}", p));
+            Debug.LogError(string.Format("Could not find mesh for id {0}", prizeId));
         }
         return (GameObject)Resources.Load(mesh);
     }

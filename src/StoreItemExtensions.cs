@@ -141,11 +141,11 @@ public static class StoreItemExtensions
 			{
 				// A tag not in CharacterNames gives -1, and TryConvertToAvatar decides whether
 				// that index is kept.
-				int num = Array.IndexOf(CharacterManager.Instance.CharacterNames, objectTagRewardPackage.Tag);
-				eAvatar item;
-				if (CharacterManager.Instance.TryConvertToAvatar(num, out item) && !avatars.Contains(item))
+				int characterIndex = Array.IndexOf(CharacterManager.Instance.CharacterNames, objectTagRewardPackage.Tag);
+				eAvatar avatar;
+				if (CharacterManager.Instance.TryConvertToAvatar(characterIndex, out avatar) && !avatars.Contains(avatar))
 				{
-					avatars.Add(item);
+					avatars.Add(avatar);
 				}
 			}
 
@@ -239,8 +239,8 @@ public static class StoreItemExtensions
 			ObjectTagRewardPackage objectTagRewardPackage = pStoreItem.Rewards[i] as ObjectTagRewardPackage;
 			if (objectTagRewardPackage != null)
 			{
-				int num = Array.IndexOf(CharacterManager.Instance.CharacterNames, objectTagRewardPackage.Tag);
-				if (num != -1)
+				int characterIndex = Array.IndexOf(CharacterManager.Instance.CharacterNames, objectTagRewardPackage.Tag);
+				if (characterIndex != -1)
 				{
 					return true;
 				}
@@ -286,33 +286,33 @@ public static class StoreItemExtensions
 
 	public static string GetSpriteName(this StoreItem lStoreItem)
 	{
-		string spriteName1 = string.Empty;
+		string spriteName = string.Empty;
 		if (lStoreItem.Name.Equals("IAP_FreeChinaCoins"))
 		{
-			spriteName1 = string.Format("Icon_{0}", "coins_stack");
+			spriteName = string.Format("Icon_{0}", "coins_stack");
 		}
 		else
 		{
 			// An item whose first cost is an in-app purchase keeps its full name in the sprite.
-			bool hasReward = lStoreItem.Costs != null && lStoreItem.Costs.Length > 0 && lStoreItem.Costs[0] is InAppPurchaseCost;	
+			bool isInAppPurchase = lStoreItem.Costs != null && lStoreItem.Costs.Length > 0 && lStoreItem.Costs[0] is InAppPurchaseCost;	
 		
-			if(!hasReward && lStoreItem.Name.Contains("_"))
+			if(!isInAppPurchase && lStoreItem.Name.Contains("_"))
 			{
 				// Other items use the part before the first "_", e.g. "Magnet_3" gives
 				// "Icon_Magnet".
-				spriteName1 = string.Format("Icon_{0}", lStoreItem.Name.Split('_') [0]);	
+				spriteName = string.Format("Icon_{0}", lStoreItem.Name.Split('_') [0]);	
 			}
 			else
 			{
-				spriteName1 = string.Format("Icon_{0}", lStoreItem.Name);	
+				spriteName = string.Format("Icon_{0}", lStoreItem.Name);	
 			}			
 		}
 		
-		if(m_IconMapping.ContainsKey(spriteName1))
+		if(m_IconMapping.ContainsKey(spriteName))
 		{
-			spriteName1 = m_IconMapping[spriteName1];
+			spriteName = m_IconMapping[spriteName];
 		}
 		
-		return spriteName1;
+		return spriteName;
 	}
 }

@@ -41,7 +41,7 @@ public class WeeklyHuntPage : UIScreen
 		// their contents.
 		if (m_TileGrid.transform.childCount == 0)
 		{
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < WeeklyHuntManager.kMaxWeeks; i++)
 			{
 				GameObject tile = (GameObject)Instantiate(m_TileTemplate);
 				// SetupMenu finds tiles by these exact names, so the "Week_" + 1..3 pattern must
@@ -76,14 +76,14 @@ public class WeeklyHuntPage : UIScreen
 
 		// Weeks are 1-based here; GetCounter takes a 0-based index while GetTarget and the prize
 		// getters take the week number.
-		for (int i=1;i<=3;i++)
+		for (int i=1;i<=WeeklyHuntManager.kMaxWeeks;i++)
 		{
 			Transform child = Transform_FindInChildren.FindInChildren(transform, "Week_" + i);
 			WeeklyHuntTile tile = child.GetComponent<WeeklyHuntTile>();
 
-			int hauntCount = WeeklyHuntManager.Instance.GetCounter(i-1);
+			int huntCount = WeeklyHuntManager.Instance.GetCounter(i-1);
 			int target = WeeklyHuntManager.Instance.GetTarget(i);
-			bool isgoalComplete = (hauntCount >= target);
+			bool isgoalComplete = (huntCount >= target);
 			string prizeImage = WeeklyHuntManager.Instance.GetPrizeImage(i);
 			int prizeQty	= WeeklyHuntManager.Instance.GetPrizeQuantity(i);
 
@@ -95,7 +95,7 @@ public class WeeklyHuntPage : UIScreen
 			}
 			else if (i == _week)
 			{
-				tile.InitAsCurrent(i, hauntCount, target, prizeImage, prizeQty);
+				tile.InitAsCurrent(i, huntCount, target, prizeImage, prizeQty);
 				// Only the current week's tile gets its time label refreshed each frame in Update.
 				_timeRemainingLabel = tile.TimeLabel;
 			}
@@ -117,7 +117,7 @@ public class WeeklyHuntPage : UIScreen
 		{
 			_ShowOutfitAvailable();
 		}
-		else if (_week > 3 || _week <= 0)
+		else if (_week > WeeklyHuntManager.kMaxWeeks || _week <= 0)
 		{
 			SetPriceOnStar();
 
@@ -197,7 +197,7 @@ public class WeeklyHuntPage : UIScreen
 	public void Update()
 	{
 		// Past the last week there is no current tile, so there is no countdown to refresh.
-		if (_week > 3) return;
+		if (_week > WeeklyHuntManager.kMaxWeeks) return;
 
 		if (_timeRemainingLabel != null)
 		{
