@@ -21,7 +21,7 @@ public class BadgeComponent : MonoBehaviour
 
 	public int yOffset;
 
-	public BadgeComponent.EBadgeLocation m_badgeLocation = BadgeComponent.EBadgeLocation.TopRight;
+	public EBadgeLocation m_badgeLocation = EBadgeLocation.TopRight;
 
 	public TweenScale m_scaleComponent;
 
@@ -99,7 +99,7 @@ public class BadgeComponent : MonoBehaviour
 	public void AttachBadge(UIWidget parent, BadgeManager.EBadgeType type, BadgeManager.ScreenButtonReferenceWithCallback.ScreenButtonReference badgeRef, bool isActive)
 	{
 		// Attaches at most one badge, and never when the location is None.
-		if (this.m_badgeInstance != null || this.m_badgeLocation == BadgeComponent.EBadgeLocation.None)
+		if (this.m_badgeInstance != null || this.m_badgeLocation == EBadgeLocation.None)
 		{
 			return;
 		}
@@ -165,27 +165,27 @@ public class BadgeComponent : MonoBehaviour
 		{
 			return;
 		}
-		UIWidget component = this.m_badgeInstance.GetComponent<UIWidget>();
-		int width = component.width;
-		UIUtil.SetDepthFromParent(component, 20);
-		Transform parent = component.transform.parent;
-		component.leftAnchor.target = parent;
-		component.rightAnchor.target = parent;
-		component.topAnchor.target = parent;
-		component.bottomAnchor.target = parent;
+		UIWidget widget = this.m_badgeInstance.GetComponent<UIWidget>();
+		int width = widget.width;
+		UIUtil.SetDepthFromParent(widget, 20);
+		Transform parent = widget.transform.parent;
+		widget.leftAnchor.target = parent;
+		widget.rightAnchor.target = parent;
+		widget.topAnchor.target = parent;
+		widget.bottomAnchor.target = parent;
 		// The badge is a square of the widget's width centred on a parent corner. For example,
 		// width 40 with xOffset 5 puts the left edge at -15 and the right edge at 25. A positive
 		// yOffset moves it down.
-		component.leftAnchor.absolute = -(width >> 1) + this.xOffset;
-		component.rightAnchor.absolute = (width >> 1) + this.xOffset;
-		component.topAnchor.absolute = (width >> 1) - this.yOffset;
-		component.bottomAnchor.absolute = -(width >> 1) - this.yOffset;
+		widget.leftAnchor.absolute = -(width >> 1) + this.xOffset;
+		widget.rightAnchor.absolute = (width >> 1) + this.xOffset;
+		widget.topAnchor.absolute = (width >> 1) - this.yOffset;
+		widget.bottomAnchor.absolute = -(width >> 1) - this.yOffset;
 		// A relative value of 1 anchors to the right or top edge of the parent, and 0 to the left
 		// or bottom.
-		component.leftAnchor.relative = ((this.m_badgeLocation == BadgeComponent.EBadgeLocation.TopRight || this.m_badgeLocation == BadgeComponent.EBadgeLocation.BottomRight) ? 1f : 0f);
-		component.rightAnchor.relative = ((this.m_badgeLocation == BadgeComponent.EBadgeLocation.TopRight || this.m_badgeLocation == BadgeComponent.EBadgeLocation.BottomRight) ? 1f : 0f);
-		component.topAnchor.relative = ((this.m_badgeLocation == BadgeComponent.EBadgeLocation.TopRight || this.m_badgeLocation == BadgeComponent.EBadgeLocation.TopLeft) ? 1f : 0f);
-		component.bottomAnchor.relative = ((this.m_badgeLocation == BadgeComponent.EBadgeLocation.TopRight || this.m_badgeLocation == BadgeComponent.EBadgeLocation.TopLeft) ? 1f : 0f);
-		component.UpdateAnchors();
+		widget.leftAnchor.relative = ((this.m_badgeLocation == EBadgeLocation.TopRight || this.m_badgeLocation == EBadgeLocation.BottomRight) ? 1f : 0f);
+		widget.rightAnchor.relative = ((this.m_badgeLocation == EBadgeLocation.TopRight || this.m_badgeLocation == EBadgeLocation.BottomRight) ? 1f : 0f);
+		widget.topAnchor.relative = ((this.m_badgeLocation == EBadgeLocation.TopRight || this.m_badgeLocation == EBadgeLocation.TopLeft) ? 1f : 0f);
+		widget.bottomAnchor.relative = ((this.m_badgeLocation == EBadgeLocation.TopRight || this.m_badgeLocation == EBadgeLocation.TopLeft) ? 1f : 0f);
+		widget.UpdateAnchors();
 	}
 }

@@ -87,7 +87,7 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
             var request = new RedeemRewardCode();
             request.RewardCode = p_Input.value;
              
-            var options = new global::FuzzNetClient.BasicFuzzNetter.Options();
+            var options = new FuzzNetClient.BasicFuzzNetter.Options();
             options.networkErrorAsFuzzNetError = true;
             
             // The input is cleared on success, so the accepted code is captured first for the
@@ -142,11 +142,11 @@ public class RedeemCodePanel : UISingletonScreen<RedeemCodePanel>
                             .DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),
                                                   LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode_DoesNotExist));
                     }
-                    else if (lResult.fuzznetError as global::FuzzNetClient.FuzznetNetworkAccessError != null)
+                    else if (lResult.fuzznetError as FuzzNetClient.FuzznetNetworkAccessError != null)
                     {
                         Message.Instance.DisplayConnectionRequired();
                     }
-                    else if (lResult.fuzznetError as global::FuzzNetClient.DownForMaintenanceError != null)
+                    else if (lResult.fuzznetError as FuzzNetClient.DownForMaintenanceError != null)
                     {
                         Message.Instance
                             .DisplaySimpleMessage(LocalisationManager.Instance.GetLocalisation(LocalisationEnum.RedeemCode),

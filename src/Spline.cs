@@ -149,23 +149,23 @@ public class Spline : MonoBehaviour {
 			Vector3 next = GetPoint(i+1).positionWorld;
 			Vector3 next2 = GetPoint(i+2).positionWorld;
 			
-			const float tempConst = 0.5f;
+			const float tangentScale = 0.5f;
 			
-			Vector3 xDiff1, xDiff2;
+			Vector3 curTangent, nextTangent;
 			
 			float tSquared = t*t;
 			float tCubed = tSquared*t;
 			
-			float tempVal2 = 2*tCubed - 3*tSquared + 1;
-			float tempVal3 = tCubed -  2*tSquared + t;
-			float tempVal1 = 1 - tempVal2;
-			float tempVal4 = tCubed - tSquared;
-			float effectiveTension = tempConst*tension;
+			float curWeight = 2*tCubed - 3*tSquared + 1;
+			float curTangentWeight = tCubed -  2*tSquared + t;
+			float nextWeight = 1 - curWeight;
+			float nextTangentWeight = tCubed - tSquared;
+			float effectiveTension = tangentScale*tension;
 			
-			xDiff1 = (next - prev)*effectiveTension;
-			xDiff2 = (next2-cur)*effectiveTension;
+			curTangent = (next - prev)*effectiveTension;
+			nextTangent = (next2-cur)*effectiveTension;
 			
-			return cur*tempVal2 + xDiff1*tempVal3 + next*tempVal1 + xDiff2*tempVal4;
+			return cur*curWeight + curTangent*curTangentWeight + next*nextWeight + nextTangent*nextTangentWeight;
 		}
 		
 		return Vector3.zero;
@@ -187,23 +187,23 @@ public class Spline : MonoBehaviour {
 			float next = GetPoint(i+1).roll;
 			float next2 = GetPoint(i+2).roll;
 			
-			const float tempConst = 0.5f;
+			const float tangentScale = 0.5f;
 			
-			float xDiff1, xDiff2;
+			float curTangent, nextTangent;
 			
 			float tSquared = t*t;
 			float tCubed = tSquared*t;
 			
-			float tempVal2 = 2*tCubed - 3*tSquared + 1;
-			float tempVal3 = tCubed -  2*tSquared + t;
-			float tempVal1 = 1 - tempVal2;
-			float tempVal4 = tCubed - tSquared;
-			float effectiveTension = tempConst*tension;
+			float curWeight = 2*tCubed - 3*tSquared + 1;
+			float curTangentWeight = tCubed -  2*tSquared + t;
+			float nextWeight = 1 - curWeight;
+			float nextTangentWeight = tCubed - tSquared;
+			float effectiveTension = tangentScale*tension;
 			
-			xDiff1 = (next - prev)*effectiveTension;
-			xDiff2 = (next2-cur)*effectiveTension;
+			curTangent = (next - prev)*effectiveTension;
+			nextTangent = (next2-cur)*effectiveTension;
 			
-			return cur*tempVal2 + xDiff1*tempVal3 + next*tempVal1 + xDiff2*tempVal4;
+			return cur*curWeight + curTangent*curTangentWeight + next*nextWeight + nextTangent*nextTangentWeight;
 		}
 		
 		return 0f;
