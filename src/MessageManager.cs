@@ -536,8 +536,8 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
     public void TestMessage(string messageType)
     {
         MessageTypePriority messageTypeData = LookupMessagePriority(messageType);
-        IMessage intf = GetMessageInterface(messageTypeData.panelName);
-        if(intf != null)
+        IMessage panelMessage = GetMessageInterface(messageTypeData.panelName);
+        if(panelMessage != null)
         {
             if(IsDebugMessagePending)
             {
@@ -554,7 +554,7 @@ public class MessageManager : SingletonMonoBehaviour<MessageManager>
 
             object lMessageData;
             // The panel supplies its own sample data for the forced message.
-            intf.OnTestMessage(out lMessageData);
+            panelMessage.OnTestMessage(out lMessageData);
             CreateMessage(messageType, lMessageData);
         }
         else

@@ -13,16 +13,16 @@ public class StoreDataCacheManager
 
 	private static void InitialisedShippedVersionOfCache()
 	{
-		var versionRequestFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreVersion");
+		var shippedVersionFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreVersion");
 
-		var decodedVersionRequestFile = MiniJSON.Json.Deserialize(versionRequestFile.text) as Dictionary<string,object>;
+		var decodedShippedVersionFile = MiniJSON.Json.Deserialize(shippedVersionFile.text) as Dictionary<string,object>;
 
-		var versionRequest = new GetStoreDataVersionResponse();
+		var shippedVersion = new GetStoreDataVersionResponse();
 
-		versionRequest.Deserialise(decodedVersionRequestFile);
+		shippedVersion.Deserialise(decodedShippedVersionFile);
 
 		var cachedVersionNumber = PlayerPrefs.GetInt(CACHED_STORE_DATA_VERSION_KEY, -1);
-		var shippedVersionNumber = versionRequest.RevisionNumber;
+		var shippedVersionNumber = shippedVersion.RevisionNumber;
 
 		if (shippedVersionNumber > cachedVersionNumber)
 		{
@@ -62,13 +62,13 @@ public class StoreDataCacheManager
 
 	private static bool CheckOnlineVersionIsNewerAndAcceptable(GetStoreDataVersionResponse onlineVersions)
 	{
-		var precachedTimeFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreVersion");
-		var decodedPrecachedTimeFile = MiniJSON.Json.Deserialize(precachedTimeFile.text) as Dictionary<string,object>;
+		var precachedVersionFile = CacheManager.Instance.LoadCachedFile("PreCached_StoreVersion");
+		var decodedPrecachedVersionFile = MiniJSON.Json.Deserialize(precachedVersionFile.text) as Dictionary<string,object>;
 
-		var precachedTime = new GetStoreDataVersionResponse();
-		precachedTime.Deserialise(decodedPrecachedTimeFile);
+		var precachedVersion = new GetStoreDataVersionResponse();
+		precachedVersion.Deserialise(decodedPrecachedVersionFile);
 
-		if (onlineVersions.CriticalVersion > precachedTime.CriticalVersion)
+		if (onlineVersions.CriticalVersion > precachedVersion.CriticalVersion)
 		{
 			return false;
 		}
@@ -114,13 +114,13 @@ public class StoreDataCacheManager
 				}
 				else
 				{
-					var gameCache = new GetStoreFronts();
-					selnoRelter.Send(gameCache, new BasicFuzzNetter.Options()
+					var storeFrontsRequest = new GetStoreFronts();
+					selnoRelter.Send(storeFrontsRequest, new BasicFuzzNetter.Options()
 					{
 						networkErrorAsFuzzNetError = true,
 					});
 
-					gameCache.fuzznetRequestCompleteCallback = (FuzzNetRequest req) =>
+					storeFrontsRequest.fuzznetRequestCompleteCallback = (FuzzNetRequest req) =>
 					{
 						if (req.fuzznetError != null)
 						{
