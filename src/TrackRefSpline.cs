@@ -41,8 +41,7 @@ public class TrackRefSpline : SplineTBase<TrackRefBase>
     {
         if (takeOptionsFrom)
         {
-            var newTrackRef = Create((CurvySpline)takeOptionsFrom);
-            return newTrackRef;
+            return Create((CurvySpline)takeOptionsFrom);
         }
 
         return Create();

@@ -20,7 +20,7 @@ public class UIDailyEventItemOverlay : MonoBehaviour
     {
         if (showDailyEventOnClick)
         {
-            UISingletonScreen<MultiChildMenu<GoalsMenu>>.Instance.ShowMenuWithTarget("DailyEvent");
+            MultiChildMenu<GoalsMenu>.Instance.ShowMenuWithTarget("DailyEvent");
         }
     }
 

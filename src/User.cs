@@ -16,9 +16,9 @@ public class User : UserBase<User>
 	{
 		get
 		{
-			int setting = 0;
-			User.Instance.GetSetting("BestScore", out setting);
-			return setting;
+			int bestScore = 0;
+			User.Instance.GetSetting("BestScore", out bestScore);
+			return bestScore;
 		}
 	}
 
@@ -61,10 +61,10 @@ public class User : UserBase<User>
 		GetPurchases();
 		if (!CheckPurchase(lId))
 		{
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			Dictionary<string, object> ownedItems = new Dictionary<string, object>();
 			m_PurchaseList.Add(lId);
-			dictionary.Add("Items", m_PurchaseList);
-			SetSetting("OwnedItems", Json.Serialize(dictionary));
+			ownedItems.Add("Items", m_PurchaseList);
+			SetSetting("OwnedItems", Json.Serialize(ownedItems));
 		}
 		return false;
 	}
@@ -76,8 +76,8 @@ public class User : UserBase<User>
 	{
 		if (this.m_PurchaseList == null)
 		{
-			string setting = string.Empty;
-			if (!GetSetting("OwnedItems", out setting))
+			string ownedItemsJson = string.Empty;
+			if (!GetSetting("OwnedItems", out ownedItemsJson))
 			{
 				m_PurchaseList = new List<int>();
 			}
@@ -85,12 +85,12 @@ public class User : UserBase<User>
 			{
 				// Assumes the stored JSON has an "Items" array of numbers; any other shape throws
 				// here.
-				Dictionary<string, object> dictionary = (Dictionary<string, object>)Json.Deserialize(setting);
-				List<object> list = (List<object>)dictionary["Items"];
+				Dictionary<string, object> ownedItems = (Dictionary<string, object>)Json.Deserialize(ownedItemsJson);
+				List<object> items = (List<object>)ownedItems["Items"];
 				m_PurchaseList = new List<int>();
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < items.Count; i++)
 				{
-					m_PurchaseList.Add(int.Parse(list[i].ToString()));
+					m_PurchaseList.Add(int.Parse(items[i].ToString()));
 				}
 			}
 		}

@@ -86,7 +86,7 @@ public class ValidationUtility
 				// Numbers each entry with three digits, e.g. " 007.Name".
 				lOutputBuilder.Append( " " + i.ToString("d3") + "." + lMissedObjects[i] + "\n" );
 			}
-			throw new ValidationException( String.Format( "Found {0} missing components in GameObject: {1} All missing:{2}", lMissedObjects.Count, pGameObject.name, lOutputBuilder ), pGameObject );;
+			throw new ValidationException( String.Format( "Found {0} missing components in GameObject: {1} All missing:{2}", lMissedObjects.Count, pGameObject.name, lOutputBuilder ), pGameObject );
 		}
 	}
 	
